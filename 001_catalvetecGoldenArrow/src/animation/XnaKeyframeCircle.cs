@@ -1,0 +1,49 @@
+using System;
+
+using ca.talvetec.xna.animation;
+using ca.talvetec.math;
+using ca.talvetec.animation;
+
+namespace ca.talvetec.GoldenArrow.animation
+{
+    public class XnaKeyframeCircle : XnaKeyframePoint
+    {
+        public double Radius;
+
+        public double Angle;
+
+        public override void Initialize()
+        {
+            if (base.XnaKeyframe.Property == XnaKeyframe.TargetProperty.TRANSLATION)
+            {
+                if (base.XnaKeyframe.Model != null)
+                {
+                    Point p = base.XnaKeyframe.Model.ModelMatrix.GetTranslation();
+                    OriginatingPoint.SetPoint(p.x, p.y, p.z);
+
+                    double factor = 57.29577951308232;
+                    base.Point.SetPoint(OriginatingPoint.x + Math.Sin(Angle / factor) * Radius, OriginatingPoint.y + Math.Cos(Angle / factor) * Radius, OriginatingPoint.z);
+                }
+            }
+        }
+
+        public override Keyframe Interpolate(Keyframe keyframe, double delta)
+        {
+
+            XnaKeyframeCircle kf = (XnaKeyframeCircle)keyframe;
+
+            double a1 = Angle + (kf.Angle - Angle) * delta;
+            double r2 = Radius + (kf.Radius - Radius) * delta;
+
+            double factor = 57.29577951308232;
+
+            XnaKeyframePoint newKeyframe = new XnaKeyframePoint();
+
+            newKeyframe.Point = new Point(OriginatingPoint.x + Math.Sin(a1 / factor) * r2, OriginatingPoint.y + Math.Cos(a1 / factor) * r2, OriginatingPoint.z);
+            newKeyframe.XnaKeyframe = XnaKeyframe;
+            newKeyframe.OriginatingPoint = OriginatingPoint;
+
+            return newKeyframe;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+#region Using Directives
+
+
+using ca.talvetec.view.mvc;
+
+#endregion
+
+namespace ca.talvetec.mvc.events.app
+{
+    public class AppClosingEvent : EventDispatcher
+    {
+        public AppClosingEvent()
+            : base("AppClosingEvent")
+        {
+        }
+    }
+}

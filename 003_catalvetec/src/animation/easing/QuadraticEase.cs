@@ -1,0 +1,10 @@
+namespace ca.talvetec.animation.easing
+{
+    public class QuadraticEase : EasingFunction
+    {
+        protected override double GetEase(double time)
+        {
+            return time * time;
+        }
+    }
+}

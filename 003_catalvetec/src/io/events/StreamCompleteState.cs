@@ -1,0 +1,9 @@
+namespace ca.talvetec.io.events
+{
+	public enum StreamCompleteState
+	{
+		Completed,
+		Failed,
+		Canceled,
+	}
+}

@@ -1,0 +1,7 @@
+namespace ca.talvetec.renderer.particle.interfaces
+{
+    public abstract class ParticleUpdateGenerator : ParticleGenerator
+    {
+        public abstract void Generate( Particle particle, double time );
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Windows.Shapes;
+
+using ca.talvetec.math;
+using ca.talvetec.math.bezier;
+
+namespace ca.talvetec.renderer.shape
+{
+    public class Path : Shape
+    {
+        public BezierPath BezierPath { get; protected internal set; }
+        public Path()
+            : base()
+        {
+            BezierPath = new BezierPath();
+        }
+	}
+}

@@ -1,0 +1,350 @@
+using System;
+using ca.talvetec.io.streams;
+using Microsoft.Xna.Framework.Graphics;
+using ca.talvetec.renderer.shape;
+using ca.talvetec.xml;
+using System.IO;
+using ca.talvetec.math;
+using System.Globalization;
+using ca.talvetec.math.bezier;
+using System.Windows.Resources;
+
+namespace ca.talvetec.resource.files
+{
+    public static class SVG
+    {
+        private static double GetNumber(ref string str, ref int index)
+        {
+            bool dotFound = false;
+
+            for (int i = index; i < str.Length; i++)
+            {
+                if (str[i] == '-' ||
+                    str[i] >= '0' && str[i] <= '9')
+                {
+                    int r = i + 1;
+
+                    for (; r < str.Length; r++)
+                    {
+                        if (str[r] == '.' && !dotFound)
+                        {
+                            dotFound = true;
+                        }
+                        else if (str[r] == '.' ||
+                            str[r] < '0' ||
+                            str[r] > '9')
+                        {
+                            break;
+                        }
+                    }
+
+                    index = r;
+                    return Convert.ToDouble(str.Substring(i, r - i), CultureInfo.InvariantCulture);
+                }
+            }
+
+            return 0.0;
+        }
+
+        private static void Parse(XmlNode node, ref PathGroup group)
+        {
+            BezierPath bezierPath = new BezierPath();
+            Path path = new Path();
+
+            for (int i = 0; i < node.NumChildren; i++)
+            {
+                XmlNode child = node.GetChild(i);
+
+                if (child.NumChildren > 0)
+                {
+                    // recursive search
+                    XmlItem style = child.GetAttribute("style");
+                    Parse(child, ref group);
+                }
+                else
+                {
+                    if (child.Name.ToLower() == "path")
+                    {
+                        XmlItem style = child.GetAttribute("style");
+                        XmlItem d = child.GetAttribute("d");
+
+                        if (d != null)
+                        {
+                            bool addedPoints = false;
+                            bool setC2 = false;
+                            char cmd = '\0';
+                            int index = 0;
+
+                            Point currentPoint = null;
+                            Point c2 = null;
+                            Point c1 = null;
+                            BezierPoint previousBezierPoint = null;
+
+                            string dStr = d.Value;
+
+                            int index0 = 0;
+
+                            while (index0 < dStr.Length)
+                            {
+                                char c = dStr[index0];
+
+                                if (c == 'M' || c == 'm' || c == 'Z' || c == 'z'
+                                    || c == 'L' || c == 'l' || c == 'H' || c == 'h'
+                                    || c == 'V' || c == 'v' || c == 'C' || c == 'c'
+                                    || c == 'S' || c == 's' || c == 'Q' || c == 'q'
+                                    || c == 'T' || c == 't' || c == 'A' || c == 'a')
+                                {
+                                    cmd = c;
+                                    index = index0 + 1;
+                                }
+                                else if (c >= '0' && c <= '9' || c == '-')
+                                {
+                                    index = index0;
+                                }
+                                else
+                                {
+                                    index0++;
+                                    continue;
+                                }
+
+                                if (setC2)
+                                {
+                                    if (cmd != 'S' || cmd != 's' || cmd != 'T' || cmd != 't')
+                                    {
+                                        setC2 = false;
+                                    }
+                                }
+
+                                switch (cmd)
+                                {
+                                    // move to point
+                                    case 'M':
+                                    case 'm':
+
+                                        if (addedPoints)
+                                        {
+                                            path.BezierPath = bezierPath;
+                                            group.Path.Add(path);
+                                            path = new Path();
+                                            bezierPath = new BezierPath();
+                                        }
+
+                                        addedPoints = true;
+
+                                        currentPoint = new Point();
+                                        currentPoint.x = GetNumber(ref dStr, ref index);
+                                        currentPoint.y = GetNumber(ref dStr, ref index);
+
+                                        if (cmd == 'm' && previousBezierPoint != null)
+                                        {
+                                            currentPoint += previousBezierPoint.Point;
+                                        }
+
+                                        bezierPath.AddPoint(new BezierPoint(currentPoint, new Point(), false, new Point(), false));
+                                        break;
+
+                                    // end shape
+                                    case 'Z':
+                                    case 'z':
+
+                                        addedPoints = false;
+                                        previousBezierPoint = null;
+
+                                        bezierPath.Loop = true;
+
+                                        path.BezierPath = bezierPath;
+                                        group.Path.Add(path);
+                                        bezierPath = new BezierPath();
+                                        path = new Path();
+                                        break;
+
+                                    // draw line
+                                    case 'L':
+                                    case 'l':
+
+                                        currentPoint = new Point();
+                                        currentPoint.x = GetNumber(ref dStr, ref index);
+                                        currentPoint.y = GetNumber(ref dStr, ref index);
+
+                                        if (cmd == 'l' && previousBezierPoint != null)
+                                        {
+                                            currentPoint += previousBezierPoint.Point;
+                                        }
+
+                                        bezierPath.AddPoint(new BezierPoint(currentPoint, new Point(), false, new Point(), false));
+                                        break;
+
+                                    // draw horizontal line
+                                    case 'H':
+                                    case 'h':
+
+                                        currentPoint = new Point();
+                                        currentPoint.x = GetNumber(ref dStr, ref index);
+
+                                        if (previousBezierPoint != null)
+                                        {
+                                            currentPoint.y = previousBezierPoint.Point.y;
+
+                                            if (cmd == 'h')
+                                            {
+                                                currentPoint.x += previousBezierPoint.Point.x;
+                                            }
+                                        }
+
+                                        bezierPath.AddPoint(new BezierPoint(currentPoint, new Point(), false, new Point(), false));
+                                        break;
+
+                                    // draw vertical line
+                                    case 'V':
+                                    case 'v':
+
+                                        currentPoint = new Point();
+                                        currentPoint.y = GetNumber(ref dStr, ref index);
+
+                                        if (previousBezierPoint != null)
+                                        {
+                                            currentPoint.x = previousBezierPoint.Point.x;
+
+                                            if (cmd == 'v')
+                                            {
+                                                currentPoint.y += previousBezierPoint.Point.y;
+                                            }
+                                        }
+
+                                        bezierPath.AddPoint(new BezierPoint(currentPoint, new Point(), false, new Point(), false));
+                                        break;
+
+                                    // draw curve
+                                    case 'C':
+                                    case 'c':
+
+                                        setC2 = true;
+
+                                        c2 = new Point();
+                                        c2.x = GetNumber(ref dStr, ref index);
+                                        c2.y = GetNumber(ref dStr, ref index);
+
+                                        c1 = new Point();
+                                        c1.x = GetNumber(ref dStr, ref index);
+                                        c1.y = GetNumber(ref dStr, ref index);
+
+                                        currentPoint = new Point();
+                                        currentPoint.x = GetNumber(ref dStr, ref index);
+                                        currentPoint.y = GetNumber(ref dStr, ref index);
+
+                                        if (cmd == 'c' && previousBezierPoint != null)
+                                        {
+                                            currentPoint += previousBezierPoint.Point;
+                                            c2 += previousBezierPoint.Point;
+                                            c1 += previousBezierPoint.Point;
+                                        }
+
+                                        previousBezierPoint.C2 = c2;
+                                        previousBezierPoint.C2Type = true;
+                                        bezierPath.AddPoint(new BezierPoint(currentPoint, c1, true, new Point(), false));
+                                        break;
+
+                                    // draw smooth curve
+                                    case 'S':
+                                    case 's':
+
+                                        c1 = new Point();
+                                        c1.x = GetNumber(ref dStr, ref index);
+                                        c1.y = GetNumber(ref dStr, ref index);
+
+                                        currentPoint = new Point();
+                                        currentPoint.x = GetNumber(ref dStr, ref index);
+                                        currentPoint.y = GetNumber(ref dStr, ref index);
+
+                                        if (cmd == 's' && previousBezierPoint != null)
+                                        {
+                                            currentPoint += previousBezierPoint.Point;
+                                            c1 += previousBezierPoint.Point;
+                                        }
+
+                                        if (bezierPath.NumPoints > 0)
+                                        {
+                                            c2 = new Point(currentPoint + (currentPoint - new Point(bezierPath.GetPoint(bezierPath.NumPoints - 1).C1)));
+                                        }
+                                        else if(previousBezierPoint != null)
+                                        {
+                                            c2 = new Point(previousBezierPoint.Point);
+                                        }
+
+                                        previousBezierPoint.C2 = c2;
+                                        previousBezierPoint.C2Type = true;
+                                        bezierPath.AddPoint(new BezierPoint(currentPoint, c1, true, new Point(), false));
+                                        break;
+
+                                    // draw quadratic bezier
+                                    case 'Q':
+                                    case 'q':
+
+                                        setC2 = true;
+
+                                        c2 = new Point();
+                                        c2.x = GetNumber(ref dStr, ref index);
+                                        c2.y = GetNumber(ref dStr, ref index);
+
+                                        currentPoint = new Point();
+                                        currentPoint.x = GetNumber(ref dStr, ref index);
+                                        currentPoint.y = GetNumber(ref dStr, ref index);
+                                        break;
+
+                                    // draw smooth quadratic bezier
+                                    case 'T':
+                                    case 't':
+
+                                        currentPoint = new Point();
+                                        currentPoint.x = GetNumber(ref dStr, ref index);
+                                        currentPoint.y = GetNumber(ref dStr, ref index);
+
+                                        if(!setC2)
+                                        {
+                                            c2 = new Point(currentPoint);
+                                        }
+                                        break;
+                                }
+
+                                if (bezierPath.NumPoints > 0)
+                                {
+                                    previousBezierPoint = bezierPath.GetPoint(bezierPath.NumPoints - 1);
+                                }
+                            
+                                index0 = index > index0 ? index : index0 + 1;
+                            }
+
+                            if (addedPoints)
+                            {
+                                bezierPath.Loop = false;
+
+                                path.BezierPath = bezierPath;
+                                group.Path.Add(path);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        
+        public static PathGroup Load(Stream stream)
+        {
+            PathGroup group = new PathGroup();
+            
+            string str = new StreamReader(stream).ReadToEnd();
+            
+            if (str != null)
+            {
+                XmlNode root = Xml.Load(str);
+
+                if (root != null)
+                {
+                    Parse(root, ref group);
+                }
+            }
+
+            return group;
+        }
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace ca.talvetec.view.controls
+{
+	public interface IDataFilter
+	{
+		bool Filter( object obj );
+	}
+}

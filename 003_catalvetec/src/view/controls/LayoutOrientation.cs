@@ -1,0 +1,9 @@
+namespace ca.talvetec.view.controls
+{
+	public enum LayoutOrientation
+	{
+		Horizontal,
+		Vertical,
+		Both,
+	}
+}

@@ -1,0 +1,7 @@
+namespace ca.talvetec.view.mvc
+{
+	public interface ICommand
+	{
+		void Execute( EventDispatcher e );
+	}
+}

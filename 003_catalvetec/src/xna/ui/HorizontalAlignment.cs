@@ -1,0 +1,10 @@
+namespace ca.talvetec.xna.ui
+{
+	public enum HorizontalAlignment
+	{
+		Left,
+		Centre,
+		Right,
+		Stretch
+	}
+}

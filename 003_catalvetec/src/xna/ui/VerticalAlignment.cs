@@ -1,0 +1,10 @@
+namespace ca.talvetec.xna.ui
+{
+	public enum VerticalAlignment
+	{
+		Top,
+		Centre,
+		Bottom,
+		Stretch
+	}
+}
