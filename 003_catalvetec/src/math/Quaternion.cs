@@ -86,6 +86,27 @@ namespace ca.talvetec.math
             this.SetPoint(quaternion.x, quaternion.y, quaternion.z, quaternion.w);
         }
 
+        /// <summary>
+        /// Length of all four components
+        /// </summary>
+        public override double Magnitude()
+        {
+            return Math.Sqrt(x * x + y * y + z * z + w * w);
+        }
+
+        /// <summary>
+        /// Scale to a unit quaternion
+        /// </summary>
+        public override Point Normalize()
+        {
+            double length = Magnitude();
+            if (length > 0.0)
+            {
+                this.SetPoint(x / length, y / length, z / length, w / length);
+            }
+            return this;
+        }
+
         public void Conjugate()
         {
             this.x = -this.x;
