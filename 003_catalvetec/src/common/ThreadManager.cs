@@ -17,6 +17,14 @@ namespace ca.talvetec.common
         /** Number of workers still running. */
         private int mRunning;
 
+        /**
+         * @return The number of workers made by Create.
+         */
+        public int NumThread
+        {
+            get { return WorkerThread.Count; }
+        }
+
         private void OnWorkerFinished(object sender)
         {
             if (Interlocked.Decrement(ref mRunning) == 0 && OnFinished != null)

@@ -58,6 +58,7 @@ namespace ca.talvetec.xml
       for (i = 0; i < xmlNode.NumAttributes; i++) {
         item = xmlNode.GetAttribute(i);
 
+        val = "";
         if (item.Value != null) {
           val = item.Value;
 
@@ -65,7 +66,7 @@ namespace ca.talvetec.xml
           val = val.Replace("\"", "&#34;");
           val = val.Replace("<", "&#60;");
           val = val.Replace(">", "&#62;");
-          val = val.Replace("\n", "&#13;");
+          val = val.Replace("\n", "&#10;");
         }
 
         str += " ";
@@ -82,7 +83,7 @@ namespace ca.talvetec.xml
         val = val.Replace("\"", "&#34;");
         val = val.Replace("<", "&#60;");
         val = val.Replace(">", "&#62;");
-        val = val.Replace("\n", "&#13;");
+        val = val.Replace("\n", "&#10;");
 
         str += ">" + val + "</" + xmlNode.Name + ">" + right;
       }
@@ -287,7 +288,7 @@ namespace ca.talvetec.xml
         return;
       }
 
-      AddAttribute(new XmlItem(name, value.ToString()));
+      AddAttribute(new XmlItem(name, value.ToString(System.Globalization.CultureInfo.InvariantCulture)));
     }
 
     public void AddChild(XmlNode xmlNode)
