@@ -37,29 +37,29 @@ namespace ca.talvetec.math {
 		* Electron Charge			- 1.602176487e-19	C
 		* @see http://en.wikipedia.org/wiki/Electron
 		*/
-		public const double e = 1.602176487;
+		public const double e = 1.602176487e-19;
 
 		/****************************************************
 		* Electron Mass				- 9.10938215e-31	kg
 		* @see http://en.wikipedia.org/wiki/Electron
 		*/
-		public const double me = 9.10938215;
+		public const double me = 9.10938215e-31;
 
 		/****************************************************
 		* Proton Mass				- 1.672621637e-27	kg
 		* @see http://en.wikipedia.org/wiki/Proton
 		*/
-		public const double mp = 1.672621637;
+		public const double mp = 1.672621637e-27;
 
 		/****************************************************
 		* Vacuum Permittivity - 8.854187817e-12 Fm-¹
 		*/
-		public const double e0 = 8.854187817;
+		public const double e0 = 8.854187817e-12;
 
 		/****************************************************
-		* Vacuum Permeability - -1.256637061e-6 Hm-¹
+		* Vacuum Permeability - 1.256637061e-6 Hm-¹
 		*/
-		public const double u0 = -1.256637061e-6;
+		public const double u0 = 1.256637061e-6;
 
 		/****************************************************
 		* calcualte Velocity.

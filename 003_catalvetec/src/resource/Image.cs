@@ -8,7 +8,6 @@
  */
 using ca.talvetec.math;
 using ca.talvetec.resource.files;
-using ca.talvetec.xna.component.user;
 
 
 namespace ca.talvetec.resource

@@ -351,7 +351,7 @@ namespace ca.talvetec.math.fractal
             double _c = 0.0;
             double _f = 0.0;
 
-            return new Point(point.x + _c * Math.Sin(Math.Tan(3 * point.y)), _f * Math.Sin(Math.Tan(3 * point.x)));
+            return new Point(point.x + _c * Math.Sin(Math.Tan(3 * point.y)), point.y + _f * Math.Sin(Math.Tan(3 * point.x)));
         }
 
         public static Point Exponential(Point point)
@@ -396,7 +396,7 @@ namespace ca.talvetec.math.fractal
 
             if (dx2 == 0) return point;
 
-            if ((theta + _f) % dx2 > dx2)
+            if ((theta + _f) % (2 * dx2) > dx2)
                 return new Point(Math.Cos(theta - dx2), Math.Sin(theta - dx2));
             else
                 return new Point(Math.Cos(theta + dx2), Math.Sin(theta + dx2));

@@ -9,8 +9,8 @@ namespace ca.talvetec.math.random
         private static ulong MATRIX_A = 2567483615;
         private static ulong UPPER_MASK = 2147483648;
         private static ulong LOWER_MASK = 2147483647;
-        private static ulong[] mt;
-        private static ulong mti=N+1;
+        private ulong[] mt;
+        private ulong mti=N+1;
 
         public MersenneTwister()
             : base()
@@ -21,6 +21,7 @@ namespace ca.talvetec.math.random
 
         public override void Seed(uint seedValue)
 	    {
+            mSeed = seedValue;
             mt[0]= seedValue & 0xffffffff;
 
             mti =1;

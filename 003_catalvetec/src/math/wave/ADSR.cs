@@ -61,7 +61,7 @@ namespace ca.talvetec.math.wave {
 		*/
 		public double GetEnvelope(double t) {
 			// Attack.
-			if(t <= Attack)
+			if(t < Attack)
 				return 1.0 - (Attack-t)/Attack;
 
 			// Time is made relative to each phase's start before the next test. With the defaults
