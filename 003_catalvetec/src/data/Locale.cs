@@ -19,7 +19,7 @@ namespace ca.talvetec.data {
 
 		private void OnStreamCompleted(object sender, StreamCompleteEventArgs e) {
 			((StreamLoader)sender).OnComplete -= OnStreamCompleted;
-			if(e.State == StreamLoaderStates.COMPLETE) {
+			if(e.State == StreamCompleteState.Completed) {
 				StreamReader stream = new StreamReader(e.Stream);
 				while(!stream.EndOfStream) {
 					string line = stream.ReadLine();

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.IO.IsolatedStorage;
 using ca.talvetec.io.events;
 using ca.talvetec.io.storage;
 using ca.talvetec.io.streams;

@@ -50,7 +50,7 @@ namespace ca.talvetec.utility
 
                             for (; k < numChildren; k++)
                             {
-                                currentNode.AddChild(currentNode.GetChild(k));
+                                currentNode.AddChild(Xml.Load(currentNode.GetChild(k).ToString(false)));
                             }
                         }
 

@@ -23,7 +23,7 @@ namespace ca.talvetec.utility
         {
             ((StreamLoader)sender).OnComplete -= this.OnStreamCompleted;
 
-            if (e.State == LoadState.Completed)
+            if (e.State == StreamCompleteState.Completed)
             {
                 if (Deployment.Current.Dispatcher.CheckAccess())
                 {
@@ -50,7 +50,42 @@ namespace ca.talvetec.utility
 
         private void LoadPlugin(Stream stream)
         {
+            try
+            {
+                // A file on disk is loaded from its path, so the assemblies beside it resolve;
+                // anything else (a download) is loaded from its bytes.
+                FileStream file = stream as FileStream;
+                if (file != null)
+                {
+                    this.mAssembly = Assembly.LoadFrom(file.Name);
+                }
+                else
+                {
+                    MemoryStream bytes = new MemoryStream();
+                    stream.CopyTo(bytes);
+                    this.mAssembly = Assembly.Load(bytes.ToArray());
+                }
+            }
+            catch (Exception error)
+            {
+                if (this.OnPluginLoadFailed != null)
+                {
+                    this.OnPluginLoadFailed(this, this.mPath, error);
+                }
+                return;
+            }
+            finally
+            {
+                stream.Close();
+            }
+
+            if (this.OnPluginLoaded != null)
+            {
+                this.OnPluginLoaded(this);
+            }
         }
+
+        private string mPath;
 
         private string mName;
         public string Name
@@ -82,15 +117,16 @@ namespace ca.talvetec.utility
         public void Load(string path)
         {
             this.mAssembly = null;
-			if (this.OnPluginLoaded != null)
-			{
-				this.OnPluginLoaded(this);
-			}
+            this.mPath = path;
+
+            StreamLoader loader = new StreamLoader();
+            loader.OnComplete += this.OnStreamCompleted;
+            loader.Load(path);
         }
 
         public bool IsLoaded()
         {
-            return true;
+            return this.mAssembly != null;
         }
 
         public object CreateInstance()

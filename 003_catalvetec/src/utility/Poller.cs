@@ -9,7 +9,6 @@
 namespace ca.talvetec.utility {
 using System;
 
-using System.Windows;
 using System.Windows.Threading; // uses DispatchTimer, not System.Threading.Timer, SO OnPoll events run on UI thread
 
 	/// <summary>

@@ -90,11 +90,11 @@ namespace ca.talvetec.resource.files
         public static void Write(Stream stream, int width, int height, int bitsPerPixel, byte[] image)
         {
             stream.Write(Binary.ToBinary("BM"), 0, 2);            
-            stream.Write(Binary.IntToBinary((54 + width * height * bitsPerPixel)), 0, 4);
+            stream.Write(Binary.IntToBinary((54 + (bitsPerPixel == 8 ? 1024 : 0) + width * height * (bitsPerPixel / 8))), 0, 4);
             stream.Write(Binary.IntToBinary(0), 0, 4);
-            // Pixel data starts right after the 14-byte file header and the 40-byte info header.
-            // That gives an offset of 54 and an info header size of 40.
-            stream.Write(Binary.IntToBinary(54), 0, 4);
+            // Pixel data starts right after the 14-byte file header, the 40-byte info header and,
+            // at 8 bits, the 1024-byte palette. The info header size is 40.
+            stream.Write(Binary.IntToBinary(bitsPerPixel == 8 ? 54 + 1024 : 54), 0, 4);
 
             stream.Write(Binary.IntToBinary(40), 0, 4);
             stream.Write(Binary.IntToBinary(width), 0, 4);
@@ -102,7 +102,7 @@ namespace ca.talvetec.resource.files
             stream.Write(Binary.ShortToBinary(1), 0, 2);
             stream.Write(Binary.ShortToBinary((short)(bitsPerPixel)), 0, 2);
             stream.Write(Binary.IntToBinary(0), 0, 4);
-            stream.Write(Binary.IntToBinary(width * height * bitsPerPixel), 0, 4);
+            stream.Write(Binary.IntToBinary(width * height * (bitsPerPixel / 8)), 0, 4);
             // Horizontal and vertical resolution in pixels per metre; 2835 is about 72 dots per
             // inch.
             stream.Write(Binary.IntToBinary(2835), 0, 4);
@@ -125,6 +125,8 @@ namespace ca.talvetec.resource.files
 
                     count++;
                 }
+
+                stream.Write(palette, 0, palette.Length);
             }
             else
             {

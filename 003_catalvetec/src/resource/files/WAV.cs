@@ -45,7 +45,7 @@ namespace ca.talvetec.resource.files
                 stream.Read(ID, 0, ID.Length);
                 if (Binary.BinaryToString(ID) == "WAVE")
                 {
-                    while (stream.CanRead)
+                    while (stream.Position < stream.Length)
                     {
                         stream.Read(ID, 0, ID.Length);
                         stream.Read(intBuffer, 0, intBuffer.Length);
@@ -114,7 +114,7 @@ namespace ca.talvetec.resource.files
                 stream.Read(ID, 0, ID.Length);
                 if (Binary.BinaryToString(ID) == "WAVE")
                 {
-                    while (stream.CanRead)
+                    while (stream.Position < stream.Length)
                     {
                         stream.Read(ID, 0, ID.Length);
                         stream.Read(intBuffer, 0, intBuffer.Length);

@@ -1,0 +1,48 @@
+namespace ca.talvetec.tests.io
+{
+    using ca.talvetec.utility;
+    using ca.talvetec.xml;
+    using Xunit;
+
+    public class BinaryXmlTest
+    {
+        private const string Descriptor =
+            "<messages><msg ID=\"7\"><count type=\"i\"/><name type=\"s\"/><ratio type=\"F\"/><scale type=\"f\"/>" +
+            "<hits><x type=\"h\"/><y type=\"i\"/></hits></msg></messages>";
+
+        [Fact]
+        public void SerializesAndDeserializesByFormatDescriptor()
+        {
+            XmlNode message = Xml.Load(
+                "<msg ID=\"7\"><count type=\"i\">-42</count><name type=\"s\">robin</name><ratio type=\"F\">0.125</ratio><scale type=\"f\">2.5</scale>" +
+                "<hits loop=\"3\"><x type=\"h\">1</x><y type=\"i\">10</y><x type=\"h\">2</x><y type=\"i\">20</y><x type=\"h\">-3</x><y type=\"i\">30</y></hits></msg>");
+            byte[] bytes = new BinaryXml().Serialize(message);
+
+            // id 4 + int 4 + string 4+5 + double 8 + float 4 + loop count 4 + 3 × (short 2 + int 4)
+            Assert.Equal(4 + 4 + 9 + 8 + 4 + 4 + 18, bytes.Length);
+
+            XmlNode read = new BinaryXml(Xml.Load(Descriptor)).Deserialize(bytes, bytes.Length);
+            Assert.Equal(-42, read.GetChildValueInt("count"));
+            Assert.Equal("robin", read.GetChildValue("name"));
+            Assert.Equal(0.125, read.GetChildValueDouble("ratio"));
+            Assert.Equal(2.5, read.GetChildValueDouble("scale"));
+
+            XmlNode hits = read.GetChild("hits");
+            Assert.Equal(3, hits.GetAttributeValueInt("loop"));
+            Assert.Equal(6, hits.NumChildren);
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.Equal(i < 2 ? i + 1 : -3, hits.GetChild("x", i).ValueInt);
+                Assert.Equal(10 * (i + 1), hits.GetChild("y", i).ValueInt);
+            }
+        }
+
+        [Fact]
+        public void ConvertsBetweenHexAndDecimal()
+        {
+            Assert.Equal(431, NumberConvert.HexToDec("1aF"));
+            Assert.Equal("1AF", NumberConvert.DecToHex(431));
+            Assert.Equal(255, NumberConvert.HexToDec(NumberConvert.DecToHex(255)));
+        }
+    }
+}
