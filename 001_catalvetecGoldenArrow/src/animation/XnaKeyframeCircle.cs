@@ -14,7 +14,7 @@ namespace ca.talvetec.GoldenArrow.animation
 
         public override void Initialize()
         {
-            if (base.XnaKeyframe.Property == XnaKeyframe.TargetProperty.TRANSLATION)
+            if (base.XnaKeyframe.Property == XnaKeyframe.TargetProperty.Position)
             {
                 if (base.XnaKeyframe.Model != null)
                 {

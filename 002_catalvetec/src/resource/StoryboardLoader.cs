@@ -34,19 +34,19 @@ namespace ca.talvetec.resource
                         string property = child.GetAttributeValue("property");
                         if (property == "position")
                         {
-                            keyframe.Property = XnaKeyframe.TargetProperty.POSITION;
+                            keyframe.Property = XnaKeyframe.TargetProperty.Position;
                         }
                         else if (property == "rotation")
                         {
-                            keyframe.Property = XnaKeyframe.TargetProperty.ROTATION;
+                            keyframe.Property = XnaKeyframe.TargetProperty.Rotation;
                         }
                         else if (property == "size")
                         {
-                            keyframe.Property = XnaKeyframe.TargetProperty.SIZE;
+                            keyframe.Property = XnaKeyframe.TargetProperty.Size;
                         }
                         else if (property == "alpha")
                         {
-                            keyframe.Property = XnaKeyframe.TargetProperty.ALPHA;
+                            keyframe.Property = XnaKeyframe.TargetProperty.Alpha;
                         }
 
                         // read easing settings

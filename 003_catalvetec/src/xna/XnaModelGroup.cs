@@ -1,5 +1,4 @@
 using Microsoft.Xna.Framework.Graphics;
-using ca.talvetec.xna.material;
 using Microsoft.Xna.Framework;
 using ca.talvetec.renderer.shape;
 

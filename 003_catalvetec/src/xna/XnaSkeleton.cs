@@ -4,8 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using ca.talvetec.animation.skeleton;
-using ca.talvetec.xna.renderer;
-using ca.talvetec.purple.xna;
 using ca.talvetec.renderer.shape;
 
 namespace ca.talvetec.xna

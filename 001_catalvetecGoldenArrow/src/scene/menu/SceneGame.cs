@@ -1310,8 +1310,8 @@ namespace ca.talvetec.GoldenArrow.scene.menu
                         break;
                 }
 
-                if (total < 5 && mBtnNextLevel != null) mBtnNextLevel.CurrentState = Button.State.DISABLED;
-                else if(mBtnNextLevel != null) mBtnNextLevel.CurrentState = Button.State.NORMAL;
+                if (total < 5 && mBtnNextLevel != null) mBtnNextLevel.CurrentState = Button.State.Disabled;
+                else if(mBtnNextLevel != null) mBtnNextLevel.CurrentState = Button.State.Normal;
 
                 PlayStoryboard("ShowEndLevel");
 

@@ -218,22 +218,24 @@ namespace ca.talvetec.GoldenArrow.scene.menu
             {
                 if (page == 0)
                 {
-                    mBtnHowToPlayPrevious.CurrentState = Button.State.Hidden;
+                    mBtnHowToPlayPrevious.Visible = false;
                 }
                 else
                 {
                     mBtnHowToPlayPrevious.CurrentState = Button.State.Normal;
+                    mBtnHowToPlayPrevious.Visible = true;
                 }
             }
             if (mBtnHowToPlayNext != null)
             {
                 if (page == 2)
                 {
-                    mBtnHowToPlayNext.CurrentState = Button.State.Hidden;
+                    mBtnHowToPlayNext.Visible = false;
                 }
                 else
                 {
                     mBtnHowToPlayNext.CurrentState = Button.State.Normal;
+                    mBtnHowToPlayNext.Visible = true;
                 }
             }
         }

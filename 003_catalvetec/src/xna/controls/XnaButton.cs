@@ -4,6 +4,7 @@ using ca.talvetec.resource;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Button = ca.talvetec.xna.ui.Button;
+using Point = ca.talvetec.math.Point;
 
 namespace ca.talvetec.xna.controls
 {

@@ -2,6 +2,7 @@ using ca.talvetec.math;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Image = ca.talvetec.xna.ui.Image;
+using Point = ca.talvetec.math.Point;
 
 namespace ca.talvetec.xna.controls
 {

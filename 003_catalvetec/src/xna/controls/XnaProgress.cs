@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 using ca.talvetec.math;
 using ca.talvetec.xna.ui;
-using ca.talvetec.xna.graphics;
 
 namespace ca.talvetec.xna.controls
 {

@@ -1,6 +1,4 @@
 using ca.talvetec.math;
-using ca.talvetec.resource.xml.xnaml;
-using ca.talvetec.ui;
 
 namespace ca.talvetec.xna.ui
 {

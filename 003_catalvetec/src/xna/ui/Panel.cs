@@ -2,7 +2,6 @@ using System.Collections.Specialized;
 
 using ca.talvetec.data;
 using ca.talvetec.math;
-using ca.talvetec.math.intersection;
 
 namespace ca.talvetec.xna.ui
 {

@@ -1,9 +1,6 @@
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using ca.talvetec.xna.input;
-using System.Windows.Resources;
 using System.Reflection.Emit;
 namespace ca.talvetec.xna.view
 {

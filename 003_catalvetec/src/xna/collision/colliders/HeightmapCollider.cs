@@ -4,11 +4,7 @@ using ca.talvetec.renderer.shape;
 using ca.talvetec.resource;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using ca.talvetec.math.intersection;
-using GeometryMath;
-using Geometry.Geom;
-using ca.talvetec.xna.renderer;
-using ca.talvetec.color;
+using Point = ca.talvetec.math.Point;
 
 namespace ca.talvetec.xna.collision.colliders
 {

@@ -1,5 +1,4 @@
 using System;
-using ca.talvetec.xna.object3d;
 using ca.talvetec.math;
 using ca.talvetec.math.intersection;
 

@@ -4,7 +4,7 @@ namespace ca.talvetec.xna.collision.colliders
 
     using ca.talvetec.math;
     using ca.talvetec.math.intersection;
-    using ca.talvetec.math.renderobjects;
+    using Point = ca.talvetec.math.Point;
 
     public class PointCubeCollider : ICollider
     {
