@@ -1,0 +1,56 @@
+namespace ca.talvetec.tests.xna
+{
+    using ca.talvetec.math;
+    using ca.talvetec.xna;
+    using ca.talvetec.xna.collision;
+    using ca.talvetec.xna.collision.colliders;
+    using Xunit;
+
+    public class CollisionTest
+    {
+        private static BoxCollider Box(string name, double x, double y, double z)
+        {
+            XnaModel model = new XnaModel() { Name = name };
+            model.Bounding.Extents.SetPoint(1, 1, 1);
+            model.ModelMatrix.Translate(x, y, z);
+            return new BoxCollider() { Model = model, Extents = model.Bounding.Extents };
+        }
+
+        [Fact]
+        public void TheManagerReturnsTheNearestHitOfTheOtherModels()
+        {
+            CollisionManager manager = new CollisionManager();
+            BoxCollider arrow = Box("Arrow", 0, 0, 0);
+            manager.CollidableObject.Add(arrow);
+            manager.CollidableObject.Add(Box("Far", 0, 0, -20));
+            manager.CollidableObject.Add(Box("Target", 0, 0, -10));
+            manager.CollidableObject.Add(Box("Aside", 5, 0, -5));
+
+            CollisionInput input = new CollisionInput() { PreviousPoint = new Point(0, 0, 0), CurrentPoint = new Point(0, 0, -30) };
+            CollisionOutput output = manager.Check(arrow.Model, input);
+
+            Assert.Equal("Target", output.Model2.Name);
+            Assert.Equal(-9.0, output.Intersection.z, 6);
+            Assert.Equal(1.0, output.Normal.z, 6);
+
+            input.CurrentPoint = new Point(0, 5, -30);
+            Assert.Null(manager.Check(arrow.Model, input));
+        }
+
+        [Fact]
+        public void ABoxTurnsAndScalesWithItsModel()
+        {
+            BoxCollider box = Box("Wall", 0, 0, -10);
+            box.Model.ModelMatrix.Scale(4, 1, 1);
+            box.Model.ModelMatrix.Rotate(0, 90, 0);
+
+            // Turned by 90 degrees, the 8-wide wall runs along z: its near face is at z = -6.
+            CollisionOutput output = box.Check(new CollisionInput() { PreviousPoint = new Point(0, 0, 0), CurrentPoint = new Point(0, 0, -30) });
+            Assert.Equal(-6.0, output.Intersection.z, 6);
+            Assert.Equal(1.0, System.Math.Abs(output.Normal.z), 6);
+
+            // It is only 2 wide along x, so a segment 3 to the side passes it.
+            Assert.Null(box.Check(new CollisionInput() { PreviousPoint = new Point(3, 0, 0), CurrentPoint = new Point(3, 0, -30) }));
+        }
+    }
+}
