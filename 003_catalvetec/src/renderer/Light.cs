@@ -6,7 +6,6 @@
  */
 using ca.talvetec.math;
 using ca.talvetec.math.random;
-using ca.talvetec.renderer.scene;
 
 namespace ca.talvetec.renderer
 {   

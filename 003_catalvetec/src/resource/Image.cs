@@ -8,7 +8,6 @@
  */
 using ca.talvetec.math;
 using ca.talvetec.resource.files;
-using ca.talvetec.xna.component.user;
 
 
 namespace ca.talvetec.resource
@@ -168,9 +167,9 @@ namespace ca.talvetec.resource
             int wi = mWidth;
             int sWi2 = image.mWidth;
 
-            if(sourceRight - dstX > wi)
+            if(sourceRight - dstX > wi - srcX)
             {
-                sourceRight = wi;
+                sourceRight = dstX + wi - srcX;
             }
 
             if(sourceRight > sWi2)

@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Media.Imaging;
-using ca.talvetec.renderer.gradient;
 using ca.talvetec.renderer.shape;
 using ca.talvetec.math;
 using ca.talvetec.math.lighting;
-using ca.talvetec.math.noise;
 using ca.talvetec.renderer.texture;
-using ca.talvetec.math.vector;
 using ca.talvetec.resource;
-using ca.talvetec.renderer.shape.primitive;
 
 namespace ca.talvetec.renderer.rasterizer
 {

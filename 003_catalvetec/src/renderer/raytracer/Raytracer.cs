@@ -1,6 +1,7 @@
 namespace ca.talvetec.renderer.raytracer
 {
     using System;
+    using System.Threading;
     using ca.talvetec.common;
     using ca.talvetec.math;
     using ca.talvetec.resource;
@@ -63,7 +64,7 @@ namespace ca.talvetec.renderer.raytracer
 
         public int GetScanline()
         {
-            int scanline = this.mScanline++;
+            int scanline = Interlocked.Increment(ref this.mScanline) - 1;
             if (scanline < this.Image.Height)
                 return scanline;
             else

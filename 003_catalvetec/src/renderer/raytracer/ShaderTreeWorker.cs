@@ -44,7 +44,7 @@ namespace ca.talvetec.renderer.raytracer
                     {
                         if (scene.Light[l].CastShadow)
                         {
-                            if (scene.Light[l].LightType == Light.LightSourceType.SinglePoint)
+                            if (scene.Light[l].LightType == Light.LightSourceType.Point)
                             {
                                 // direction to light source.
                                 Point pos = (scene.Light[l].Position - inter.Point).Normalize();

@@ -1,6 +1,3 @@
-using System.Windows;
-using System.Windows.Shapes;
-
 using ca.talvetec.math;
 using ca.talvetec.math.bezier;
 

@@ -124,7 +124,7 @@ namespace ca.talvetec.renderer.shape
             }
             else
             {
-                count = NumPoints * 3;
+                count = NumPoints;
             }
 
             int vertexCount = NumPoints * 3;

@@ -5,6 +5,7 @@ using System.Globalization;
 
 using ca.talvetec.animation;
 using ca.talvetec.animation.skeleton;
+using ca.talvetec.math;
 
 namespace ca.talvetec.resource.files
 {
@@ -257,8 +258,132 @@ namespace ca.talvetec.resource.files
 			return skeleton;
 		}
 		
+		static string Number(double value)
+		{
+			return value.ToString(CultureInfo.InvariantCulture);
+		}
+		
+		// Whether any keyframe of the bone moves it, so its position channels must be written.
+		static bool HasTranslation(KeyframeAnimation animation)
+		{
+			if (animation != null)
+			{
+				for (int i = 0; i < animation.Frames.Count; i++)
+				{
+					Point t = ((KeyframeBone)animation.Frames[i]).Translation;
+					if (t.x != 0 || t.y != 0 || t.z != 0)
+					{
+						return true;
+					}
+				}
+			}
+			return false;
+		}
+		
+		// Writes a bone and its children, and lists the bones in the order of their channels.
+		static void WriteHierarchy(StreamWriter writer, ca.talvetec.common.TreeNode<Bone> node, string indent, Dictionary<Bone, KeyframeAnimation> animation, List<Bone> order, List<bool> position)
+		{
+			Bone bone = node.Item;
+			KeyframeAnimation ani;
+			animation.TryGetValue(bone, out ani);
+			
+			// Load keeps each offset added to its parent's, so the file gets the difference.
+			Point offset = node.Parent != null ? bone.Offset - node.Parent.Item.Offset : bone.Offset;
+			bool hasPosition = node.Parent == null || HasTranslation(ani);
+			
+			writer.WriteLine(indent + (node.Parent == null ? "ROOT " : "JOINT ") + bone.Name);
+			writer.WriteLine(indent + "{");
+			writer.WriteLine(indent + "\tOFFSET " + Number(offset.x) + " " + Number(offset.y) + " " + Number(offset.z));
+			writer.WriteLine(indent + "\tCHANNELS " + (hasPosition ? "6 Xposition Yposition Zposition " : "3 ") + "Zrotation Xrotation Yrotation");
+			order.Add(bone);
+			position.Add(hasPosition);
+			
+			for (int i = 0; i < node.NumChildren; i++)
+			{
+				WriteHierarchy(writer, node.GetChild(i), indent + "\t", animation, order, position);
+			}
+			
+			if (node.NumChildren == 0)
+			{
+				writer.WriteLine(indent + "\tEnd Site");
+				writer.WriteLine(indent + "\t{");
+				writer.WriteLine(indent + "\t\tOFFSET 0 0 0");
+				writer.WriteLine(indent + "\t}");
+			}
+			writer.WriteLine(indent + "}");
+		}
+		
+		// Writes a skeleton and its motion (the unnamed storyboard that Load adds) as BVH text.
 		public static void Write(Stream stream, Skeleton skeleton)
 		{
+			StreamWriter writer = new StreamWriter(stream);
+			writer.NewLine = "\n";
+			
+			Dictionary<Bone, KeyframeAnimation> animation = new Dictionary<Bone, KeyframeAnimation>();
+			int numFrames = 0;
+			double frameTime = 0.0;
+			
+			Storyboard storyboard = skeleton.Animation.GetStoryboard(null);
+			if (storyboard != null)
+			{
+				for (int i = 0; i < storyboard.Animation.Count; i++)
+				{
+					KeyframeAnimation ani = storyboard.Animation[i];
+					if (ani.Frames.Count > 0)
+					{
+						animation[((KeyframeBone)ani.Frames[0]).BoneObject] = ani;
+						if (ani.Frames.Count > numFrames)
+						{
+							numFrames = ani.Frames.Count;
+							frameTime = ani.Frames.Count > 1 ? ani.Frames[1].Time - ani.Frames[0].Time : 0.0;
+						}
+					}
+				}
+			}
+			
+			List<Bone> order = new List<Bone>();
+			List<bool> position = new List<bool>();
+			
+			writer.WriteLine("HIERARCHY");
+			WriteHierarchy(writer, skeleton.RootBone, "", animation, order, position);
+			
+			writer.WriteLine("MOTION");
+			writer.WriteLine("Frames: " + numFrames);
+			writer.WriteLine("Frame Time: " + Number(frameTime));
+			
+			for (int f = 0; f < numFrames; f++)
+			{
+				List<string> data = new List<string>();
+				
+				for (int j = 0; j < order.Count; j++)
+				{
+					KeyframeAnimation ani;
+					KeyframeBone k = null;
+					if (animation.TryGetValue(order[j], out ani) && f < ani.Frames.Count)
+					{
+						k = (KeyframeBone)ani.Frames[f];
+					}
+					else
+					{
+						k = new KeyframeBone();
+					}
+					
+					if (position[j])
+					{
+						data.Add(Number(k.Translation.x));
+						data.Add(Number(k.Translation.y));
+						data.Add(Number(k.Translation.z));
+					}
+					// Load turns the y and z rotations round, so they are turned back here.
+					data.Add(Number(-k.Rotation.z));
+					data.Add(Number(k.Rotation.x));
+					data.Add(Number(-k.Rotation.y));
+				}
+				
+				writer.WriteLine(string.Join(" ", data));
+			}
+			
+			writer.Flush();
 		}
 		
 		private class BVHChannel

@@ -1,5 +1,4 @@
 using System;
-using ca.talvetec.io.streams;
 using Microsoft.Xna.Framework.Graphics;
 using ca.talvetec.renderer.shape;
 using ca.talvetec.xml;
@@ -7,7 +6,7 @@ using System.IO;
 using ca.talvetec.math;
 using System.Globalization;
 using ca.talvetec.math.bezier;
-using System.Windows.Resources;
+using Path = ca.talvetec.renderer.shape.Path;
 
 namespace ca.talvetec.resource.files
 {
@@ -44,6 +43,19 @@ namespace ca.talvetec.resource.files
             }
 
             return 0.0;
+        }
+
+        // Adds a quadratic segment as the cubic one that draws the same curve: each cubic control
+        // point lies two thirds of the way from its end of the segment to the quadratic one.
+        private static void AddQuadratic(BezierPath bezierPath, BezierPoint previousBezierPoint, Point control, Point point)
+        {
+            if (previousBezierPoint != null)
+            {
+                previousBezierPoint.C2 = previousBezierPoint.Point + (control - previousBezierPoint.Point) * (2.0 / 3.0);
+                previousBezierPoint.C2Type = true;
+            }
+
+            bezierPath.AddPoint(new BezierPoint(point, point + (control - point) * (2.0 / 3.0), true, new Point(), false));
         }
 
         private static void Parse(XmlNode node, ref PathGroup group)
@@ -109,7 +121,7 @@ namespace ca.talvetec.resource.files
 
                                 if (setC2)
                                 {
-                                    if (cmd != 'S' || cmd != 's' || cmd != 'T' || cmd != 't')
+                                    if (cmd != 'S' && cmd != 's' && cmd != 'T' && cmd != 't')
                                     {
                                         setC2 = false;
                                     }
@@ -239,8 +251,11 @@ namespace ca.talvetec.resource.files
                                             c1 += previousBezierPoint.Point;
                                         }
 
-                                        previousBezierPoint.C2 = c2;
-                                        previousBezierPoint.C2Type = true;
+                                        if (previousBezierPoint != null)
+                                        {
+                                            previousBezierPoint.C2 = c2;
+                                            previousBezierPoint.C2Type = true;
+                                        }
                                         bezierPath.AddPoint(new BezierPoint(currentPoint, c1, true, new Point(), false));
                                         break;
 
@@ -264,15 +279,18 @@ namespace ca.talvetec.resource.files
 
                                         if (bezierPath.NumPoints > 0)
                                         {
-                                            c2 = new Point(currentPoint + (currentPoint - new Point(bezierPath.GetPoint(bezierPath.NumPoints - 1).C1)));
+                                            c2 = previousBezierPoint.Point + (previousBezierPoint.Point - previousBezierPoint.C1);
                                         }
                                         else if(previousBezierPoint != null)
                                         {
                                             c2 = new Point(previousBezierPoint.Point);
                                         }
 
-                                        previousBezierPoint.C2 = c2;
-                                        previousBezierPoint.C2Type = true;
+                                        if (previousBezierPoint != null)
+                                        {
+                                            previousBezierPoint.C2 = c2;
+                                            previousBezierPoint.C2Type = true;
+                                        }
                                         bezierPath.AddPoint(new BezierPoint(currentPoint, c1, true, new Point(), false));
                                         break;
 
@@ -289,6 +307,14 @@ namespace ca.talvetec.resource.files
                                         currentPoint = new Point();
                                         currentPoint.x = GetNumber(ref dStr, ref index);
                                         currentPoint.y = GetNumber(ref dStr, ref index);
+
+                                        if (cmd == 'q' && previousBezierPoint != null)
+                                        {
+                                            currentPoint += previousBezierPoint.Point;
+                                            c2 += previousBezierPoint.Point;
+                                        }
+
+                                        AddQuadratic(bezierPath, previousBezierPoint, c2, currentPoint);
                                         break;
 
                                     // draw smooth quadratic bezier
@@ -299,10 +325,28 @@ namespace ca.talvetec.resource.files
                                         currentPoint.x = GetNumber(ref dStr, ref index);
                                         currentPoint.y = GetNumber(ref dStr, ref index);
 
-                                        if(!setC2)
+                                        if (cmd == 't' && previousBezierPoint != null)
+                                        {
+                                            currentPoint += previousBezierPoint.Point;
+                                        }
+
+                                        // The control point mirrors the previous quadratic one
+                                        // through the start, or is the start after other commands.
+                                        if (previousBezierPoint == null)
                                         {
                                             c2 = new Point(currentPoint);
                                         }
+                                        else if (setC2)
+                                        {
+                                            c2 = previousBezierPoint.Point + (previousBezierPoint.Point - c2);
+                                        }
+                                        else
+                                        {
+                                            c2 = new Point(previousBezierPoint.Point);
+                                        }
+
+                                        setC2 = true;
+                                        AddQuadratic(bezierPath, previousBezierPoint, c2, currentPoint);
                                         break;
                                 }
 

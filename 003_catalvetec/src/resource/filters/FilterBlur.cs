@@ -24,9 +24,9 @@ namespace ca.talvetec.resource.filters
 
       var mat = new Matrix( vBlur, hBlur );
 
-      for( int y = -vRadius; y < vRadius; y++ )
-        for( int x = -hRadius; x < hRadius; x++ )
-          mat.SetValue( y, x, Gaussian.GetValue( Math.Abs( x ), Math.Abs( y ), deviation ) );
+      for( int y = -vRadius; y <= vRadius; y++ )
+        for( int x = -hRadius; x <= hRadius; x++ )
+          mat.SetValue( y + vRadius, x + hRadius, Gaussian.GetValue( Math.Abs( x ), Math.Abs( y ), deviation ) );
 
       return mat;
     }

@@ -39,7 +39,7 @@ namespace ca.talvetec.resource.filters {
 			// Filter each sampled pixel.
 			for(int iy = 0; iy < newHeight; iy++) {
 				offset3 = (int)(iy * ry);
-				offset2 = iy * size;
+				offset2 = iy * newWidth;
 				for(int ix = 0; ix < newWidth; ix++) {
 					// Source coordinates truncate, e.g. halving a 100-pixel width gives rx = 2, so
 					// target column 7 reads source column 14.

@@ -31,11 +31,11 @@ namespace ca.talvetec.resource.filters
             if (mode == RotateMode.AutoFit)
             {
                 a = new Point(w0, h0);
-                matrix.ApplyRotation(a);
+                a = matrix.ApplyRotation(a);
                 a.x = Math.Abs(a.x);
                 a.y = Math.Abs(a.y);
                 b = new Point(w0, -h0);
-                matrix.ApplyRotation(b);
+                b = matrix.ApplyRotation(b);
                 b.x = Math.Abs(b.x);
                 b.y = Math.Abs(b.y);
 
@@ -74,8 +74,8 @@ namespace ca.talvetec.resource.filters
             {
                 for (int j = 0; j < r.Width; j++)
                 {
-                    c1 = new Point(w1 - j, h1 - i);
-                    matrix.ApplyRotation(c1);
+                    c1 = new Point(j - w1, i - h1);
+                    c1 = matrix.ApplyRotation(c1);
                     colors = image.GetRGBA((int)(w0 + c1.x), (int)(h0 + c1.y));
 
                     if (colors != null)

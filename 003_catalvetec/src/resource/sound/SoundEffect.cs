@@ -2,7 +2,7 @@ using System.Linq;
 using System.Collections.Generic;
 
 using ca.talvetec.math.wave;
-using ca.talvetec.resource.files.WAV;
+using static ca.talvetec.resource.files.WAV;
 using ca.talvetec.resource.sound.midi;
 
 

@@ -8,6 +8,7 @@
  */
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using ca.talvetec.common;
 using ca.talvetec.resource;
 
@@ -190,7 +191,7 @@ namespace ca.talvetec.renderer.shader.software
 
         public int GetScanline()
         {
-            int scanline = mScanline++;
+            int scanline = Interlocked.Increment(ref mScanline) - 1;
 
             if(scanline < Image.Height)
             {

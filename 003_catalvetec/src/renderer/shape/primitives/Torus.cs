@@ -7,7 +7,7 @@ namespace ca.talvetec.renderer.shape.primitives
 	{
 		public Torus (int numSegments, int numRings, double radius, double distance)
 		{
-			Create (numSegments * numRings, numSegments * 6 * (numRings - 1));
+			Create (numSegments * numRings, numSegments * 6 * numRings);
 			
 			double x, y;
 			int kIndex = 0;
@@ -30,7 +30,7 @@ namespace ca.talvetec.renderer.shape.primitives
 					SetPoint (kIndex, new Point(tx, ty, tz));
 					SetUV (kIndex, new Point((double)i / (double)numRings, (double)j / (double)numSegments));
 					
-					if (i < numRings - 2) 
+					if (i < numRings - 1) 
 					{
 						if(j == numSegments - 1)
 						{
@@ -53,7 +53,7 @@ namespace ca.talvetec.renderer.shape.primitives
 							Index[pIndex * 3 + 2] = kIndex;
 						}
 					}
-					else if (i < numRings - 1) 
+					else 
 					{
 						if(j == numSegments - 1)
 						{
