@@ -14,9 +14,6 @@ namespace ca.talvetec.common
         /** The workers made by Create. */
         protected List<ThreadWorker> WorkerThread = new List<ThreadWorker>();
 
-        /** Number of workers the last Create made. */
-        public int NumThread;
-
         /** Number of workers still running. */
         private int mRunning;
 
@@ -41,7 +38,6 @@ namespace ca.talvetec.common
          */
         protected void Create<T>(int numThread) where T : ThreadWorker, new()
         {
-            NumThread = numThread;
             for (int i = 0; i < numThread; i++)
             {
                 T worker = new T();

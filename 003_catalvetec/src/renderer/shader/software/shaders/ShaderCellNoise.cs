@@ -8,10 +8,6 @@
 using System;
 
 using System.Collections.Generic;
-using System.Windows.Controls;
-using System.Windows.Documents;
-using System.Windows.Ink;
-using System.Windows.Media.Animation;
 
 using ca.talvetec.math;
 using ca.talvetec.math.random;
