@@ -5,19 +5,12 @@ using ca.talvetec.xna.ui;
 using ca.talvetec.xna.view;
 using ca.talvetec.view.mvc;
 using ca.talvetec.animation;
-using ca.talvetec.events;
 using ca.talvetec.scene;
 using ca.talvetec.resource;
-using ca.talvetec.audio;
-using ca.talvetec.util;
 
 using ca.talvetec.mvc.model;
-using ca.talvetec.mvc.commands.audio;
 using ca.talvetec.mvc.commands.device;
-using ca.talvetec.mvc.commands.extension;
 using ca.talvetec.mvc.commands.config;
-using ca.talvetec.mvc.commands.notification;
-using ca.talvetec.mvc.commands.resource;
 using ca.talvetec.mvc.events.navigation;
 using ca.talvetec.mvc.events;
 

@@ -7,8 +7,6 @@ using ca.talvetec.resource;
 using ca.talvetec.mvc.model;
 using ca.talvetec.animation;
 using ca.talvetec.animation.easing;
-using ca.talvetec.renderer.particle.emitter;
-using ca.talvetec.animation.easing.exponential;
 
 namespace ca.talvetec.resource
 {

@@ -7,7 +7,6 @@ using ca.talvetec.resource;
 using ca.talvetec.mvc.model;
 using ca.talvetec.animation;
 using ca.talvetec.animation.easing;
-using ca.talvetec.renderer.particle.emitter;
 using ca.talvetec.renderer.particle.interfaces;
 using ca.talvetec.xna.particle;
 

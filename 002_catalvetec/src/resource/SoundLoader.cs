@@ -1,30 +1,39 @@
+using System.IO;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Media;
 using ca.talvetec.xml;
 using ca.talvetec.xna;
+using ca.talvetec.io;
 using ca.talvetec.data;
+using ca.talvetec.view;
+using ca.talvetec.view.mvc;
+using ca.talvetec.resource;
+using ca.talvetec.renderer.shape;
 
 namespace ca.talvetec.resource
-{	
-	/// <summary>
-	/// A helper class to load a sound.
-	/// </summary>
-	public static class SoundLoader
-	{
-		/// <summary>Load a sound from a provided XNB Sound resource.</summary>
-		/// <param name="node">The XML node.</param>
-		/// <returns>An initialized SoundEffect.</returns>
-		public static XnaSoundEffect Load(XmlNode node, DataObject resource)
-		{
-			string file = node.GetAttributeValue("file");
-            if (file != null && file.Length > 0)
+{
+    public static class SoundLoader
+    {
+        public static SoundEffect Load(XmlNode node, DataObject resource)
+        {
+            string file = node.GetAttributeValue("file");
+            if ( file != null && file.Length > 0 )
             {
-				XnaSoundEffect sound = new XnaSoundEffect();
-				sound.Source = file;
-
-                return sound;
+                Stream stream = ca.talvetec.io.StreamLoader.Open(file);
+                if ( stream != null )
+                {
+                    try
+                    {
+                        return SoundEffect.FromStream(stream);
+                    }
+                    catch { }
+                }
             }
-			
-			return null;
-		}
-		
-	}
+
+            return null;
+        }
+    }
 }

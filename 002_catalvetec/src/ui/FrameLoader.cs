@@ -1,35 +1,55 @@
-using Microsoft.Xna.Framework;
-
-using ca.talvetec.utility;
-using ca.talvetec.xna;
 using ca.talvetec.xml;
-using ca.talvetec.xna.controls;
+using ca.talvetec.xna;
+using ca.talvetec.io;
 using ca.talvetec.data;
+using ca.talvetec.view;
+using ca.talvetec.view.mvc;
+using ca.talvetec.resource;
+using ca.talvetec.xna.controls;
+using ca.talvetec.ui;
+using ca.talvetec.xna.ui;
+using ca.talvetec.animation;
 
 namespace ca.talvetec.ui
-{	
-	/// <summary>
-	/// A helper class to load up a frame.
-	/// </summary>
-	public static class FrameLoader
-	{
-		/// <summary>Load up a frame from XML node.</summary>
-		/// <param name="node">The XML node.</param>
-		/// <returns>An initialized frame.</returns>
-		public static XnaFrame Load(XmlNode node, DataObject resource)
-		{
-			XnaFrame frame = new XnaFrame();
-			object obj = resource.GetValue(node.GetAttributeValue("font"));
-			if (obj != null && obj is XnaBitmapFont)
-			{
-				frame.Font = new XnaBitmapFont((XnaBitmapFont)obj);
-			}
-			frame.Text = node.GetAttributeValueXmlEncode("text");
-            frame.Align = (ca.talvetec.xna.XnaTextRenderer.TextAlign)node.GetAttributeValueEnum("align", typeof(ca.talvetec.xna.XnaTextRenderer.TextAlign), ca.talvetec.xna.XnaTextRenderer.TextAlign.Start);
-            frame.VAlign = (ca.talvetec.xna.XnaTextRenderer.TextVAlign)node.GetAttributeValueEnum("valign", typeof(ca.talvetec.xna.XnaTextRenderer.TextVAlign), ca.talvetec.xna.XnaTextRenderer.TextVAlign.Top);
-			frame.LineSpacing = node.GetAttributeValueFloat("spacing");
-			return frame;
-		}
-		
-	}
+{
+    public static class FrameLoader
+    {
+        public static XnaFrame Load(XmlNode node, DataObject resource)
+        {
+            object sprite = resource.GetValue(node.GetAttributeValue("sprite"));
+            if ( sprite != null && sprite is XnaSprite )
+            {
+                XnaFrame element = new XnaFrame();
+                element.SetSprite((XnaSprite)sprite);
+                element.Frame = node.GetAttributeValueInt("frame");
+
+                XmlItem item;
+                if ( (item=node.GetAttribute("r")) != null )
+                {
+                    element.Sprite.Colour.R = (byte)(item.ValueDouble * byte.MaxValue);
+                }
+
+                if ( (item=node.GetAttribute("g")) != null )
+                {
+                    element.Sprite.Colour.G = (byte)(item.ValueDouble * byte.MaxValue);
+                }
+
+                if ( (item=node.GetAttribute("b")) != null )
+                {
+                    element.Sprite.Colour.B = (byte)(item.ValueDouble * byte.MaxValue);
+                }
+
+                if ( (item=node.GetAttribute("angle")) != null )
+                {
+                    element.Sprite.Rotation = (float)item.ValueDouble;
+                }
+
+                return element;
+            }
+            else
+            {
+                return null;
+            }
+        }
+    }
 }

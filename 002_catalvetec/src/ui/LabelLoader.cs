@@ -14,9 +14,7 @@ using ca.talvetec.animation.easing;
 using ca.talvetec.xna.animation;
 using ca.talvetec.math;
 using ca.talvetec.xna.particle;
-using ca.talvetec.renderer.particle.emitter;
 using ca.talvetec.xna.controls;
-using ca.talvetec.math.perlin;
 
 namespace ca.talvetec.ui
 {

@@ -1,108 +1,149 @@
-using Microsoft.Xna.Framework;
-
-using ca.talvetec.utility;
 using ca.talvetec.xml;
-using ca.talvetec.xna.ui;
+using ca.talvetec.xna;
+using ca.talvetec.io;
 using ca.talvetec.data;
+using ca.talvetec.view;
+using ca.talvetec.view.mvc;
+using ca.talvetec.resource;
+using ca.talvetec.renderer.shape;
+using ca.talvetec.ui;
+using ca.talvetec.xna.ui;
 using ca.talvetec.animation;
+using ca.talvetec.animation.easing;
+using ca.talvetec.xna.animation;
 
 namespace ca.talvetec.ui
-{	
-	/// <summary>
-	/// A helper class to load up a storyboard.
-	/// </summary>
-	public static class StoryboardLoader
-	{
-		/// <summary>Load up a storyboard from XML node, which bind to the provided UI element.</summary>
-		/// <param name="node">The XML node.</param>
-		/// <param name="element">The UI element.</param>
-		/// <returns>An initialized Storyboard.</returns>
-		public static Storyboard Load(XmlNode node, UIElement element)
-		{
-			Storyboard storyboard = new Storyboard();
-			storyboard.Name = node.GetAttributeValue("name");
-			storyboard.Target = element;
-			storyboard.Repeat = node.GetAttributeValue("repeat");
-			for (int i = 0; i < node.NumChildren; i++)
-			{
-				XmlNode child = node.GetChild(i);
-				if (child.Name == "animation")
-				{
-					uint delay = child.GetAttributeValueUInt("delay");
-					byte fade = child.GetAttributeValueByte("fade");
-					string effect = child.GetAttributeValue("effect");
-					
-					foreach (XmlNode grandChild in child.Children)
-					{
-						switch (grandChild.Name)
-						{
-                            // This does very little, just copy everything with same type.
-							case "translate":
-								storyboard.AddAnimation(
-									new TimedTranslateAnimation(
-									    delay,
-									    new Vector2f(grandChild.GetAttributeValueFloat("fromX"), grandChild.GetAttributeValueFloat("fromY")),
-									    new Vector2f(grandChild.GetAttributeValueFloat("toX"), grandChild.GetAttributeValueFloat("toY")),
-									    grandChild.GetAttributeValueUInt("values"),
-									    grandChild.GetAttributeValueUInt("duration"),
-										grandChild.GetAttributeValueUInt("hold"),
-									    EffectManager.Instance.Get(effect),
-									    fade));
-								break;
-							case "rotate":
-								storyboard.AddAnimation(
-									new TimedRotateAnimation(
-									    delay,
-									    grandChild.GetAttributeValueFloat("from"),
-									    grandChild.GetAttributeValueFloat("to"),
-									    grandChild.GetAttributeValueUInt("values"),
-									    grandChild.GetAttributeValueUInt("duration"),
-										grandChild.GetAttributeValueUInt("hold"),
-									    EffectManager.Instance.Get(effect),
-									    fade));
-								break;
-							case "scale":
-								storyboard.AddAnimation(
-									new TimedScaleAnimation(
-									    delay,
-									    new Vector2f(grandChild.GetAttributeValueFloat("fromX"), grandChild.GetAttributeValueFloat("fromY")),
-									    new Vector2f(grandChild.GetAttributeValueFloat("toX"), grandChild.GetAttributeValueFloat("toY")),
-									    grandChild.GetAttributeValueUInt("values"),
-									    grandChild.GetAttributeValueUInt("duration"),
-										grandChild.GetAttributeValueUInt("hold"),
-									    EffectManager.Instance.Get(effect),
-									    fade));
-								break;
-							case "colour":
-								storyboard.AddAnimation(
-									new TimedColorAnimation(
-									    delay,
-									    new XnaColor(grandChild.GetAttributeValueDouble("fromR"), grandChild.GetAttributeValueDouble("fromG"), grandChild.GetAttributeValueDouble("fromB"), grandChild.GetAttributeValueDouble("fromA")),
-									    new XnaColor(grandChild.GetAttributeValueDouble("toR"), grandChild.GetAttributeValueDouble("toG"), grandChild.GetAttributeValueDouble("toB"), grandChild.GetAttributeValueDouble("toA")),
-									    grandChild.GetAttributeValueUInt("values"),
-									    grandChild.GetAttributeValueUInt("duration"),
-										grandChild.GetAttributeValueUInt("hold"),
-									    EffectManager.Instance.Get(effect),
-									    fade));
-								break;
-							case "alpha":
-								storyboard.AddAnimation(
-									new TimedAlphaAnimation(
-									    delay,
-									    grandChild.GetAttributeValueDouble("from"),
-									    grandChild.GetAttributeValueDouble("to"),
-									    grandChild.GetAttributeValueUInt("values"),
-									    grandChild.GetAttributeValueUInt("duration"),
-										grandChild.GetAttributeValueUInt("hold"),
-									    EffectManager.Instance.Get(effect),
-									    fade));
-								break;
-						}
-					}
-				}
-			}
-			
-			return storyboard;
-		}
-	}
+{
+    public static class StoryboardLoader
+    {
+        public static Storyboard Load(XmlNode node, Panel element)
+        {
+            XnaStoryboard storyboard = new XnaStoryboard();
+
+            storyboard.Name = node.GetAttributeValue("name");
+            storyboard.Loop = node.GetAttributeValueBool("loop");
+
+            for ( int i = 0 ; i < node.NumChildren ; i++ )
+            {
+                XmlNode child = node.GetChild(i);
+
+                XmlItem item = null;
+                if ( child.Name == "keyframes" )
+                {
+                    KeyframeAnimation animation = new KeyframeAnimation();
+                    XnaKeyframe keyframe = new XnaKeyframe();
+
+                    keyframe.Element = element.FindChild(child.GetAttributeValue("target"));
+                    if ( keyframe.Element != null )
+                    {
+                        string property = child.GetAttributeValue("property");
+                        if ( property == "position" )
+                        {
+                            keyframe.Property = XnaKeyframe.TargetProperty.Position;
+                        }
+                        else if ( property == "rotation" )
+                        {
+                            keyframe.Property = XnaKeyframe.TargetProperty.Rotation;
+                        }
+                        else if ( property == "size" )
+                        {
+                            keyframe.Property = XnaKeyframe.TargetProperty.Size;
+                        }
+                        else if ( property == "alpha" )
+                        {
+                            keyframe.Property = XnaKeyframe.TargetProperty.Alpha;
+                        }
+
+                        EasingFunction easingFn = null;
+                        string easing = child.GetAttributeValue("easing");
+                        if ( easing == "quadratic" )
+                        {
+                            easingFn = new QuadraticEase();
+                        }
+                        else if ( easing == "cubic" )
+                        {
+                            easingFn = new CubicEase();
+                        }
+
+                        if ( easingFn != null )
+                        {
+                            string easingMode = child.GetAttributeValue("easingMode");
+                            if ( easingMode == "in" )
+                            {
+                                easingFn.Mode = EasingFunction.EasingMode.EaseIn;
+                            }
+                            else if ( easingMode == "out" )
+                            {
+                                easingFn.Mode = EasingFunction.EasingMode.EaseOut;
+                            }
+                            else if ( easingMode == "inout" )
+                            {
+                                easingFn.Mode = EasingFunction.EasingMode.EaseInOut;
+                            }
+                        }
+
+                        animation.Easing = easingFn;
+
+                        for ( int c = 0 ; c < child.NumChildren ; c++ )
+                        {
+                            XmlNode keyframe_node = child.GetChild(c);
+
+                            if ( keyframe_node.Name == "keyframeDouble" )
+                            {
+                                XnaKeyframeDouble kf = new XnaKeyframeDouble();
+                                kf.XnaKeyframe = keyframe;
+
+                                kf.Time = keyframe_node.GetAttributeValueDouble("time");
+
+                                item = keyframe_node.GetAttribute("value");
+                                if ( item != null )
+                                {
+                                    kf.Value = item.ValueDouble;
+                                }
+                                else
+                                {
+                                    kf.Value = double.NaN;
+                                }
+
+                                animation.Add(kf);
+                            }
+                            else if ( keyframe_node.Name == "keyframePoint" )
+                            {
+                                XnaKeyframePoint kf = new XnaKeyframePoint();
+                                kf.XnaKeyframe = keyframe;
+
+                                kf.Time = keyframe_node.GetAttributeValueDouble("time");
+
+                                item = keyframe_node.GetAttribute("x");
+                                if ( item != null )
+                                {
+                                    kf.Point.x = item.ValueDouble;
+                                }
+                                else
+                                {
+                                    kf.Point.x = double.NaN;
+                                }
+
+                                item = keyframe_node.GetAttribute("y");
+                                if ( item != null )
+                                {
+                                    kf.Point.y = item.ValueDouble;
+                                }
+                                else
+                                {
+                                    kf.Point.y = double.NaN;
+                                }
+
+                                animation.Add(kf);
+                            }
+                        }
+
+                        storyboard.Animation.Add(animation);
+                    }
+                }
+            }
+
+            return storyboard;
+        }
+    }
 }
