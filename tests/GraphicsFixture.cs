@@ -19,12 +19,13 @@ namespace ca.talvetec.tests
         {
             public readonly ConcurrentQueue<Action> Work = new ConcurrentQueue<Action>();
             public readonly ManualResetEventSlim Ready = new ManualResetEventSlim(false);
+            public readonly GraphicsDeviceManager Graphics;
 
             public FixtureGame()
             {
-                GraphicsDeviceManager graphics = new GraphicsDeviceManager(this);
-                graphics.PreferredBackBufferWidth = 800;
-                graphics.PreferredBackBufferHeight = 480;
+                Graphics = new GraphicsDeviceManager(this);
+                Graphics.PreferredBackBufferWidth = 800;
+                Graphics.PreferredBackBufferHeight = 480;
                 IsMouseVisible = true;
                 InactiveSleepTime = TimeSpan.Zero;
             }
@@ -71,6 +72,11 @@ namespace ca.talvetec.tests
         public GraphicsDevice GraphicsDevice
         {
             get { return mGame.GraphicsDevice; }
+        }
+
+        public GraphicsDeviceManager Graphics
+        {
+            get { return mGame.Graphics; }
         }
 
         public GameWindow Window

@@ -16,7 +16,7 @@ namespace ca.talvetec.resource
         {
             Effect effect = null;
 
-            bool dual = (node.GetChild("texture", 2) != null);
+            bool dual = (node.GetChild("texture", 1) != null);
             // copy method
             XmlItem copy = node.GetAttribute("copy");
             if (copy != null)

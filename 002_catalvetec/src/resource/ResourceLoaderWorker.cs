@@ -197,6 +197,13 @@ namespace ca.talvetec.resource
             }
 		}
 		
+		/// <summary>Starts loading on the game thread, at the next frame: the textures, sounds and
+		/// effects are created, and the item and finished events raised, on the thread that draws.</summary>
+		public override void Start()
+		{
+			StartOnTimer();
+		}
+		
 		/// <summary>Load asset synchronously using the calling thread.</summary>
 		public void LoadSynchronous()
 		{

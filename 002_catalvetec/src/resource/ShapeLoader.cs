@@ -27,6 +27,11 @@ namespace ca.talvetec.resource
 {
     public static class ShapeLoader
     {
+        public static XnaModel Load(XmlNode node, DataObject resource)
+        {
+            return Load(node, resource, null);
+        }
+
         public static XnaModel Load(XmlNode node, DataObject resource, ResourceLoaderWorker.OnUnknownDelegate OnUnknown)
         {
             XmlItem item;

@@ -61,7 +61,7 @@ namespace ca.talvetec.ui
                 attrib = node.GetAttribute("va");
                 if (attrib != null)
                 {
-                    label.Font.TextHorizontalAlignment = attrib.ValueInt;
+                    label.Font.TextVerticalAlignment = attrib.ValueInt;
                 }
                 attrib = node.GetAttribute("sx");
                 if (attrib != null)

@@ -174,6 +174,13 @@ namespace ca.talvetec.ui
             }
         }
         
+        /// <summary>Starts loading on the game thread, at the next frame: the elements are built, and
+        /// the loaded and finished events raised, on the thread that draws.</summary>
+        public override void Start()
+        {
+            StartOnTimer();
+        }
+
         /// <summary>UILoaderWorker constructor.</summary>
         /// <param name="uiPath">The path to the XML file containing UI to be loaded.</param>
         /// <param name="spriteBatch">The sprite batch use for rendering and assigned to every UI element.</param>

@@ -43,6 +43,26 @@ namespace ca.talvetec.common
         }
 
         /**
+         * @brief Starts the work without a thread of its own: Run is called once by the frame loop, at
+         * the next Timer.SigTimer, unless Stop comes first. For work that must stay on the game thread.
+         */
+        protected void StartOnTimer()
+        {
+            mIsRunning = true;
+            Timer timer = new Timer();
+            timer.SetInterval(0);
+            timer.OnTimer += delegate()
+            {
+                timer.Stop();
+                if (mIsRunning)
+                {
+                    Run();
+                }
+            };
+            timer.Start();
+        }
+
+        /**
          * @param wait Whether to wait for the thread to end.
          */
         public void Stop(bool wait)

@@ -31,7 +31,8 @@ using ca.talvetec.xna.collision;
 		/// </summary>
 		public enum DrawType {
 			Static, // the vertex data will not change and the graphics card may optimize memory allocation
-			Dynamic // the vertex data will change, so the graphics card should not optimize memory in a static way		
+			Dynamic, // the vertex data will change, so the graphics card should not optimize memory in a static way		
+			Triangles = Static // a triangle list loaded once, as the shape loader builds it
 		}
 		
 		/// <summary>
