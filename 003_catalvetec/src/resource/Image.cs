@@ -167,9 +167,9 @@ namespace ca.talvetec.resource
             int wi = mWidth;
             int sWi2 = image.mWidth;
 
-            if(sourceRight - dstX > wi)
+            if(sourceRight - dstX > wi - srcX)
             {
-                sourceRight = wi;
+                sourceRight = dstX + wi - srcX;
             }
 
             if(sourceRight > sWi2)
