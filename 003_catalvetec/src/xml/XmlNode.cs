@@ -202,6 +202,18 @@ namespace ca.talvetec.xml
       return "";
     }
 
+    public string GetAttributeValueXmlEncode(string name)
+    {
+      // The value encoded the way ToString writes attribute values.
+      string val = GetAttributeValue(name);
+      val = val.Replace("&", "&#38;");
+      val = val.Replace("\"", "&#34;");
+      val = val.Replace("<", "&#60;");
+      val = val.Replace(">", "&#62;");
+      val = val.Replace("\n", "&#10;");
+      return val;
+    }
+
     public bool GetAttributeValueBool(string name)
     {
       return GetAttributeValueBool(name, 0);
