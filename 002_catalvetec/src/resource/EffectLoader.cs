@@ -7,8 +7,6 @@ using ca.talvetec.resource;
 using ca.talvetec.mvc.model;
 using ca.talvetec.animation;
 using ca.talvetec.animation.easing;
-using ca.talvetec.renderer.particle.emitter;
-using ca.talvetec.animation.easing.exponential;
 
 namespace ca.talvetec.resource
 {
@@ -18,7 +16,7 @@ namespace ca.talvetec.resource
         {
             Effect effect = null;
 
-            bool dual = (node.GetChild("texture", 2) != null);
+            bool dual = (node.GetChild("texture", 1) != null);
             // copy method
             XmlItem copy = node.GetAttribute("copy");
             if (copy != null)
