@@ -1,0 +1,54 @@
+namespace ca.talvetec.tests.renderer
+{
+    using ca.talvetec.common;
+    using ca.talvetec.math;
+    using ca.talvetec.math.random;
+    using ca.talvetec.renderer.shader.software;
+    using ca.talvetec.renderer.shader.software.shaders;
+    using ca.talvetec.resource;
+    using Xunit;
+
+    public class NoiseShaderTest
+    {
+        private static Point Render(ShaderTreeItem item, double x, double y)
+        {
+            ShaderTree tree = new ShaderTree();
+            TreeNode<ShaderTreeItem> root = new TreeNode<ShaderTreeItem>();
+            root.Item = item;
+            Image image = new Image();
+            image.Create(16, 16);
+            tree.SetTree(root, image);
+            return tree.GetValue(x, y);
+        }
+
+        [Fact]
+        public void CellNoiseIsDarkOnACellAndLightFarFromIt()
+        {
+            ShaderCellNoise cells = new ShaderCellNoise();
+            cells.Init(7, 4);
+            cells.CellOrder = 1;
+            cells.CellDistance = 0.05;
+
+            Rand rand = new Rand();
+            rand.Seed(7);
+            Point firstCell = new Point(rand.Probability(), rand.Probability());
+
+            Assert.Equal(0.0, Render(cells, firstCell.x, firstCell.y).x, 6);
+            Assert.Equal(1.0, Render(cells, firstCell.x + 0.5, firstCell.y + 0.5).x, 6);
+        }
+
+        [Fact]
+        public void PerlinNodeGivesTheSameGreyForTheSameSeed()
+        {
+            ShaderPerlin first = new ShaderPerlin();
+            first.Init(3, 4, 4.0, 2.0, 0.5);
+            ShaderPerlin second = new ShaderPerlin();
+            second.Init(3, 4, 4.0, 2.0, 0.5);
+
+            Point a = Render(first, 0.3, 0.7);
+            Assert.Equal(a.x, Render(second, 0.3, 0.7).x, 12);
+            Assert.Equal(a.x, a.y, 12);
+            Assert.NotEqual(a.x, Render(first, 0.6, 0.1).x, 6);
+        }
+    }
+}
