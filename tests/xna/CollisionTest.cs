@@ -1,5 +1,6 @@
 namespace ca.talvetec.tests.xna
 {
+    using System;
     using ca.talvetec.math;
     using ca.talvetec.xna;
     using ca.talvetec.xna.collision;
@@ -51,6 +52,46 @@ namespace ca.talvetec.tests.xna
 
             // It is only 2 wide along x, so a segment 3 to the side passes it.
             Assert.Null(box.Check(new CollisionInput() { PreviousPoint = new Point(3, 0, 0), CurrentPoint = new Point(3, 0, -30) }));
+        }
+
+        private static readonly CollisionInput Shot = new CollisionInput() { PreviousPoint = new Point(0, 0, 0), CurrentPoint = new Point(0, 0, -30) };
+
+        [Theory]
+        [InlineData(typeof(PointPlaneCollider), -10.0, true)]
+        [InlineData(typeof(PointCircleCollider), -10.0, false)]
+        [InlineData(typeof(PointCubeCollider), -10.0, false)]
+        [InlineData(typeof(PointSphereCollider), -9.0, false)]
+        public void TheManagerFindsTheHitOfEachVolume(Type type, double hitZ, bool hitsAside)
+        {
+            // A volume of size 1 facing the segment at z = -10, set up as the collision loader does.
+            XnaModel model = new XnaModel() { Name = "Target" };
+            model.Bounding.Extents.SetPoint(1, 1, 1);
+            model.ModelMatrix.Translate(0, 0, -10);
+            ICollider collider = (ICollider)Activator.CreateInstance(type);
+            collider.Model = model;
+            collider.Extents = model.Bounding.Extents;
+            CollisionManager manager = new CollisionManager();
+            manager.CollidableObject.Add(collider);
+
+            CollisionOutput output = manager.Check(null, Shot);
+            Assert.Same(model, output.Model2);
+            Assert.Equal(hitZ, output.Intersection.z, 6);
+
+            // Only the endless plane is hit by a segment 3 to the side.
+            CollisionInput aside = new CollisionInput() { PreviousPoint = new Point(3, 0, 0), CurrentPoint = new Point(3, 0, -30) };
+            Assert.Equal(hitsAside, manager.Check(null, aside) != null);
+        }
+
+        [Fact]
+        public void AColliderWithoutAModelStandsAtItsOwnPointAndTransform()
+        {
+            foreach (ICollider collider in new ICollider[] { new PointPlaneCollider(), new PointCircleCollider(), new PointCubeCollider() })
+            {
+                collider.CurrentPoint = new Point(0, 0, -10);
+                collider.Transform = new Matrix(4, 4);
+                collider.Extents = new Point(1, 1, 1);
+                Assert.Equal(-10.0, collider.Check(Shot).Intersection.z, 6);
+            }
         }
     }
 }

@@ -2,6 +2,8 @@ namespace ca.talvetec.tests.xna
 {
     using ca.talvetec.renderer.shape.primitives;
     using ca.talvetec.xna;
+    using ca.talvetec.xna.collision;
+    using ca.talvetec.xna.collision.colliders;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
     using Xunit;
@@ -41,6 +43,30 @@ namespace ca.talvetec.tests.xna
 
             Assert.Equal(new Color(255, 0, 0, 255), pixels[(H / 2) * W + W / 2]);
             Assert.Equal(0, pixels[2 * W + 2].A);
+        }
+
+        [Fact]
+        public void TheManagerFindsWhereASegmentCrossesAModelsTriangles()
+        {
+            // A disc of radius 1, doubled in size and placed at z = -10, facing the segment.
+            XnaModel disc = mFixture.Invoke(() =>
+            {
+                XnaModel model = new XnaModel() { Name = "Target" };
+                model.Create(new Circle(16, 1), XnaModel.DrawType.Static, VertexPositionNormalTexture.VertexDeclaration, mFixture.GraphicsDevice);
+                return model;
+            });
+            disc.ModelMatrix.Scale(2, 2, 2);
+            disc.ModelMatrix.Translate(0, 0, -10);
+            CollisionManager manager = new CollisionManager();
+            manager.CollidableObject.Add(new ObjectCollider() { Model = disc, Extents = disc.Bounding.Extents });
+
+            CollisionInput input = new CollisionInput() { PreviousPoint = new ca.talvetec.math.Point(1.5, 0.2, 0), CurrentPoint = new ca.talvetec.math.Point(1.5, 0.2, -30) };
+            CollisionOutput output = manager.Check(null, input);
+            Assert.Same(disc, output.Model2);
+            Assert.Equal(-10.0, output.Intersection.z, 6);
+
+            input.PreviousPoint.x = input.CurrentPoint.x = 2.5;
+            Assert.Null(manager.Check(null, input));
         }
     }
 }

@@ -9,7 +9,7 @@ namespace ca.talvetec.xna.collision.colliders
         public override ca.talvetec.xna.collision.CollisionOutput Check(CollisionInput input)
         {
             CollisionOutput output = new CollisionOutput();
-            Point direction = Model.ModelMatrix.GetDirection();
+            Point direction = (Model != null) ? Model.ModelMatrix.GetDirection() : Transform.Direction;
 
             if (Model != null)
             {

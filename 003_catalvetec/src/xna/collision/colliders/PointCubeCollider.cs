@@ -15,7 +15,7 @@ namespace ca.talvetec.xna.collision.colliders
         public override CollisionOutput Check(CollisionInput input)
         {
             CollisionOutput output = new CollisionOutput();
-            Point normal = this.Model.ModelMatrix.GetDirection();
+            Point normal = (this.Model != null) ? this.Model.ModelMatrix.GetDirection() : this.Transform.Direction;
             if (this.Model != null)
             {
                 this.CurrentPoint = this.Model.ModelMatrix.GetTranslation();

@@ -19,7 +19,7 @@ namespace ca.talvetec.xna.collision.colliders
         public override CollisionOutput Check(CollisionInput input)
         {
             CollisionOutput output = new CollisionOutput();
-            Point plane = Model.ModelMatrix.GetDirection();
+            Point plane = (Model != null) ? Model.ModelMatrix.GetDirection() : Transform.Direction;
 
             if (Model != null)
                 CurrentPoint = Model.ModelMatrix.GetTranslation();
