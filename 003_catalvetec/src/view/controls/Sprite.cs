@@ -181,7 +181,7 @@ namespace ca.talvetec.view.controls
                             SpriteAnimation anim = new SpriteAnimation();
                             anim.Name = child.GetAttributeValue("name");
                             anim.FrameRate = child.GetAttributeValueInt("fps", 0);
-                            anim.Loop = child.GetAttributeValueBool("loop", false);
+                            anim.Loop = child.GetAttributeValueBool("loop", 0);
                             string[] frameList = frames.Split(',');
                             for (int n = 0; n < frameList.Length; n++)
                             {

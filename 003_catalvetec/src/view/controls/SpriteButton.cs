@@ -12,7 +12,7 @@ namespace ca.talvetec.view.controls
     {
 
         public static readonly DependencyProperty SourceProperty = DependencyProperty.Register("Source", typeof(object), typeof(SpriteButton), new PropertyMetadata(OnDependencyPropertySourceChange));
-        public static readonly DependencyProperty AnimationProperty = DependencyProperty.Register("AnimationProperty", typeof(string), typeof(SpriteButton), new PropertyMetadata(null, OnDependencyPropertyAnimationChange));
+        public static readonly DependencyProperty AnimationProperty = DependencyProperty.Register("Animation", typeof(string), typeof(SpriteButton), new PropertyMetadata(null, OnDependencyPropertyAnimationChange));
         public static readonly DependencyProperty TextOffsetProperty = DependencyProperty.Register("TextOffset", typeof(Point), typeof(SpriteButton), new PropertyMetadata(OnDependencyPropertyTextOffsetChange));
         public static readonly DependencyProperty TextPressedOffsetProperty = DependencyProperty.Register("TextPressedOffset", typeof(Point), typeof(SpriteButton), new PropertyMetadata(OnDependencyPropertyTextOffsetChange));
 

@@ -1,6 +1,8 @@
 using System;
 using System.Windows;
+using System.Windows.Browser;
 using System.Windows.Controls;
+using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
@@ -87,8 +89,8 @@ namespace ca.talvetec.view.controls
         /// </summary>
         public FontSourceEx FontSourceEx
         {
-            get { return null; }
-            set { TextControl.FontSource = value.FontSource; }
+            get { return (FontSourceEx)GetValue(FontSourceExProperty); }
+            set { SetValue(FontSourceExProperty, value); TextControl.FontSource = value.FontSource; }
         }
 
         /// <summary>
@@ -119,8 +121,21 @@ namespace ca.talvetec.view.controls
             MouseLeftButtonDown += OnMouseLeftButtonDown;
         }
 
+        /// <summary>
+        /// Opens NavigateUrl in the browser frame named by NavigateTarget (the enum names are the
+        /// HTML target names); a relative URL is taken from the page that hosts the application.
+        /// </summary>
         void OnMouseLeftButtonDown(object sender, System.Windows.Input.MouseButtonEventArgs e)
         {
+            if (!String.IsNullOrEmpty(NavigateUrl))
+            {
+                Uri uri = new Uri(NavigateUrl, UriKind.RelativeOrAbsolute);
+                if (!uri.IsAbsoluteUri)
+                    uri = new Uri(HtmlPage.Document.DocumentUri, uri);
+
+                HtmlPage.Window.Navigate(uri, NavigateTarget.ToString());
+                e.Handled = true;
+            }
         }
     }
 }

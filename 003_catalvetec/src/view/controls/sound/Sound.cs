@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Windows;
 using System.Windows.Controls;
@@ -19,6 +20,10 @@ namespace ca.talvetec.view.controls.sound
         #region Variables
 
         private SoundEffect mSound;
+        /// <summary>
+        /// The playbacks started by Play, so that Pause and Stop can reach them.
+        /// </summary>
+        private List<SoundEffectInstance> mInstance = new List<SoundEffectInstance>( );
 
         #endregion
 
@@ -102,6 +107,7 @@ namespace ca.talvetec.view.controls.sound
         /// </summary>
         public void Dispose( )
         {
+            Stop( );
             if( mSound != null )
             {
                 try
@@ -118,29 +124,76 @@ namespace ca.talvetec.view.controls.sound
         }
 
         /// <summary>
-        /// Plays the sound.
+        /// Plays the sound. Playbacks held by Pause resume; otherwise a new playback starts, which
+        /// may overlap the ones still playing.
         /// </summary>
         public void Play( )
         {
             if( this.mSound != null )
             {
-                this.mSound.Play( );
+                bool resumed = false;
+                for( int i = this.mInstance.Count - 1; i >= 0; i-- )
+                {
+                    if( this.mInstance[ i ].State == SoundState.Stopped )
+                    {
+                        this.mInstance[ i ].Dispose( );
+                        this.mInstance.RemoveAt( i );
+                    }
+                    else if( this.mInstance[ i ].State == SoundState.Paused )
+                    {
+                        this.mInstance[ i ].Resume( );
+                        resumed = true;
+                    }
+                }
+
+                if( !resumed )
+                {
+                    SoundEffectInstance instance = this.mSound.CreateInstance( );
+                    try
+                    {
+                        // Like SoundEffect.Play, a playback over the platform's limit is dropped
+                        // rather than thrown.
+                        instance.Play( );
+                        this.mInstance.Add( instance );
+                    }
+                    catch
+                    {
+                        instance.Dispose( );
+                    }
+                }
             }
         }
 
+        /// <summary>
+        /// Pauses every playback that is playing; Play resumes them.
+        /// </summary>
         public void Pause( )
         {
             if( this.mSound != null )
             {
-
+                for( int i = 0; i < this.mInstance.Count; i++ )
+                {
+                    if( this.mInstance[ i ].State == SoundState.Playing )
+                    {
+                        this.mInstance[ i ].Pause( );
+                    }
+                }
             }
         }
 
+        /// <summary>
+        /// Stops every playback at once and releases it; the next Play starts from the beginning.
+        /// </summary>
         public void Stop( )
         {
             if( this.mSound != null )
             {
-
+                for( int i = 0; i < this.mInstance.Count; i++ )
+                {
+                    this.mInstance[ i ].Stop( );
+                    this.mInstance[ i ].Dispose( );
+                }
+                this.mInstance.Clear( );
             }
         }
 
