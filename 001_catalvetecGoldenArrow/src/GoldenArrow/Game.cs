@@ -16,6 +16,9 @@ namespace GoldenArrow
     {
         GraphicsDeviceManager mGraphics;
         ca.talvetec.GoldenArrow.App mApp;
+        bool mBackDown;
+
+        static void Main() { new Game().Run(); }
 
         public Game()
         {
@@ -48,7 +51,8 @@ namespace GoldenArrow
         /// <param name="gameTime">Provides a snapshot of timing values.</param>
         protected override void Update(GameTime gameTime)
         {
-            if (GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed)
+            bool back = GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed || Keyboard.GetState().IsKeyDown(Keys.Escape);
+            if (back && !mBackDown)
             {
                 System.ComponentModel.CancelEventArgs args = new System.ComponentModel.CancelEventArgs(false);
                 new NavigateBackEvent(args).Dispatch();
@@ -57,6 +61,7 @@ namespace GoldenArrow
                     Exit();
                 }
             }
+            mBackDown = back;
             base.Update(gameTime);
         }
 
@@ -70,7 +75,19 @@ namespace GoldenArrow
             base.Draw(gameTime);
         }
 
-        protected override void OnExiting(object sender, System.EventArgs args)
+        protected override void OnActivated(object sender, System.EventArgs args)
+        {
+            new AppActivatedEvent().Dispatch();
+            base.OnActivated(sender, args);
+        }
+
+        protected override void OnDeactivated(object sender, System.EventArgs args)
+        {
+            new AppDeactivatedEvent().Dispatch();
+            base.OnDeactivated(sender, args);
+        }
+
+        protected override void OnExiting(object sender, ExitingEventArgs args)
         {
             new AppClosingEvent().Dispatch();
             base.OnExiting(sender, args);

@@ -4,9 +4,6 @@ using ca.talvetec.data;
 using ca.talvetec.mvc;
 using Microsoft.Xna.Framework;
 using ca.talvetec.utility;
-using ca.talvetec.gameState;
-using ca.talvetec.mvc.command;
-using ca.talvetec.GoldenArrow.command;
 
 
 namespace ca.talvetec.GoldenArrow.mvc.model

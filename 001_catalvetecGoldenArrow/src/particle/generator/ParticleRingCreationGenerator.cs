@@ -2,7 +2,6 @@ using System;
 using ca.talvetec.renderer.particle.generator;
 using ca.talvetec.math;
 using ca.talvetec.renderer.particle;
-using ca.talvetec.renderer.particle.interfaces;
 
 namespace ca.talvetec.GoldenArrow.particle.generator
 {

@@ -9,6 +9,7 @@ using ca.talvetec.xna;
 using ca.talvetec.xna.animation;
 using ca.talvetec.xna.collision;
 using ca.talvetec.xna.ui;
+using Image = ca.talvetec.xna.ui.Image;
 using ca.talvetec.xna.particle;
 using ca.talvetec.xna.controls;
 using ca.talvetec.xna.io;
