@@ -13,12 +13,12 @@ namespace ca.talvetec.tests.game
     /// The built game (GoldenArrow.dll) run as a child process, since this test process already owns
     /// its one MonoGame Game. Each GameProcess starts an Xvfb of its own (800x480x24, on a display
     /// number Xvfb picks free), gives the game an empty XDG_DATA_HOME (UserData.xml lands in
-    /// DataFolder/GoldenArrow) and drives it with xdotool at the element positions of menu.xml.
+    /// DataFolder/GoldenArrow) and drives it with xdotool at the element positions of the scenes' UI files.
     /// Start may be called again after the game has ended: the next run sees the same user data.
     /// </summary>
     public sealed class GameProcess : IDisposable
     {
-        private const string MenuXml = "ca/talvetec/GoldenArrow/resource/scene/menu.xml";
+        private const string SceneFolder = "ca/talvetec/GoldenArrow/resource/scene/";
 
         private readonly Process mXvfb;
         private readonly string mDisplay;
@@ -118,11 +118,12 @@ namespace ca.talvetec.tests.game
             return null;
         }
 
-        /// <summary>Presses and releases the left button on the centre of the menu element, held for
-        /// several frames (the game polls the mouse once a frame), then lets the panels change.</summary>
-        public void Click(string element)
+        /// <summary>Presses and releases the left button on the centre of the element of the scene's UI
+        /// file (menu.xml unless scene names another), held for several frames (the game polls the mouse
+        /// once a frame), then lets the panels change.</summary>
+        public void Click(string element, string scene = "menu")
         {
-            int[] centre = ElementCentre(element);
+            int[] centre = ElementCentre(element, scene);
             XDoTool("mousemove", centre[0].ToString(), centre[1].ToString(), "mousedown", "1", "sleep", "0.15", "mouseup", "1");
             Thread.Sleep(600);
         }
@@ -178,9 +179,9 @@ namespace ca.talvetec.tests.game
             return entry.Elements().First(e => e.Name.LocalName == "Key").Value;
         }
 
-        private int[] ElementCentre(string name)
+        private int[] ElementCentre(string name, string scene)
         {
-            XElement element = XDocument.Load(Path.Combine(mGameFolder, MenuXml)).Descendants()
+            XElement element = XDocument.Load(Path.Combine(mGameFolder, SceneFolder + scene + ".xml")).Descendants()
                 .First(e => (string)e.Attribute("name") == name);
             double x = (double)element.Attribute("w") / 2;
             double y = (double)element.Attribute("h") / 2;
