@@ -908,6 +908,8 @@ namespace ca.talvetec.GoldenArrow.scene.menu
 
         public override void Update()
         {
+            mGraphicsDevice.Clear(Microsoft.Xna.Framework.Color.Black);
+
             if (mArrowFlight)
             {
                 double deltaTime = 0.03333;
