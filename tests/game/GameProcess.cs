@@ -19,6 +19,7 @@ namespace ca.talvetec.tests.game
     public sealed class GameProcess : IDisposable
     {
         private const string MenuXml = "ca/talvetec/GoldenArrow/resource/scene/menu.xml";
+        public const string GameXml = "ca/talvetec/GoldenArrow/resource/scene/game.xml";
 
         private readonly Process mXvfb;
         private readonly string mDisplay;
@@ -122,9 +123,42 @@ namespace ca.talvetec.tests.game
         /// several frames (the game polls the mouse once a frame), then lets the panels change.</summary>
         public void Click(string element)
         {
-            int[] centre = ElementCentre(element);
+            Click(element, MenuXml);
+        }
+
+        /// <summary>Clicks an element of another scene's UI file (e.g. GameXml).</summary>
+        public void Click(string element, string uiXml)
+        {
+            int[] centre = ElementCentre(element, uiXml);
             XDoTool("mousemove", centre[0].ToString(), centre[1].ToString(), "mousedown", "1", "sleep", "0.15", "mouseup", "1");
             Thread.Sleep(600);
+        }
+
+        /// <summary>Drags the left button (the first touch) from the screen centre by dx, dy in five
+        /// steps. Relative moves, since absolute ones are not seen while a button is held.</summary>
+        public void Drag(int dx, int dy)
+        {
+            XDoTool(WithSteps(new List<string> { "mousemove", "400", "240", "mousedown", "1", "sleep", "0.2" }, dx, dy, "mouseup", "1"));
+            Thread.Sleep(300);
+        }
+
+        /// <summary>Holds the left button, then the right one as the second touch, pulls it by dy in
+        /// five steps, holds, and lets go of the right button, then the left.</summary>
+        public void DrawBow(int dy)
+        {
+            List<string> args = new List<string> { "mousemove", "400", "240", "mousedown", "1", "sleep", "0.2", "mousedown", "3", "sleep", "0.2" };
+            XDoTool(WithSteps(args, 0, dy, "sleep", "0.5", "mouseup", "3", "sleep", "0.2", "mouseup", "1"));
+            Thread.Sleep(300);
+        }
+
+        private static string[] WithSteps(List<string> args, int dx, int dy, params string[] end)
+        {
+            for (int i = 0; i < 5; i++)
+            {
+                args.AddRange(new[] { "mousemove_relative", "--", (dx / 5).ToString(), (dy / 5).ToString(), "sleep", "0.08" });
+            }
+            args.AddRange(end);
+            return args.ToArray();
         }
 
         /// <summary>Holds Escape (the phone's Back) down for several frames, then releases it.</summary>
@@ -132,6 +166,24 @@ namespace ca.talvetec.tests.game
         {
             XDoTool("keydown", "Escape", "sleep", "0.3", "keyup", "Escape");
             Thread.Sleep(600);
+        }
+
+        /// <summary>The X screen as the user sees it (ImageMagick's import), as 8-bit RGB.</summary>
+        public StbImageSharp.ImageResult Screenshot()
+        {
+            ProcessStartInfo info = new ProcessStartInfo("import") { UseShellExecute = false, RedirectStandardOutput = true };
+            foreach (string arg in new[] { "-window", "root", "png:-" })
+            {
+                info.ArgumentList.Add(arg);
+            }
+            info.Environment["DISPLAY"] = mDisplay;
+            using (Process p = Process.Start(info))
+            using (MemoryStream png = new MemoryStream())
+            {
+                p.StandardOutput.BaseStream.CopyTo(png);
+                p.WaitForExit();
+                return StbImageSharp.ImageResult.FromMemory(png.ToArray(), StbImageSharp.ColorComponents.RedGreenBlue);
+            }
         }
 
         public bool WaitForEnd(int ms)
@@ -178,9 +230,9 @@ namespace ca.talvetec.tests.game
             return entry.Elements().First(e => e.Name.LocalName == "Key").Value;
         }
 
-        private int[] ElementCentre(string name)
+        private int[] ElementCentre(string name, string uiXml)
         {
-            XElement element = XDocument.Load(Path.Combine(mGameFolder, MenuXml)).Descendants()
+            XElement element = XDocument.Load(Path.Combine(mGameFolder, uiXml)).Descendants()
                 .First(e => (string)e.Attribute("name") == name);
             double x = (double)element.Attribute("w") / 2;
             double y = (double)element.Attribute("h") / 2;
