@@ -18,12 +18,7 @@ namespace ca.talvetec.tests.game
     /// </summary>
     public sealed class GameProcess : IDisposable
     {
-<<<<<<< HEAD
         private const string SceneFolder = "ca/talvetec/GoldenArrow/resource/scene/";
-=======
-        private const string MenuXml = "ca/talvetec/GoldenArrow/resource/scene/menu.xml";
-        public const string GameXml = "ca/talvetec/GoldenArrow/resource/scene/game.xml";
->>>>>>> wt-gameround
 
         private readonly Process mXvfb;
         private readonly string mDisplay;
@@ -128,17 +123,7 @@ namespace ca.talvetec.tests.game
         /// once a frame), then lets the panels change.</summary>
         public void Click(string element, string scene = "menu")
         {
-<<<<<<< HEAD
             int[] centre = ElementCentre(element, scene);
-=======
-            Click(element, MenuXml);
-        }
-
-        /// <summary>Clicks an element of another scene's UI file (e.g. GameXml).</summary>
-        public void Click(string element, string uiXml)
-        {
-            int[] centre = ElementCentre(element, uiXml);
->>>>>>> wt-gameround
             XDoTool("mousemove", centre[0].ToString(), centre[1].ToString(), "mousedown", "1", "sleep", "0.15", "mouseup", "1");
             Thread.Sleep(600);
         }
@@ -239,15 +224,9 @@ namespace ca.talvetec.tests.game
             return entry.Elements().First(e => e.Name.LocalName == "Key").Value;
         }
 
-<<<<<<< HEAD
         private int[] ElementCentre(string name, string scene)
         {
             XElement element = XDocument.Load(Path.Combine(mGameFolder, SceneFolder + scene + ".xml")).Descendants()
-=======
-        private int[] ElementCentre(string name, string uiXml)
-        {
-            XElement element = XDocument.Load(Path.Combine(mGameFolder, uiXml)).Descendants()
->>>>>>> wt-gameround
                 .First(e => (string)e.Attribute("name") == name);
             double x = (double)element.Attribute("w") / 2;
             double y = (double)element.Attribute("h") / 2;

@@ -34,7 +34,7 @@ namespace ca.talvetec.tests.game
                 (r, g, b) => Math.Abs(r - 52) < 12 && Math.Abs(g - 88) < 12 && Math.Abs(b - 140) < 12,
                 350, 320, 450, 305) == 2;
             Assert.True(WaitFor(noteUp, 40000), "The level's note did not show.");
-            game.Click("BtnNoteOk", GameProcess.GameXml);
+            game.Click("BtnNoteOk", "game");
             Assert.True(WaitFor(() => !noteUp(), 5000), "OK did not close the note.");
         }
 
@@ -72,7 +72,7 @@ namespace ca.talvetec.tests.game
         private static void LeaveForMenuAndExit(GameProcess game)
         {
             game.Back();
-            game.Click("BtnExitOk", GameProcess.GameXml);
+            game.Click("BtnExitOk", "game");
             Thread.Sleep(3000);
             game.Back();
             Assert.True(game.WaitForEnd(15000));
@@ -98,15 +98,15 @@ namespace ca.talvetec.tests.game
                 game.DrawBow(30);                       // a weak draw lets the arrow down: no shot
                 Thread.Sleep(1000);
                 Shoot(game);                            // straight at the target
-                game.Click("BtnNextShot", GameProcess.GameXml);
+                game.Click("BtnNextShot", "game");
                 game.Drag(0, 100);                      // look 25 degrees down
                 Shoot(game);                            // into the ground
-                game.Click("BtnNextShot", GameProcess.GameXml);
+                game.Click("BtnNextShot", "game");
                 game.Drag(0, -100);
                 Shoot(game);
 
                 // Try again saves, so the round is on disk while the game runs.
-                game.Click("BtnTryAgain", GameProcess.GameXml);
+                game.Click("BtnTryAgain", "game");
                 XDocument userData = game.UserData();
                 Assert.Equal(2, Saved(userData, "Player", "TotalHits"));
                 Assert.Equal(1, Saved(userData, "Player", "TotalMisses"));
@@ -138,11 +138,11 @@ namespace ca.talvetec.tests.game
                 DismissNote(game);
 
                 Shoot(game);
-                game.Click("BtnNextShot", GameProcess.GameXml);
+                game.Click("BtnNextShot", "game");
                 Shoot(game);
-                game.Click("BtnNextShot", GameProcess.GameXml);
+                game.Click("BtnNextShot", "game");
                 Shoot(game);
-                game.Click("BtnNextLevel", GameProcess.GameXml);
+                game.Click("BtnNextLevel", "game");
 
                 // Level 2: one arrow into the ground counts as a miss only if its note was dismissed.
                 DismissNote(game);
