@@ -14,7 +14,7 @@ using ca.talvetec.animation;
 namespace ca.talvetec.ui
 {
     /// <summary>
-    /// This class is a UI loader worker.  It runs in separate thread the same way ResourceLoader does, and also emits events
+    /// This class is a UI loader worker.  It runs on the game thread the same way ResourceLoader does, and also emits events
     /// when a new element is loaded, similar to ResourceLoader.
     /// </summary>
     public class UILoaderWorker : ThreadWorker

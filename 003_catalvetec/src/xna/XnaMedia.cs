@@ -1,8 +1,9 @@
 /*
  * Music through MonoGame's Song and MediaPlayer. MediaPlayer is one player for the whole game, so
- * every XnaMedia shares it: a second XnaMedia for the same Source sees the music already playing
- * and does not restart it. Source is a path relative to the application's folder (an absolute
- * path is used as it is); on desktop the file must be Ogg Vorbis.
+ * every XnaMedia shares it: a second XnaMedia for the same Source sees the music as playing
+ * (IsPlaying), so a scene that checks it first does not restart it. Source is a path relative to
+ * the application's folder (an absolute path is used as it is); on desktop the file must be Ogg
+ * Vorbis.
  */
 using System;
 using System.IO;
