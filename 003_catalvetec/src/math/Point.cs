@@ -74,7 +74,7 @@ namespace ca.talvetec.math {
 		* Length of the x, y, z vector
 		* @return length
 		*/
-		public virtual double Magnitude() {
+		public double Magnitude() {
 			return Math.Sqrt(x * x + y * y + z * z);
 		}
 

@@ -87,19 +87,11 @@ namespace ca.talvetec.math
         }
 
         /// <summary>
-        /// Length of all four components
-        /// </summary>
-        public override double Magnitude()
-        {
-            return Math.Sqrt(x * x + y * y + z * z + w * w);
-        }
-
-        /// <summary>
-        /// Scale to a unit quaternion
+        /// Scale to a unit quaternion (all four components)
         /// </summary>
         public override Point Normalize()
         {
-            double length = Magnitude();
+            double length = Math.Sqrt(x * x + y * y + z * z + w * w);
             if (length > 0.0)
             {
                 this.SetPoint(x / length, y / length, z / length, w / length);
