@@ -1,4 +1,3 @@
-using System;
 using ca.talvetec.math;
 
 namespace ca.talvetec.resource.filters
@@ -16,23 +15,10 @@ namespace ca.talvetec.resource.filters
 
         public Image ApplyFilter(Image image)
         {
-            Matrix sobelX = new Matrix(3, 3);
-            Matrix sobelY = new Matrix(3, 3);
+            Matrix sobelX = new FilterEdgeDetect().CreateMatrix(FilterEdgeDetect.Algorithm.Sobel);
+            Matrix sobelY = sobelX.Transpose();
             double[] gx = new double[4];
             double[] gy = new double[4];
-
-            for (int i = 0; i < 3; i++)
-            {
-                double weight = (i == 1) ? 2.0 : 1.0;
-
-                sobelX.SetValue(i, 0, -weight);
-                sobelX.SetValue(i, 1, 0.0);
-                sobelX.SetValue(i, 2, weight);
-
-                sobelY.SetValue(0, i, -weight);
-                sobelY.SetValue(1, i, 0.0);
-                sobelY.SetValue(2, i, weight);
-            }
 
             Image result = new Image();
             result.Create(image.Width, image.Height);
