@@ -6,7 +6,7 @@ using System.Threading;
 
 namespace System.Windows.Threading
 {
-    public partial class Dispatcher
+    public class Dispatcher
     {
         private readonly BlockingCollection<Action> mQueue = new BlockingCollection<Action>();
         private readonly Thread mThread;

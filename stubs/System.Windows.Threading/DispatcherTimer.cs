@@ -5,7 +5,7 @@ using System.Threading;
 
 namespace System.Windows.Threading
 {
-    public partial class DispatcherTimer
+    public class DispatcherTimer
     {
         private readonly object mLock = new object();
         private readonly Timer mTimer;

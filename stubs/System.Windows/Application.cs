@@ -7,7 +7,7 @@ using Microsoft.Xna.Framework;
 
 namespace System.Windows
 {
-    public partial class Application
+    public class Application
     {
         /// <summary>
         /// Opens the content file at a path relative to the application's folder, through

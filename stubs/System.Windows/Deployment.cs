@@ -4,7 +4,7 @@ using System.Windows.Threading;
 
 namespace System.Windows
 {
-    public partial class Deployment
+    public class Deployment
     {
         private static readonly Deployment mCurrent = new Deployment();
         private readonly Dispatcher mDispatcher = new Dispatcher();
