@@ -1,5 +1,6 @@
-// Stands in for Silverlight's System.Windows.Resources.StreamResourceInfo: a resource stream and its
-// MIME content type, as Application.GetResourceStream returns and takes them.
+// Stands in for Silverlight's System.Windows.Resources.StreamResourceInfo: a resource stream, as
+// Application.GetResourceStream returns and takes it. Nothing here reads the MIME content type, so
+// the constructor takes it and keeps it nowhere.
 using System.IO;
 
 namespace System.Windows.Resources
@@ -9,11 +10,8 @@ namespace System.Windows.Resources
         public StreamResourceInfo(Stream stream, string contentType)
         {
             Stream = stream;
-            ContentType = contentType;
         }
 
         public Stream Stream { get; private set; }
-
-        public string ContentType { get; private set; }
     }
 }
