@@ -87,8 +87,8 @@ namespace ca.talvetec.tests.game
             Assert.Equal("15", Text(endRound, "LblStatsArrowsShot"));
             Assert.Equal("11", Text(endRound, "LblStatsArrowsHit"));
             Assert.Equal("4", Text(endRound, "LblStatsArrowsMissed"));
-            Assert.Equal("73.3%", Text(endRound, "LblStatsAccuracy"));
-            Assert.Equal("6.47", Text(endRound, "LblStatsAvgScore"));
+            Assert.Equal(73.3.ToString("0.0") + "%", Text(endRound, "LblStatsAccuracy"));     // in the user's culture
+            Assert.Equal(6.47.ToString("0.00"), Text(endRound, "LblStatsAvgScore"));
             Assert.Equal(MediaState.Playing, mFixture.Invoke(() => MediaPlayer.State));
             Assert.Equal("ca/talvetec/GoldenArrow/resource/music/endround.ogg", mFixture.Invoke(() => MediaPlayer.Queue.ActiveSong.Name));
 
