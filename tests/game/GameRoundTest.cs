@@ -69,13 +69,13 @@ namespace ca.talvetec.tests.game
             Thread.Sleep(2500);
         }
 
+        /// <summary>Back, OK on the exit panel, then Back until the game ends: the loading screen keeps
+        /// Back, the menu's main screen exits.</summary>
         private static void LeaveForMenuAndExit(GameProcess game)
         {
             game.Back();
             game.Click("BtnExitOk", "game");
-            Thread.Sleep(3000);
-            game.Back();
-            Assert.True(game.WaitForEnd(15000));
+            Assert.True(WaitFor(() => { game.Back(); return game.WaitForEnd(1000); }, 60000), "not back in the menu");
         }
 
         [Fact]
