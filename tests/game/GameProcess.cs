@@ -12,8 +12,8 @@ namespace ca.talvetec.tests.game
     /// <summary>
     /// The built game (GoldenArrow.dll) run as a child process, since this test process already owns
     /// its one MonoGame Game. Each GameProcess starts an Xvfb of its own (800x480x24, on a display
-    /// number Xvfb picks free), gives the game an empty XDG_DATA_HOME (UserData.xml lands in
-    /// DataFolder/GoldenArrow) and drives it with xdotool at the element positions of the scenes' UI files.
+    /// number Xvfb picks free), gives the game an empty XDG_DATA_HOME (UserData.xml lands in its
+    /// GoldenArrow folder) and drives it with xdotool at the element positions of the scenes' UI files.
     /// Start may be called again after the game has ended: the next run sees the same user data.
     /// </summary>
     public sealed class GameProcess : IDisposable
@@ -24,14 +24,13 @@ namespace ca.talvetec.tests.game
         private readonly string mDisplay;
         private readonly string mGameFolder;
         private Process mGame;
+        private readonly string mDataFolder;
         private readonly List<string> mOutput = new List<string>();
-
-        public readonly string DataFolder;
 
         public GameProcess()
         {
             mGameFolder = FindGameFolder();
-            DataFolder = Directory.CreateTempSubdirectory("goldenarrow-").FullName;
+            mDataFolder = Directory.CreateTempSubdirectory("goldenarrow-").FullName;
 
             mXvfb = Process.Start(new ProcessStartInfo("Xvfb", "-displayfd 1 -screen 0 800x480x24 -nolisten tcp")
             {
@@ -46,7 +45,7 @@ namespace ca.talvetec.tests.game
 
         public string UserDataPath
         {
-            get { return Path.Combine(DataFolder, "GoldenArrow", "UserData.xml"); }
+            get { return Path.Combine(mDataFolder, "GoldenArrow", "UserData.xml"); }
         }
 
         public bool HasEnded
@@ -68,7 +67,7 @@ namespace ca.talvetec.tests.game
             info.ArgumentList.Add(Path.Combine(mGameFolder, "GoldenArrow.dll"));
             info.Environment["DISPLAY"] = mDisplay;
             info.Environment["ALSOFT_DRIVERS"] = "null";
-            info.Environment["XDG_DATA_HOME"] = DataFolder;
+            info.Environment["XDG_DATA_HOME"] = mDataFolder;
 
             lock (mOutput)
             {
@@ -279,7 +278,7 @@ namespace ca.talvetec.tests.game
                 mXvfb.Kill();
                 mXvfb.WaitForExit();
             }
-            Directory.Delete(DataFolder, true);
+            Directory.Delete(mDataFolder, true);
         }
     }
 }
