@@ -324,7 +324,7 @@ namespace ca.talvetec.GoldenArrow.scene.menu
         {
             Storyboard storyboard = (Storyboard)sender;
 
-            if (storyboard.Animation.Count >= 3 && mProgressPower != null)
+            if (storyboard.Animation.Count >= 4 && mProgressPower != null)
             {
                 KeyframeDouble keyframeDouble = (KeyframeDouble)storyboard.Animation[3].Frame(0);
 
@@ -334,7 +334,7 @@ namespace ca.talvetec.GoldenArrow.scene.menu
 
         private void OnStoryAimUpdate(object sender, List<Keyframe> keyframe)
         {
-            if (mProgressPower != null && keyframe.Count >= 3)
+            if (mProgressPower != null && keyframe.Count >= 4)
             {
                 KeyframeDouble keyframeDouble = (KeyframeDouble)keyframe[3];
 
