@@ -23,6 +23,9 @@ namespace ca.talvetec.tests.core
             Assert.True(root.GetChild("model").GetAttributeValueBool("visible"));
             Assert.Equal("arrow", root.GetChild("model", 1).GetAttributeValue("name"));
             Assert.Same(root, root.GetChild("model", 1).Parent);
+            XmlNode models = root.GetChildren("model");
+            Assert.Equal(2, models.NumChildren);
+            Assert.Same(root, models.GetChild(1).Parent);
             Assert.Equal("Golden & co", root.GetChildValue("title"));
             Assert.Null(root.GetChild("model", 2));
             Assert.Equal("", root.GetAttributeValue("missing"));

@@ -536,7 +536,7 @@ namespace ca.talvetec.xml
 
       for (int i = 0; i < mChild.Count; i++) {
         if (mChild[i].Name == name) {
-          node.AddChild(mChild[i]);
+          node.mChild.Add(mChild[i]);
         }
       }
 
