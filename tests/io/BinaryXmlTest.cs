@@ -7,25 +7,34 @@ namespace ca.talvetec.tests.io
     public class BinaryXmlTest
     {
         private const string Descriptor =
-            "<messages><msg ID=\"7\"><count type=\"i\"/><name type=\"s\"/><ratio type=\"F\"/><scale type=\"f\"/>" +
+            "<messages><msg ID=\"7\"><count type=\"i\"/><name type=\"s\"/><ratio type=\"F\"/><scale type=\"f\"/><grade type=\"c\"/>" +
             "<hits><x type=\"h\"/><y type=\"i\"/></hits></msg></messages>";
 
         [Fact]
         public void SerializesAndDeserializesByFormatDescriptor()
         {
             XmlNode message = Xml.Load(
-                "<msg ID=\"7\"><count type=\"i\">-42</count><name type=\"s\">robin</name><ratio type=\"F\">0.125</ratio><scale type=\"f\">2.5</scale>" +
+                "<msg ID=\"7\"><count type=\"i\">-42</count><name type=\"s\">Flèche</name><ratio type=\"F\">0.125</ratio><scale type=\"f\">2.5</scale><grade type=\"c\">5</grade>" +
                 "<hits loop=\"3\"><x type=\"h\">1</x><y type=\"i\">10</y><x type=\"h\">2</x><y type=\"i\">20</y><x type=\"h\">-3</x><y type=\"i\">30</y></hits></msg>");
             byte[] bytes = new BinaryXml().Serialize(message);
 
-            // id 4 + int 4 + string 4+5 + double 8 + float 4 + loop count 4 + 3 × (short 2 + int 4)
-            Assert.Equal(4 + 4 + 9 + 8 + 4 + 4 + 18, bytes.Length);
+            // id 4 + int 4 + string 4+7 (UTF-8) + double 8 + float 4 + byte 1 + loop count 4 + 3 × (short 2 + int 4)
+            Assert.Equal(4 + 4 + 11 + 8 + 4 + 1 + 4 + 18, bytes.Length);
 
-            XmlNode read = new BinaryXml(Xml.Load(Descriptor)).Deserialize(bytes, bytes.Length);
+            // Each message gets a tree of its own; the descriptor stays as it was.
+            BinaryXml binary = new BinaryXml(Xml.Load(Descriptor));
+            string descriptor = binary.FormatDescriptor.ToString(false);
+            XmlNode read = binary.Deserialize(bytes, bytes.Length);
+            XmlNode again = binary.Deserialize(bytes, bytes.Length);
+            Assert.NotSame(read, again);
+            Assert.Equal(read.ToString(false), again.ToString(false));
+            Assert.Equal(descriptor, binary.FormatDescriptor.ToString(false));
+
             Assert.Equal(-42, read.GetChildValueInt("count"));
-            Assert.Equal("robin", read.GetChildValue("name"));
+            Assert.Equal("Flèche", read.GetChildValue("name"));
             Assert.Equal(0.125, read.GetChildValueDouble("ratio"));
             Assert.Equal(2.5, read.GetChildValueDouble("scale"));
+            Assert.Equal(5, read.GetChildValueInt("grade"));
 
             XmlNode hits = read.GetChild("hits");
             Assert.Equal(3, hits.GetAttributeValueInt("loop"));
@@ -42,6 +51,7 @@ namespace ca.talvetec.tests.io
         {
             Assert.Equal(431, NumberConvert.HexToDec("1aF"));
             Assert.Equal("1AF", NumberConvert.DecToHex(431));
+            Assert.Equal("0", NumberConvert.DecToHex(0));
             Assert.Equal(255, NumberConvert.HexToDec(NumberConvert.DecToHex(255)));
         }
     }

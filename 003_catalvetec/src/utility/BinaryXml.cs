@@ -230,8 +230,8 @@ namespace ca.talvetec.utility
 
         /// <summary>
         /// Deserializes the specified buffer.
-        /// Results are placed in the XmlNode that is assosiated with the
-        /// message ID.
+        /// Results are placed in a copy of the XmlNode that is assosiated with the
+        /// message ID; the descriptor is left as it was.
         /// </summary>
         /// <param name="buffer">The buffer.</param>
         /// <param name="size">The size.</param>
@@ -260,7 +260,7 @@ namespace ca.talvetec.utility
                 if (mID == id)
                 {
                     // Found matching message
-                    xml = this.mFormatDescriptor.GetChild(i);
+                    xml = Xml.Load(this.mFormatDescriptor.GetChild(i).ToString(false));
                     ParseNode(ref xml, stream);
                     break;
                 }
@@ -324,16 +324,14 @@ namespace ca.talvetec.utility
                     if (type == "c")
                     {
                         // 8 bit signed
-                        serialValue = Binary.ToBinary(currentNode.Value);
-                        stream.Write(serialValue, 0, 1);
+                        stream.WriteByte((byte)currentNode.ValueInt);
                     }
                     else if (type == "s")
                     {
                         // String, write the length first
-                        serialValue = Binary.IntToBinary(currentNode.Value.Length);
-                        stream.Write(serialValue, 0, 4);
-                        serialValue = Binary.ToBinary(currentNode.Value);
-                        stream.Write(serialValue, 0, currentNode.Value.Length);
+                        serialValue = Encoding.UTF8.GetBytes(currentNode.Value);
+                        stream.Write(Binary.IntToBinary(serialValue.Length), 0, 4);
+                        stream.Write(serialValue, 0, serialValue.Length);
                     }
                     else if (type == "h")
                     {

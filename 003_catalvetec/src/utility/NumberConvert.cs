@@ -63,7 +63,7 @@ namespace ca.talvetec.utility
         public static String DecToHex( int value )
         {
             byte number = 0;
-            String str = "";
+            String str = value == 0 ? "0" : "";
             while ( value > 0 )
             {
                 number = (byte)( value % 16 );
