@@ -1,7 +1,8 @@
-// Stands in for the resource lookups of Silverlight's System.Windows.Application: content files
-// shipped with the application, and entries of a zip package.
+// Stands in for Silverlight's System.Windows.Application: Application.Current.Host (see SilverlightHost)
+// and the resource lookups: content files shipped with the application, and entries of a zip package.
 using System.IO;
 using System.IO.Compression;
+using System.Windows.Interop;
 using System.Windows.Resources;
 using Microsoft.Xna.Framework;
 
@@ -9,6 +10,19 @@ namespace System.Windows
 {
     public class Application
     {
+        private static readonly Application mCurrent = new Application();
+        private readonly SilverlightHost mHost = new SilverlightHost();
+
+        public static Application Current
+        {
+            get { return mCurrent; }
+        }
+
+        public SilverlightHost Host
+        {
+            get { return mHost; }
+        }
+
         /// <summary>
         /// Opens the content file at a path relative to the application's folder, through
         /// MonoGame's TitleContainer. Returns null when there is no such file.

@@ -30,7 +30,9 @@ namespace ca.talvetec.tests.io
             {
                 using (Stream stored = StreamLoader.Create(name, true))
                     stored.Write(Encoding.ASCII.GetBytes("stored"), 0, 6);
-                Assert.Equal("stored", Read(StreamLoader.Open(name)));
+                using (Stream appended = StreamLoader.Create(name, false))
+                    appended.Write(Encoding.ASCII.GetBytes("+"), 0, 1);
+                Assert.Equal("stored+", Read(StreamLoader.Open(name)));
 
                 File.WriteAllText(content, "content");
                 Stream stream = StreamLoader.Open(name);
@@ -100,6 +102,20 @@ namespace ca.talvetec.tests.io
                 Assert.True(done.Wait(10000));
                 Assert.Equal(StreamCompleteState.Failed, result.State);
                 Assert.Equal(missing, result.Path);
+
+                // With the host address set, a relative path is fetched beside it.
+                Environment.SetEnvironmentVariable("CATALVETEC_HOST_SOURCE", server.Url + "ClientBin/app.xap");
+                try
+                {
+                    done.Reset();
+                    loader.Load(missing);
+                    Assert.True(done.Wait(10000));
+                    Assert.Equal("get:/ClientBin/" + missing, Read(result.Stream));
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("CATALVETEC_HOST_SOURCE", null);
+                }
             }
         }
     }

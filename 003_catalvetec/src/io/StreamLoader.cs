@@ -104,7 +104,7 @@ namespace ca.talvetec.io
             if (create)
                 return iso.OpenFile(path, FileMode.Create, FileAccess.ReadWrite);
             else
-                return iso.OpenFile(path, FileMode.Append, FileAccess.ReadWrite);
+                return iso.OpenFile(path, FileMode.Append, FileAccess.Write);
         }
     }
 }

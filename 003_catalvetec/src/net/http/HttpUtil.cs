@@ -1,5 +1,5 @@
 using System;
-
+using System.Windows;
 
 namespace ca.talvetec.net.http
 {
@@ -7,7 +7,7 @@ namespace ca.talvetec.net.http
     {
         public static string HostUrl
         {
-            get { return ""; }
+            get { return Application.Current.Host.Source.ToString(); }
         }
 
         public static string GetAbsoluteUrl(string url)
