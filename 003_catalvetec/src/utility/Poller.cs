@@ -82,9 +82,8 @@ using System.Windows.Threading; // uses DispatchTimer, not System.Threading.Time
 			// Catches a counter that already equals Count when a tick arrives, as after Start
 			// without reset once a run has finished.
 			if(mCount > 0 && mCounter == mCount)  {
-				if(OnPollEnd != null)
-					OnPollEnd(this);
 				Stop();
+				return;
 			}
 			
 			if(OnPoll != null)
@@ -95,9 +94,6 @@ using System.Windows.Threading; // uses DispatchTimer, not System.Threading.Time
 			if(mCount > 0) {
 				mCounter++;
 				if(mCounter == mCount) {
-					if(OnPollEnd != null)
-						OnPollEnd(this);		
-					
 					Stop();
 				}
 			}		
