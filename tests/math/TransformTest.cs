@@ -26,6 +26,12 @@ namespace ca.talvetec.tests.math
             Assert.Equal(1.0, matrix.GetDeterminant(), 6);
             Point angle = matrix.GetEulerAngle();
             Assert.Equal(90.0, angle.z, 6);
+
+            // a scale (applied first) is undone last
+            matrix.Scale(2, 3, 1);
+            p = matrix.Transform(new Point(1, 1, 1, 1));
+            back = matrix.Inverse().Transform(new Point(p.x, p.y, p.z, 1));
+            Assert.Equal(0.0, back.Distance(new Point(1, 1, 1)), 6);
         }
 
         [Fact]

@@ -320,25 +320,26 @@ namespace ca.talvetec.math
 
       matrix = new Matrix(4, 4);
 
+      // the inverse scales first too, so its rotation is S R^T S^-1 and the translation is scaled back
       matrix.MMatrix[0] = MMatrix[0];
-      matrix.MMatrix[1] = MMatrix[4];
-      matrix.MMatrix[2] = MMatrix[8];
+      matrix.MMatrix[1] = MMatrix[4] * ScaleValue.x / ScaleValue.y;
+      matrix.MMatrix[2] = MMatrix[8] * ScaleValue.x / ScaleValue.z;
 
-      matrix.MMatrix[4] = MMatrix[1];
+      matrix.MMatrix[4] = MMatrix[1] * ScaleValue.y / ScaleValue.x;
       matrix.MMatrix[5] = MMatrix[5];
-      matrix.MMatrix[6] = MMatrix[9];
+      matrix.MMatrix[6] = MMatrix[9] * ScaleValue.y / ScaleValue.z;
 
-      matrix.MMatrix[8] = MMatrix[2];
-      matrix.MMatrix[9] = MMatrix[6];
+      matrix.MMatrix[8] = MMatrix[2] * ScaleValue.z / ScaleValue.x;
+      matrix.MMatrix[9] = MMatrix[6] * ScaleValue.z / ScaleValue.y;
       matrix.MMatrix[10] = MMatrix[10];
 
       matrix.Rotation.x = -Rotation.x;
       matrix.Rotation.y = -Rotation.y;
       matrix.Rotation.z = -Rotation.z;
 
-      matrix.MMatrix[12] = -(matrix.MMatrix[0] * MMatrix[12] + matrix.MMatrix[4] * MMatrix[13] + matrix.MMatrix[8] * MMatrix[14]);
-      matrix.MMatrix[13] = -(matrix.MMatrix[1] * MMatrix[12] + matrix.MMatrix[5] * MMatrix[13] + matrix.MMatrix[9] * MMatrix[14]);
-      matrix.MMatrix[14] = -(matrix.MMatrix[2] * MMatrix[12] + matrix.MMatrix[6] * MMatrix[13] + matrix.MMatrix[10] * MMatrix[14]);
+      matrix.MMatrix[12] = -(matrix.MMatrix[0] * MMatrix[12] / ScaleValue.x + matrix.MMatrix[4] * MMatrix[13] / ScaleValue.y + matrix.MMatrix[8] * MMatrix[14] / ScaleValue.z);
+      matrix.MMatrix[13] = -(matrix.MMatrix[1] * MMatrix[12] / ScaleValue.x + matrix.MMatrix[5] * MMatrix[13] / ScaleValue.y + matrix.MMatrix[9] * MMatrix[14] / ScaleValue.z);
+      matrix.MMatrix[14] = -(matrix.MMatrix[2] * MMatrix[12] / ScaleValue.x + matrix.MMatrix[6] * MMatrix[13] / ScaleValue.y + matrix.MMatrix[10] * MMatrix[14] / ScaleValue.z);
 
       matrix.ScaleValue.x = 1 / ScaleValue.x;
       matrix.ScaleValue.y = 1 / ScaleValue.y;
