@@ -15,12 +15,20 @@ namespace ca.talvetec.tests.math
             Assert.Equal(-10.0, Physics.ff_calcV1(10, Physics.g, t), 9);
             Assert.Equal(Physics.kin_calcX2(0, 10, -Physics.g, t / 2), Physics.kin_calcX1(0, 10, 0, t / 2), 9);
 
-            // the angle is in radians: 45 degrees gives the longest throw, v0^2 / g
-            Assert.Equal(100.0 / Physics.g, Physics.pm_calcR(10, Physics.g, Math.PI / 4), 9);
-            Assert.Equal(0.0, Physics.pm_calcR(10, 0, Math.PI / 4));
+            // the speeds are square roots: it comes back down at 10 m/s
+            Assert.Equal(5.0, Physics.kin_calcV2(0, 4, 3, 2), 9);
+            Assert.Equal(10.0, Physics.ff_calcV2(0, 0, 10, Physics.g), 9);
+            Assert.Equal(10.0, Physics.pm_calcVy2(0, 0, 10, Physics.g), 9);
+
+            // the angle is in degrees: 45 gives the longest throw, v0^2 / g
+            Assert.Equal(100.0 / Physics.g, Physics.pm_calcR(10, Physics.g, 45), 9);
+            Assert.Equal(0.0, Physics.pm_calcR(10, 0, 45));
+            Assert.Equal(2.0 * 20 * 0.5 / 9.8, Physics.pm_calcT(20, 9.8, 30), 9);
 
             // the Moon: about 1.02 km/s at 384400 km from the Earth
             Assert.Equal(1018.3, Physics.g_OrbitalSpeed(5.972e24, 3.844e8), 0.1);
+            // and round the Earth in 27.45 days
+            Assert.Equal(27.45, Physics.g_Kepler(3.844e8, 5.972e24) / 86400, 0.01);
             Assert.Equal(Physics.ca_Accel(3, 2) * 5, Physics.ca_Force(5, 3, 2), 9);
         }
 

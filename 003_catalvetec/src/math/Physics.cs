@@ -82,7 +82,7 @@ namespace ca.talvetec.math {
 		* @return v = square root: v0^2 + 2a(x - x0)
 		*/
 		public static double kin_calcV2(double x0, double x, double v0, double a) {
-			return (v0 * v0) + 2.0 * a * (x - x0);
+			return Math.Sqrt((v0 * v0) + 2.0 * a * (x - x0));
 		}
 
 		/****************************************************
@@ -135,7 +135,7 @@ namespace ca.talvetec.math {
 		* @return v = square root(v0^2 - 2g(y-y0))
 		*/
 		public static double ff_calcV2(double y0, double y, double v0, double g) {
-			return (v0 * v0) - 2.0 * g * (y - y0);
+			return Math.Sqrt((v0 * v0) - 2.0 * g * (y - y0));
 		}
 
 		/****************************************************
@@ -198,7 +198,7 @@ namespace ca.talvetec.math {
 		* @return v = square root(v0y^2 - 2g(y - y0))
 		*/
 		public static double pm_calcVy2(double y0, double y, double v0y, double g) {
-			return (v0y * v0y) - 2.0 * g * (y - y0);
+			return Math.Sqrt((v0y * v0y) - 2.0 * g * (y - y0));
 		}
 
 		/****************************************************
@@ -223,7 +223,7 @@ namespace ca.talvetec.math {
 		*/
 		public static double pm_calcT(double v0, double g, double theta) {
 			if(g > 0.0)
-				return 2.0 * v0 * Math.Sin(theta) / g;
+				return 2.0 * v0 * Math.Sin(theta / 180.0 * Math.PI) / g;
 
 			return 0.0;
 		}
@@ -237,7 +237,7 @@ namespace ca.talvetec.math {
 		*/
 		public static double pm_calcR(double v0, double g, double theta) {
 			if(g > 0.0)
-				return (v0 * v0) * Math.Sin(2.0 * theta) / g;
+				return (v0 * v0) * Math.Sin(2.0 * theta / 180.0 * Math.PI) / g;
 
 			return 0.0;
 		}
@@ -349,7 +349,7 @@ namespace ca.talvetec.math {
 		*/
 		public static double g_Kepler(double r, double m) {
 			if(m > 0.0)
-				return (4.0 * Math.PI * Math.PI * r * r * r) / (G * m);
+				return Math.Sqrt((4.0 * Math.PI * Math.PI * r * r * r) / (G * m));
 
 			return 0.0;
 		}
