@@ -32,10 +32,11 @@ namespace ca.talvetec.tests.math
             Point colour = new Point(0, 1, 0);
             Point finalPoint = new Point();
             Point finalColour = new Point();
-            ifs.GetFractal(new List<IFS.TransformFunction> { transform }, null, ref point, ref colour, ref finalPoint, ref finalColour);
+            IFS.TransformFunction final = ifs.GenerateTransform(new Point(), new Point(10, 0, 0), new Point(1, 1, 1), new Point(0.5, 0.5, 0));
+            ifs.GetFractal(new List<IFS.TransformFunction> { transform }, final, ref point, ref colour, ref finalPoint, ref finalColour);
 
-            // scaled by a half, turned a quarter, moved right by a half
-            Assert.Equal(0.5, finalPoint.x, 9);
+            // scaled by a half, turned a quarter, moved right by a half, then by 10 in the final transform
+            Assert.Equal(10.5, finalPoint.x, 9);
             Assert.Equal(0.5, Math.Abs(finalPoint.y), 9);
             Assert.Equal(0.5, finalColour.x, 9);
             Assert.Equal(0.5, finalColour.y, 9);

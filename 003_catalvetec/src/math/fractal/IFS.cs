@@ -110,6 +110,7 @@ namespace ca.talvetec.math.fractal
             // Transform the final point
             finalPoint.x = point.x;
             finalPoint.y = point.y;
+            finalPoint.w = 1;
             
             finalColour.x = colour.x;
             finalColour.y = colour.y;
