@@ -1,7 +1,11 @@
 namespace ca.talvetec.tests.math
 {
+    using System;
+    using System.Collections.Generic;
     using ca.talvetec.math;
     using ca.talvetec.math.image;
+    using ca.talvetec.math.lighting;
+    using ca.talvetec.renderer;
     using Xunit;
 
     public class ColourTest
@@ -59,6 +63,26 @@ namespace ca.talvetec.tests.math
             gradient.GradType = Gradient.GradientType.Radial;
             Assert.Equal(0.0, gradient.GetColour(new Point(0.5, 0.5)).x, 9);
             Assert.Equal(1.0, gradient.GetColour(new Point(0.5, 0.0)).y, 9);
+        }
+
+        [Fact]
+        public void PhongHighlightIsSeenOnlyAlongTheMirroredLight()
+        {
+            // the light 2 away at 60 degrees from the normal, halved by its attenuation
+            Light light = new Light();
+            light.Position = new Point(-Math.Sqrt(3), 1, 0);
+            light.Attenuation = new Point(1, 0.5, 0);
+            Point normal = new Point(0, 1, 0);
+            Point ambient = new Point(0.1, 0.1, 0.1);
+            Point grey = new Point(0.5, 0.5, 0.5);
+
+            // ambient + (diffuse 0.5 x cos 60 + specular) x 0.5
+            Point mirror = Lighting.PhongReflection(new Point(Math.Sqrt(3), 1, 0), new Point(), normal, ambient, grey, grey, 1, light);
+            Assert.Equal(0.1 + (0.25 + 0.5) * 0.5, mirror.x, 9);
+            Point beside = Lighting.PhongReflection(light.Position, new Point(), normal, ambient, grey, grey, 1, light);
+            Assert.Equal(0.1 + 0.25 * 0.5, beside.x, 9);
+            Point list = Lighting.PhongReflection(light.Position, new Point(), normal, ambient, grey, grey, 1, new List<Light> { light });
+            Assert.Equal(beside.x, list.x, 9);
         }
     }
 }

@@ -52,15 +52,13 @@ namespace ca.talvetec.math.lighting
       Point colour = ambient;
 
       if (dot > 0) {
-        Point reflection = l.Reflect(normal);
+        Point reflection = (l * -1).Reflect(normal);
         reflection.Normalize();
 
         Point v = camera - position;
         v.Normalize();
 
-        colour += diffuse * light.Colour * dot + specular * light.Colour * Math.Pow(Math.Abs(reflection.Dot(v)), shininess);
-
-        colour *= light.AttenuationFactor(position.Distance(light.Position));
+        colour += (diffuse * light.Colour * dot + specular * light.Colour * Math.Pow(Math.Max(reflection.Dot(v), 0), shininess)) * light.AttenuationFactor(position.Distance(light.Position));
 
         colour = colour.Clamp(0, 1);
       }
@@ -95,10 +93,10 @@ namespace ca.talvetec.math.lighting
 
         if (dot > 0) {
           // reflection
-          Point reflection = l.Reflect(normal);
+          Point reflection = (l * -1).Reflect(normal);
           reflection.Normalize();
 
-          colour += (diffuse * light[i].Colour * dot + specular * light[i].Colour * Math.Pow(Math.Abs(reflection.Dot(v)), shininess)) * light[i].AttenuationFactor(position.Distance(light[i].Position));
+          colour += (diffuse * light[i].Colour * dot + specular * light[i].Colour * Math.Pow(Math.Max(reflection.Dot(v), 0), shininess)) * light[i].AttenuationFactor(position.Distance(light[i].Position));
         }
       }
 
