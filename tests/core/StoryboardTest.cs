@@ -56,6 +56,20 @@ namespace ca.talvetec.tests.core
         }
 
         [Fact]
+        public void PlayFromATimeStartsThere()
+        {
+            Storyboard storyboard = Make("half", 0.4);
+            List<double> values = new List<double>();
+            storyboard.OnUpdate += (sender, frames) => values.Add(((KeyframeDouble)frames[0]).Value);
+
+            storyboard.Play(0.2);
+            RunFrames(() => values.Count > 0);
+            storyboard.Stop();
+
+            Assert.True(values[0] >= 5.0);
+        }
+
+        [Fact]
         public void LoopingStoryboardRestartsUntilStopped()
         {
             Storyboard storyboard = Make("spin", 0.05);

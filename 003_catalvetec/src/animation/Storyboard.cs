@@ -117,7 +117,7 @@ namespace ca.talvetec.animation
             {
                 this.mAnimation[i].InitializeKeyframes();
             }
-            this.mStartTime = Timer.GetTime();
+            this.mStartTime = Timer.GetTime() - time;
             this.mTimer.Start();
 
             if (this.OnStart != null)
