@@ -2,6 +2,8 @@ namespace ca.talvetec.tests.core
 {
     using ca.talvetec.animation;
     using ca.talvetec.animation.easing;
+    using ca.talvetec.animation.skeleton;
+    using ca.talvetec.common;
     using ca.talvetec.math;
     using Xunit;
 
@@ -42,6 +44,25 @@ namespace ca.talvetec.tests.core
             ease.Mode = EasingFunction.EasingMode.EaseInOut;
             Assert.Equal(0.5, ((KeyframePoint)animation.Interpolate(0.25)).Point.x, 9);
             Assert.Equal(7.5, ((KeyframePoint)animation.Interpolate(0.75)).Point.x, 9);
+        }
+
+        [Fact]
+        public void BoneKeysCarryTheirScaleToTheBone()
+        {
+            Bone bone = new Bone();
+            KeyframeAnimation animation = new KeyframeAnimation();
+            animation.Add(new KeyframeBone(0.0, bone, new Point(), new Point(), new Point(1, 1, 1)));
+            animation.Add(new KeyframeBone(1.0, bone, new Point(), new Point(), new Point(3, 3, 3)));
+            Assert.Equal(2.0, ((KeyframeBone)animation.Interpolate(0.5)).Scale.y, 9);
+
+            // a skeleton storyboard past its last key leaves the bone at that key's scale
+            StoryboardSkeleton storyboard = new StoryboardSkeleton();
+            KeyframeAnimation still = new KeyframeAnimation();
+            still.Add(new KeyframeBone(0.0, bone, new Point(), new Point(), new Point(2, 2, 2)));
+            storyboard.Animation.Add(still);
+            storyboard.Play();
+            Timer.SigTimer();
+            Assert.Equal(2.0, bone.BoneMatrix.ScaleValue.z);
         }
     }
 }

@@ -13,6 +13,8 @@ namespace ca.talvetec.animation.skeleton
         public Point Translation;
         /** Bone rotation. */
         public Point Rotation;
+        /** Bone scale. */
+        public Point Scale;
 
         /**
          * @brief Constructor.
@@ -21,6 +23,7 @@ namespace ca.talvetec.animation.skeleton
         {
             Translation = new Point();
             Rotation = new Point();
+            Scale = new Point( 1, 1, 1 );
         }
 
         /**
@@ -30,6 +33,7 @@ namespace ca.talvetec.animation.skeleton
         {
             Translation = new Point();
             Rotation = new Point();
+            Scale = new Point( 1, 1, 1 );
         }
 
         /**
@@ -47,6 +51,7 @@ namespace ca.talvetec.animation.skeleton
             this.BoneObject = bone;
             Translation = new Point( translation );
             Rotation = new Point( rotation );
+            Scale = new Point( scale );
         }
 
         public override Keyframe Interpolate( Keyframe keyframe, double delta )
@@ -61,6 +66,9 @@ namespace ca.talvetec.animation.skeleton
             keyframeBone.Rotation.x = Rotation.x + ( bone.Rotation.x - Rotation.x ) * delta;
             keyframeBone.Rotation.y = Rotation.y + ( bone.Rotation.y - Rotation.y ) * delta;
             keyframeBone.Rotation.z = Rotation.z + ( bone.Rotation.z - Rotation.z ) * delta;
+            keyframeBone.Scale.x = Scale.x + ( bone.Scale.x - Scale.x ) * delta;
+            keyframeBone.Scale.y = Scale.y + ( bone.Scale.y - Scale.y ) * delta;
+            keyframeBone.Scale.z = Scale.z + ( bone.Scale.z - Scale.z ) * delta;
 
             return keyframeBone;
         }

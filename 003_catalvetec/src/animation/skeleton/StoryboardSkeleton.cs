@@ -11,6 +11,7 @@ namespace ca.talvetec.animation.skeleton
 				KeyframeBone k = (KeyframeBone)keyframe[i];
 				k.BoneObject.BoneMatrix.Rotate(k.Rotation);
 				k.BoneObject.BoneMatrix.Translate(k.Translation);
+				k.BoneObject.BoneMatrix.Scale(k.Scale);
 			}
 		}
 		
