@@ -74,9 +74,9 @@ namespace ca.talvetec.resource.filters
             {
                 for (int j = 0; j < r.Width; j++)
                 {
-                    c1 = new Point(j - w1, i - h1);
+                    c1 = new Point(j + 0.5 - w1, i + 0.5 - h1);
                     c1 = matrix.ApplyRotation(c1);
-                    colors = image.GetRGBA((int)(w0 + c1.x), (int)(h0 + c1.y));
+                    colors = image.GetRGBA((int)Math.Floor(w0 + c1.x), (int)Math.Floor(h0 + c1.y));
 
                     if (colors != null)
                     {
