@@ -182,18 +182,15 @@ namespace ca.talvetec.resource
                 sourceBottom = image.mHeight;
             }
 
-            // Turns srcY into a row counted from the bottom. With this image 10 rows tall, srcY 0
-            // and a 4-row block, rows 6 to 9 receive the block's rows in their original order, and
-            // copying stops at this image's last row.
-            srcY = mHeight - srcY - (sourceBottom - dstY);
-
+            // Rows are counted from the top in both images, and copying stops at this image's last
+            // row.
             for(i = dstY; i < sourceBottom && srcY < mHeight; ++srcY, ++i)
             {
                 sWi = srcX;
 
                 for(x = dstX; x < sourceRight; x++)
                 {
-                    mImage[srcY * wi + sWi++] = src[i * sWi2 + x];
+                    SetPixel(sWi++, srcY, src[i * sWi2 + x]);
                 }
             }
         }
