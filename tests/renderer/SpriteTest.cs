@@ -37,8 +37,13 @@ namespace ca.talvetec.tests.renderer
 
             Assert.Equal("walk", ended);
             Assert.False(sprite.IsPlaying());
-            // The first step is passed over on the first run through (the index moves before a frame is shown).
-            Assert.Equal(new[] { sprite.Frame[2], sprite.Frame[4] }, shown);
+            Assert.Equal(new[] { sprite.Frame[1], sprite.Frame[2], sprite.Frame[4] }, shown);
+
+            // Play(int) shows the step it is given first.
+            shown.Clear();
+            sprite.Play(2);
+            sprite.Stop();
+            Assert.Equal(new[] { sprite.Frame[4] }, shown);
         }
     }
 }

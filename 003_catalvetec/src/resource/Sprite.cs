@@ -74,8 +74,8 @@ using ca.talvetec.xml;
 
 
 		private void OnTimer() {			
-			// The index advances before OnUpdate is raised, so each call shows the step after the
-			// one that was stored.
+			// The index advances before OnUpdate is raised, so Play stores the step before the
+			// first one to show.
 			mCurrentFrame++;
 			int numFrames = mCurrentAnimation != null ? mCurrentAnimation.Frame.Count : Frame.Count;
 			if(mCurrentFrame >= numFrames) {
@@ -377,6 +377,7 @@ using ca.talvetec.xml;
 					if(mCurrentFrame > Frame.Count)
 						mCurrentFrame = 0;
 				}
+				mCurrentFrame--;
 				mTimer.Start();
 				OnTimer();
 			}
@@ -404,7 +405,7 @@ using ca.talvetec.xml;
 				// The animation's own fps replaces the sprite's rate; a value of zero keeps the
 				// previous rate.
 				SetFrameRate(mCurrentAnimation.FrameRate);
-				mCurrentFrame = 0; 
+				mCurrentFrame = -1; 
 				mTimer.Start();
 				OnTimer();
 			}
