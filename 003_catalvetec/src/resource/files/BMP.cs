@@ -2,8 +2,8 @@
  * Reads and writes uncompressed BMP images as raw pixel byte arrays. GetHeader reads the 54 bytes
  * of file and info header in order. Load checks those fields, reads the pixel bytes that follow,
  * and swaps each pixel's first and third bytes so colour comes out red first. Write emits a header
- * and swaps back to the file's blue-first order. Pixel arrays have no row padding, and rows keep
- * their stored order.
+ * and swaps back to the file's blue-first order. Pixel arrays have no row padding (the file's rows
+ * are padded to 4 bytes), and rows keep their stored order.
  */
 using System.IO;
 using System.IO.IsolatedStorage;
@@ -53,11 +53,19 @@ namespace ca.talvetec.resource.files
                     return null;
                 }
 
-                // Pixel bytes are read straight after the 54 header bytes with no row padding, so
-                // the array is exactly width × height × bytes per pixel.
+                // Pixel bytes are read from BitmapOffset row by row, skipping each row's padding to 4
+                // bytes, so the array is exactly width × height × bytes per pixel.
                 byte[] image = new byte[(int)size];
+                int row = (int)(size / header.Height);
 
-                stream.Read(image, 0, image.Length);
+                stream.Position = header.BitmapOffset;
+
+                for(int j = 0; j < header.Height; j++)
+                {
+                    stream.Read(image, j * row, row);
+                    stream.Position += (4 - row % 4) % 4;
+                }
+
                 stream.Close();
 
                 int increment = 3;
@@ -89,8 +97,11 @@ namespace ca.talvetec.resource.files
         /// </summary>
         public static void Write(Stream stream, int width, int height, int bitsPerPixel, byte[] image)
         {
+            int bytesPerPixel = bitsPerPixel / 8;
+            byte[] padding = new byte[(4 - width * bytesPerPixel % 4) % 4];
+
             stream.Write(Binary.ToBinary("BM"), 0, 2);            
-            stream.Write(Binary.IntToBinary((54 + (bitsPerPixel == 8 ? 1024 : 0) + width * height * (bitsPerPixel / 8))), 0, 4);
+            stream.Write(Binary.IntToBinary((54 + (bitsPerPixel == 8 ? 1024 : 0) + (width * bytesPerPixel + padding.Length) * height)), 0, 4);
             stream.Write(Binary.IntToBinary(0), 0, 4);
             // Pixel data starts right after the 14-byte file header, the 40-byte info header and,
             // at 8 bits, the 1024-byte palette. The info header size is 40.
@@ -102,7 +113,7 @@ namespace ca.talvetec.resource.files
             stream.Write(Binary.ShortToBinary(1), 0, 2);
             stream.Write(Binary.ShortToBinary((short)(bitsPerPixel)), 0, 2);
             stream.Write(Binary.IntToBinary(0), 0, 4);
-            stream.Write(Binary.IntToBinary(width * height * (bitsPerPixel / 8)), 0, 4);
+            stream.Write(Binary.IntToBinary((width * bytesPerPixel + padding.Length) * height), 0, 4);
             // Horizontal and vertical resolution in pixels per metre; 2835 is about 72 dots per
             // inch.
             stream.Write(Binary.IntToBinary(2835), 0, 4);
@@ -134,12 +145,10 @@ namespace ca.talvetec.resource.files
                 stream.Write(Binary.IntToBinary(0), 0, 4);
             }
 
-            // Each row is width × bytes per pixel long. A pixel given as 10, 20, 30 is written as
-            // 30, 20, 10, and in 32-bit mode its fourth byte follows unchanged.
+            // Each row is width × bytes per pixel long, padded to 4 bytes. A pixel given as 10, 20,
+            // 30 is written as 30, 20, 10, and in 32-bit mode its fourth byte follows unchanged.
             if(bitsPerPixel >= 24)
             {
-                int bytesPerPixel = bitsPerPixel / 8;
-
                 for(int j = 0; j < height; ++j)
                 {
                     int jw = j * (width * bytesPerPixel);
@@ -155,11 +164,17 @@ namespace ca.talvetec.resource.files
                             stream.WriteByte(image[i + 3 + jw]);
                         }
                     }
+
+                    stream.Write(padding, 0, padding.Length);
                 }
             }
             else
             {
-                stream.Write(image, 0, image.Length);
+                for(int j = 0; j < height; ++j)
+                {
+                    stream.Write(image, j * width * bytesPerPixel, width * bytesPerPixel);
+                    stream.Write(padding, 0, padding.Length);
+                }
             }
         }
         
