@@ -1,5 +1,6 @@
 namespace ca.talvetec.tests.renderer
 {
+    using System.Globalization;
     using System.IO;
     using System.Text;
     using ca.talvetec.renderer.shape;
@@ -41,6 +42,38 @@ namespace ca.talvetec.tests.renderer
                 Assert.Equal(mesh.GetPoint(mesh.GetIndex(i)).z, again.GetPoint(again.GetIndex(i)).z);
             }
             Assert.Equal(new[] { "front", "side" }, again.Group.ConvertAll(g => g.Name));
+        }
+
+        [Fact]
+        public void ReadsNormalsAndMoreUVsThanPoints()
+        {
+            const string Triangle = "v 0 0 0\nv 1 0 0\nv 0 1 0\n";
+
+            // Four UVs for three points, and a trailing space after the face.
+            PolygonMesh mesh = Read(Triangle + "vt 0 0\nvt 1 0\nvt 0 1\nvt 1 1\nvn 0 0 1\nf 1/4/1 2/2/1 3/3/1 \n");
+            Assert.Equal(3, mesh.NumIndices);
+            Assert.Equal(new[] { 1.0, 1.0 }, new[] { mesh.UV[0], mesh.UV[1] });
+            Assert.Equal(new[] { 0.0, 0.0, 1.0, 0.0, 0.0, 1.0, 0.0, 0.0, 1.0 }, mesh.Normal);
+
+            mesh = Read(Triangle + "vn 0 1 0\nf 1//1 2//1 3//1\n");
+            Assert.Equal(1.0, mesh.Normal[7]);
+        }
+
+        [Fact]
+        public void WritesNumbersWhateverTheCulture()
+        {
+            CultureInfo saved = CultureInfo.CurrentCulture;
+            CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            try
+            {
+                CultureInfo.CurrentCulture = comma;
+                Assert.Equal(0.5, Read(OBJ.Write(Read("v 0.5 0 0\nf 1 1 1\n"))).Point[0]);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = saved;
+            }
         }
     }
 }

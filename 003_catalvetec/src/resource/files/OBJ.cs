@@ -14,31 +14,38 @@ namespace ca.talvetec.resource.files
       var reader = new StreamReader( stream );
 
       var vertexCount = 0;
+      var uvCount = 0;
+      var normalCount = 0;
       var indexCount = 0;
 
       while( !reader.EndOfStream )
       {
         var line = reader.ReadLine();
         if( line.StartsWith( "v " ) ) vertexCount++;
+        else if( line.StartsWith( "vt " ) ) uvCount++;
+        else if( line.StartsWith( "vn " ) ) normalCount++;
         else if( line.StartsWith( "f " ) )
         {
           indexCount++;
-          if( line.Split( new char[] { ' ' } ).Length >= 5 ) indexCount++;
+          if( line.Split( new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries ).Length >= 5 ) indexCount++;
         }
       }
 
       if( vertexCount > 0 )
       {
         var point = new double[ vertexCount * 3 ];
-        var uv = new double[ vertexCount * 2 ];
+        var uv = new double[ Math.Max( vertexCount, uvCount ) * 2 ];
+        var normal = new double[ normalCount * 3 ];
 
         var index = new int[ indexCount * 3 ];
         int[] textureIndex = null;
+        int[] normalIndex = null;
 
         stream.Position = 0;
 
         int pi = 0;
         int ui = 0;
+        int ni = 0;
         int ii = 0;
 
         stream.Position = 0;
@@ -61,6 +68,15 @@ namespace ca.talvetec.resource.files
           }
           else if( line.StartsWith( "vn " ) ) // Normals
           {
+            if( ni + 2 < normal.Length )
+            {
+              var parts = line.Split( new string[] { " " }, StringSplitOptions.RemoveEmptyEntries );
+
+              normal[ ni ] = Convert.ToDouble( parts[ 1 ], CultureInfo.InvariantCulture );
+              normal[ ni + 1 ] = Convert.ToDouble( parts[ 2 ], CultureInfo.InvariantCulture );
+              normal[ ni + 2 ] = Convert.ToDouble( parts[ 3 ], CultureInfo.InvariantCulture );
+              ni += 3;
+            }
           }
           else if( line.StartsWith( "v " ) ) // Vertices
           {
@@ -97,6 +113,16 @@ namespace ca.talvetec.resource.files
                     textureIndex[ ii ] = Convert.ToInt32( indices[ 1 ], CultureInfo.InvariantCulture ) - 1;
                   }
 
+                  if( normalIndex == null && ii == 0 && indices.Length > 2 && indices[2].Length > 0 )
+                  {
+                    normalIndex = new int[index.Length];
+                  }
+
+                  if( normalIndex != null )
+                  {
+                    normalIndex[ ii ] = Convert.ToInt32( indices[ 2 ], CultureInfo.InvariantCulture ) - 1;
+                  }
+
                 }
                 ii++;
               }
@@ -114,6 +140,13 @@ namespace ca.talvetec.resource.files
                 textureIndex[ii + 1] = textureIndex[ii - 4];
               }
 
+              if( normalIndex != null )
+              {
+                normalIndex[ii] = normalIndex[ii-1];
+                normalIndex[ii - 1] = normalIndex[ii - 2];
+                normalIndex[ii + 1] = normalIndex[ii - 4];
+              }
+
               ii += 2;
             }
 
@@ -129,7 +162,7 @@ namespace ca.talvetec.resource.files
           }
         }
 
-        if( textureIndex == null )
+        if( textureIndex == null && normalIndex == null )
         {
           shape.Point = point;
           shape.UV = uv;
@@ -147,7 +180,7 @@ namespace ca.talvetec.resource.files
           for (int i = 0; i < index.Length; i++)
           {
             ii = index[i] * 3;
-            textureCount = textureIndex[i] * 2;
+            textureCount = ( textureIndex != null ? textureIndex[i] : index[i] ) * 2;
 
             shape.Point[pi] = point[ii];
             shape.Point[pi+1] = point[ii+1];
@@ -155,6 +188,8 @@ namespace ca.talvetec.resource.files
 
             shape.UV[ui] = uv[textureCount];
             shape.UV[ui + 1] = uv[textureCount + 1];
+
+            if( normalIndex != null ) Array.Copy( normal, normalIndex[i] * 3, shape.Normal, pi, 3 );
 
             shape.Index[i] = i;
 
@@ -187,7 +222,7 @@ namespace ca.talvetec.resource.files
       {
         var count = mesh.Point.Length;
 
-        for( int i = 0; i < count; i += 3 ) writer.WriteLine( "v {0} {1} {2}", mesh.Point[ i ].ToString( "0.######" ), mesh.Point[ i + 1 ].ToString( "0.######" ), mesh.Point[ i + 2 ].ToString( "0.######" ) );
+        for( int i = 0; i < count; i += 3 ) writer.WriteLine( "v {0} {1} {2}", mesh.Point[ i ].ToString( "0.######", CultureInfo.InvariantCulture ), mesh.Point[ i + 1 ].ToString( "0.######", CultureInfo.InvariantCulture ), mesh.Point[ i + 2 ].ToString( "0.######", CultureInfo.InvariantCulture ) );
 
         writer.WriteLine( "" );
       }
@@ -196,7 +231,7 @@ namespace ca.talvetec.resource.files
       {
         var count = mesh.UV.Length;
 
-        for( int i = 0; i < count; i += 2 ) writer.WriteLine( "vt {0} {1}", mesh.UV[ i ].ToString( "0.######" ), mesh.UV[ i + 1 ].ToString( "0.######" ) );
+        for( int i = 0; i < count; i += 2 ) writer.WriteLine( "vt {0} {1}", mesh.UV[ i ].ToString( "0.######", CultureInfo.InvariantCulture ), mesh.UV[ i + 1 ].ToString( "0.######", CultureInfo.InvariantCulture ) );
 
         writer.WriteLine( "" );
       }
