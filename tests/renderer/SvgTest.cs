@@ -36,6 +36,18 @@ namespace ca.talvetec.tests.renderer
             AssertPoint(10, 30, first.GetPoint(3).Point);
             Assert.False(group.Path[1].BezierPath.Loop);
             Assert.Equal(2, group.Path[1].BezierPath.NumPoints);
+
+            // Pairs after M draw lines; after z the current point is the subpath's start.
+            group = Read("M 0 0 10 0 10 10 m .5 0 z m 5 5 10 0");
+            Assert.Equal(3, group.Path.Count);
+            Assert.Equal(3, group.Path[0].BezierPath.NumPoints);
+            AssertPoint(15.5, 15, group.Path[2].BezierPath.GetPoint(0).Point);
+            AssertPoint(25.5, 15, group.Path[2].BezierPath.GetPoint(1).Point);
+
+            // Each path element has its own path.
+            group = SVG.Load(new MemoryStream(Encoding.ASCII.GetBytes("<svg><g><path d=\"M 0 0 L 1 1\"/><path d=\"M 2 2 L 3 3\"/></g></svg>")));
+            Assert.Equal(2, group.Path[1].BezierPath.NumPoints);
+            Assert.NotSame(group.Path[0].BezierPath, group.Path[1].BezierPath);
         }
 
         [Fact]
@@ -49,6 +61,10 @@ namespace ca.talvetec.tests.renderer
             // The mirror of (10, 10) through (10, 0).
             AssertPoint(10, -10, path.GetPoint(1).C2);
             AssertPoint(20, -10, path.GetPoint(2).C1);
+
+            // After a line there is no control to mirror: the first one is the current point.
+            path = Read("M 0 0 L 10 0 S 20 10 30 0").Path[0].BezierPath;
+            AssertPoint(10, 0, path.GetPoint(1).C2);
         }
 
         [Fact]

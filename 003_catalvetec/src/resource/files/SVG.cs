@@ -18,10 +18,11 @@ namespace ca.talvetec.resource.files
 
             for (int i = index; i < str.Length; i++)
             {
-                if (str[i] == '-' ||
+                if (str[i] == '-' || str[i] == '.' ||
                     str[i] >= '0' && str[i] <= '9')
                 {
                     int r = i + 1;
+                    dotFound = str[i] == '.';
 
                     for (; r < str.Length; r++)
                     {
@@ -60,9 +61,6 @@ namespace ca.talvetec.resource.files
 
         private static void Parse(XmlNode node, ref PathGroup group)
         {
-            BezierPath bezierPath = new BezierPath();
-            Path path = new Path();
-
             for (int i = 0; i < node.NumChildren; i++)
             {
                 XmlNode child = node.GetChild(i);
@@ -82,6 +80,8 @@ namespace ca.talvetec.resource.files
 
                         if (d != null)
                         {
+                            BezierPath bezierPath = new BezierPath();
+                            Path path = new Path();
                             bool addedPoints = false;
                             bool setC2 = false;
                             char cmd = '\0';
@@ -109,7 +109,7 @@ namespace ca.talvetec.resource.files
                                     cmd = c;
                                     index = index0 + 1;
                                 }
-                                else if (c >= '0' && c <= '9' || c == '-')
+                                else if (c >= '0' && c <= '9' || c == '-' || c == '.')
                                 {
                                     index = index0;
                                 }
@@ -153,6 +153,8 @@ namespace ca.talvetec.resource.files
                                         }
 
                                         bezierPath.AddPoint(new BezierPoint(currentPoint, new Point(), false, new Point(), false));
+                                        // Further pairs draw lines.
+                                        cmd = cmd == 'M' ? 'L' : 'l';
                                         break;
 
                                     // end shape
@@ -160,7 +162,8 @@ namespace ca.talvetec.resource.files
                                     case 'z':
 
                                         addedPoints = false;
-                                        previousBezierPoint = null;
+                                        // The current point goes back to the start of the subpath.
+                                        previousBezierPoint = bezierPath.NumPoints > 0 ? new BezierPoint(bezierPath.GetPoint(0).Point, new Point(), false, new Point(), false) : previousBezierPoint;
 
                                         bezierPath.Loop = true;
 
@@ -277,7 +280,7 @@ namespace ca.talvetec.resource.files
                                             c1 += previousBezierPoint.Point;
                                         }
 
-                                        if (bezierPath.NumPoints > 0)
+                                        if (previousBezierPoint != null && previousBezierPoint.C1Type)
                                         {
                                             c2 = previousBezierPoint.Point + (previousBezierPoint.Point - previousBezierPoint.C1);
                                         }
