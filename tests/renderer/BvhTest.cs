@@ -61,5 +61,16 @@ namespace ca.talvetec.tests.renderer
 
             AssertWalk(Read(new MemoryStream(written.ToArray())));
         }
+
+        [Fact]
+        public void ReadsSpacedOffsetsAndFilesCutShort()
+        {
+            string text = Walk.Replace("OFFSET 1 -4 0", "OFFSET 2.0  -1.0  0.0");
+            Assert.Equal(2.0, Read(new MemoryStream(Encoding.ASCII.GetBytes(text))).GetBone("Leg").Offset.x, 9);
+
+            // Cut inside the end site of the first joint: the bones read so far stay.
+            Skeleton cut = Read(new MemoryStream(Encoding.ASCII.GetBytes(text.Substring(0, text.IndexOf("\t\t}")))));
+            Assert.Equal(9.0, cut.GetBone("Leg").Offset.y, 9);
+        }
     }
 }

@@ -15,7 +15,7 @@ namespace ca.talvetec.resource.files
 		{
 			if (line == null)
 			{
-				line = reader.ReadLine().Trim();
+				line = reader.ReadLine()?.Trim();
 			}
 			if (line != null)
 			{
@@ -28,7 +28,7 @@ namespace ca.talvetec.resource.files
 						bone.Name = line.Substring(i+1);
 						node.Item = bone;
 						
-						line = reader.ReadLine().Trim();
+						line = reader.ReadLine()?.Trim();
 						if (line != null && line == "{")
 						{
 							bool endSite = false;
@@ -42,7 +42,7 @@ namespace ca.talvetec.resource.files
 								}
 								
 								// every read after this, make sure its the first read
-								line = reader.ReadLine().Trim();
+								line = reader.ReadLine()?.Trim();
 								
 								// joint definition
 								if (endSite == false && line != null && line.StartsWith("JOINT"))
@@ -56,7 +56,7 @@ namespace ca.talvetec.resource.files
 								// Offset
 								else if (endSite == false && line != null && line.StartsWith("OFFSET"))
 								{
-									string[] offset = line.Replace('\t', ' ').Split(' ');
+									string[] offset = line.Replace('\t', ' ').Split(new string[]{" "}, StringSplitOptions.RemoveEmptyEntries);
 									
 									try
 									{
@@ -133,7 +133,7 @@ namespace ca.talvetec.resource.files
 								{
 									continue;
 								}
-								if (!endSite)
+								if (!endSite || line == null)
 								{
 									break;
 								}
@@ -243,7 +243,7 @@ namespace ca.talvetec.resource.files
 			
 			while (reader.EndOfStream == false)
 			{
-				string line = reader.ReadLine().Trim();
+				string line = reader.ReadLine()?.Trim();
 				
 				if (line == "HIERARCHY")
 				{
