@@ -31,24 +31,30 @@ namespace ca.talvetec.tests.renderer
 
             Image target = Fill(4, 4, (x, y) => 0);
             target.Copy(image, 1, 3, 0, 0, 2, 1);
-            Assert.Equal(image.GetPixel(0, 0), target.GetPixel(1, 0));
-            Assert.Equal(image.GetPixel(1, 0), target.GetPixel(2, 0));
+            Assert.Equal(image.GetPixel(0, 0), target.GetPixel(1, 3));
+            Assert.Equal(image.GetPixel(1, 0), target.GetPixel(2, 3));
         }
 
         [Fact]
-        public void CopyStopsAtTheRightEdge()
+        public void CopyPlacesRowsFromTheTopAndStopsAtTheEdges()
         {
-            Image source = Fill(4, 1, (x, y) => Red);
+            Image source = Fill(4, 2, (x, y) => y == 0 ? Red : Blue);
             Image target = Fill(4, 4, (x, y) => 0);
 
             // A 4-wide block placed at column 2 has room for 2 pixels; the rest must not wrap
             // onto the next row.
-            target.Copy(source, 2, 2, 0, 0, 4, 1);
+            target.Copy(source, 2, 1, 0, 0, 4, 2);
 
             int changed = 0;
             foreach (int pixel in target.ImageData)
                 if (pixel != 0) changed++;
-            Assert.Equal(2, changed);
+            Assert.Equal(4, changed);
+            Assert.Equal(Red, target.GetPixel(2, 1));
+            Assert.Equal(Blue, target.GetPixel(3, 2));
+
+            // Past the bottom only the first row lands.
+            target.Copy(source, 0, 3, 0, 0, 2, 2);
+            Assert.Equal(Red, target.GetPixel(1, 3));
         }
 
         [Fact]
@@ -103,19 +109,21 @@ namespace ca.talvetec.tests.renderer
         [Fact]
         public void RotatesAnImage()
         {
-            Image image = Fill(8, 8, (x, y) => x < 4 ? Red : Blue);
+            Image image = Fill(4, 4, (x, y) => Red + x * 16 + y);
 
             Image same = new FilterRotate().ApplyFilter(image, 0, 0, 0, FilterRotate.RotateMode.Normal);
-            Image turned = new FilterRotate().ApplyFilter(image, 0, 0, 90, FilterRotate.RotateMode.Normal);
+            Image quarter = new FilterRotate().ApplyFilter(image, 0, 0, 90, FilterRotate.RotateMode.Normal);
+            Image half = new FilterRotate().ApplyFilter(image, 0, 0, 180, FilterRotate.RotateMode.Normal);
 
             Assert.Equal(image.ImageData, same.ImageData);
 
-            // The left/right halves become top/bottom halves.
-            Assert.Equal(turned.GetPixel(2, 1), turned.GetPixel(5, 1));
-            Assert.Equal(turned.GetPixel(2, 6), turned.GetPixel(5, 6));
-            Assert.NotEqual(turned.GetPixel(2, 1), turned.GetPixel(2, 6));
-            Assert.Contains(turned.GetPixel(2, 1), new[] { Red, Blue });
-            Assert.Contains(turned.GetPixel(2, 6), new[] { Red, Blue });
+            // Every pixel lands where the turn about the centre puts it.
+            for (int y = 0; y < 4; y++)
+                for (int x = 0; x < 4; x++)
+                {
+                    Assert.Equal(image.GetPixel(3 - y, x), quarter.GetPixel(x, y));
+                    Assert.Equal(image.GetPixel(3 - x, 3 - y), half.GetPixel(x, y));
+                }
         }
 
         [Fact]
