@@ -54,12 +54,23 @@ namespace ca.talvetec.tests.renderer
             byte[] floorColour = image.GetRGBA(0, 0);
             Assert.True(floorColour[0] > 0 && floorColour[0] == floorColour[1] && floorColour[1] == floorColour[2]);
             Assert.Equal(new byte[] { 0, 0, 255, 255 }, image.GetRGBA(0, 31));
-            // every row was drawn
-            for (int y = 0; y < 32; y++)
-            {
-                Assert.Equal(255, image.GetRGBA(31, y)[3]);
-            }
             Assert.Equal(1.0, raytracer.GetProgress());
+
+            // every pixel was drawn opaque, the shadow under the ball too; then again with a reflecting floor
+            for (int pass = 0; pass < 2; pass++)
+            {
+                if (pass == 1)
+                {
+                    floor.Material.Reflection = 0.5;
+                    done.Reset();
+                    raytracer.Start(32, 32, 0, scene);
+                    Assert.True(done.WaitOne(10000));
+                }
+                for (int i = 0; i < 32 * 32; i++)
+                {
+                    Assert.Equal(255, raytracer.Image.GetRGBA(i % 32, i / 32)[3]);
+                }
+            }
         }
     }
 }

@@ -25,7 +25,6 @@ namespace ca.talvetec.renderer.raytracer
                 else // no lights in our scene, render with some flat shading.
                 {
                     colour = mat.GetColour(inter.UV.x, inter.UV.y);
-                    colour.w = 1;
                 }
 
                 // handle reflection.
@@ -80,6 +79,9 @@ namespace ca.talvetec.renderer.raytracer
                         }
                     }
                 }
+
+                // reflection and shadow change the colour only: the surface stays opaque.
+                colour.w = 1;
             }
 
             return colour;
