@@ -236,9 +236,9 @@ namespace ca.talvetec.renderer.rasterizer
 
                 if( EnableBackfaceCulling )
                 {
-                    mViewVector.x = ModelView[12] - p0.Point.x;
-                    mViewVector.y = ModelView[13] - p0.Point.y;
-                    mViewVector.z = ModelView[14] - p0.Point.z;
+                    mViewVector.x = -p0.Point.x;
+                    mViewVector.y = -p0.Point.y;
+                    mViewVector.z = -p0.Point.z;
 
                     mViewVector.Normalize( );
 
@@ -254,14 +254,15 @@ namespace ca.talvetec.renderer.rasterizer
                 p1.Colour = mesh.Material.Diffuse;
                 p2.Colour = mesh.Material.Diffuse;
 
-                if( Light != null )
+                if( Light != null && Light.Count > 0 )
                 {
+                    p0.Colour = p1.Colour = p2.Colour = new Point( );
 
                     for( int l = 0; l < Light.Count; l++ )
                     {
-                        p0.Colour *= Lighting.Diffuse( v0point, p0.Normal, mesh.Material.Diffuse, Light[l].Position, Light[l].Colour, Light[l].Exponent );
-                        p1.Colour *= Lighting.Diffuse( v1point, p1.Normal, mesh.Material.Diffuse, Light[l].Position, Light[l].Colour, Light[l].Exponent );
-                        p2.Colour *= Lighting.Diffuse( v2point, p2.Normal, mesh.Material.Diffuse, Light[l].Position, Light[l].Colour, Light[l].Exponent );
+                        p0.Colour = ( p0.Colour + Lighting.Diffuse( v0point, p0.Normal, mesh.Material.Diffuse, Light[l].Position, Light[l].Colour, Light[l].Exponent ) ).Clamp( 0, 1 );
+                        p1.Colour = ( p1.Colour + Lighting.Diffuse( v1point, p1.Normal, mesh.Material.Diffuse, Light[l].Position, Light[l].Colour, Light[l].Exponent ) ).Clamp( 0, 1 );
+                        p2.Colour = ( p2.Colour + Lighting.Diffuse( v2point, p2.Normal, mesh.Material.Diffuse, Light[l].Position, Light[l].Colour, Light[l].Exponent ) ).Clamp( 0, 1 );
                     }
                 }
 
@@ -293,9 +294,9 @@ namespace ca.talvetec.renderer.rasterizer
                         temp = ( p0.Point.y < p1.Point.y ? ( p0.Point.y < p2.Point.y ? p0 : p2 ) : ( p1.Point.y < p2.Point.y ? p1 : p2 ) );
                         middle = ( ( ( (Object)largest ) != ( (Object)p0 ) && ( (Object)temp ) != ( (Object)p0 ) ) ? p0 : ( ( (Object)largest ) != ( (Object)p1 ) && ( (Object)temp ) != ( (Object)p1 ) ? p1 : p2 ) );
 
-                        maxRow = (int)largest.Point.y + 1;
-                        minRow = (int)temp.Point.y + 1;
-                        midRow = (int)middle.Point.y + 1;
+                        maxRow = (int)largest.Point.y;
+                        minRow = (int)temp.Point.y;
+                        midRow = (int)middle.Point.y;
 
                         skipLow = 0; skipMid = 0;
 
@@ -368,7 +369,7 @@ namespace ca.talvetec.renderer.rasterizer
 
                                 offset = ( mHeight - 1 - row ) * mWidth;
                                 steps = row - minRow + skipLow;
-                                startX = (int)( temp.Point.x + dx0 * steps ) + 1;
+                                startX = (int)( temp.Point.x + dx0 * steps );
                                 zStart = temp.Point.z + dz0 * steps;
                                 uStart = temp.UV.x * mesh.Material.TextureScale.x + du0 * steps;
                                 vStart = temp.UV.y * mesh.Material.TextureScale.y + dv0 * steps;
@@ -378,7 +379,7 @@ namespace ca.talvetec.renderer.rasterizer
 
                                 if( row < midRow )
                                 {
-                                    endX = (int)( temp.Point.x + dx1 * steps ) + 1;
+                                    endX = (int)( temp.Point.x + dx1 * steps );
                                     zEnd = temp.Point.z + dz1 * steps;
                                     uEnd = temp.UV.x * mesh.Material.TextureScale.x + du1 * steps;
                                     vEnd = temp.UV.y * mesh.Material.TextureScale.y + dv1 * steps;
@@ -389,7 +390,7 @@ namespace ca.talvetec.renderer.rasterizer
                                 else
                                 {
                                     steps = row - midRow + skipMid;
-                                    endX = (int)( middle.Point.x + dx2 * steps ) + 1;
+                                    endX = (int)( middle.Point.x + dx2 * steps );
                                     zEnd = middle.Point.z + dz2 * steps;
                                     uEnd = middle.UV.x * mesh.Material.TextureScale.x + du2 * steps;
                                     vEnd = middle.UV.y * mesh.Material.TextureScale.y + dv2 * steps;
@@ -398,7 +399,14 @@ namespace ca.talvetec.renderer.rasterizer
                                     bEnd = middle.Colour.z + db2 * steps;
                                 }
 
+                                // like maxRow, the right edge's column is not covered
+                                if( startX == endX )
+                                {
+                                    continue;
+                                }
+
                                 step = ( startX < endX ? 1 : -1 );
+                                if( step == 1 ) endX--; else startX--;
                                 zCur = zStart;
                                 uCur = uStart;
                                 vCur = vStart;
@@ -565,9 +573,9 @@ namespace ca.talvetec.renderer.rasterizer
 
                 if( EnableBackfaceCulling )
                 {
-                    mViewVector.x = ModelView[12] - p0.Point.x;
-                    mViewVector.y = ModelView[13] - p0.Point.y;
-                    mViewVector.z = ModelView[14] - p0.Point.z;
+                    mViewVector.x = -p0.Point.x;
+                    mViewVector.y = -p0.Point.y;
+                    mViewVector.z = -p0.Point.z;
 
                     mViewVector.Normalize( );
 
@@ -607,9 +615,9 @@ namespace ca.talvetec.renderer.rasterizer
                         temp = ( p0.Point.y < p1.Point.y ? ( p0.Point.y < p2.Point.y ? p0 : p2 ) : ( p1.Point.y < p2.Point.y ? p1 : p2 ) );
                         middle = ( ( ( (Object)largest ) != ( (Object)p0 ) && ( (Object)temp ) != ( (Object)p0 ) ) ? p0 : ( ( (Object)largest ) != ( (Object)p1 ) && ( (Object)temp ) != ( (Object)p1 ) ? p1 : p2 ) );
 
-                        maxRow = (int)largest.Point.y + 1;
-                        minRow = (int)temp.Point.y + 1;
-                        midRow = (int)middle.Point.y + 1;
+                        maxRow = (int)largest.Point.y;
+                        minRow = (int)temp.Point.y;
+                        midRow = (int)middle.Point.y;
 
                         skipLow = 0; skipMid = 0;
 
@@ -670,14 +678,14 @@ namespace ca.talvetec.renderer.rasterizer
 
                                 offset = ( mHeight - 1 - row ) * mWidth;
                                 steps = row - minRow + skipLow;
-                                startX = (int)( temp.Point.x + dx0 * steps ) + 1;
+                                startX = (int)( temp.Point.x + dx0 * steps );
                                 zStart = temp.Point.z + dz0 * steps;
                                 uStart = temp.UV.x * mesh.Material.TextureScale.x + du0 * steps;
                                 vStart = temp.UV.y * mesh.Material.TextureScale.y + dv0 * steps;
 
                                 if( row < midRow )
                                 {
-                                    endX = (int)( temp.Point.x + dx1 * steps ) + 1;
+                                    endX = (int)( temp.Point.x + dx1 * steps );
                                     zEnd = temp.Point.z + dz1 * steps;
                                     uEnd = temp.UV.x * mesh.Material.TextureScale.x + du1 * steps;
                                     vEnd = temp.UV.y * mesh.Material.TextureScale.y + dv1 * steps;
@@ -685,13 +693,20 @@ namespace ca.talvetec.renderer.rasterizer
                                 else
                                 {
                                     steps = row - midRow + skipMid;
-                                    endX = (int)( middle.Point.x + dx2 * steps ) + 1;
+                                    endX = (int)( middle.Point.x + dx2 * steps );
                                     zEnd = middle.Point.z + dz2 * steps;
                                     uEnd = middle.UV.x * mesh.Material.TextureScale.x + du2 * steps;
                                     vEnd = middle.UV.y * mesh.Material.TextureScale.y + dv2 * steps;
                                 }
 
+                                // like maxRow, the right edge's column is not covered
+                                if( startX == endX )
+                                {
+                                    continue;
+                                }
+
                                 step = ( startX < endX ? 1 : -1 );
+                                if( step == 1 ) endX--; else startX--;
                                 zCur = zStart;
                                 uCur = uStart;
                                 vCur = vStart;
