@@ -50,5 +50,29 @@ namespace ca.talvetec.tests.renderer
             Assert.Equal(a.x, a.y, 12);
             Assert.NotEqual(a.x, Render(first, 0.6, 0.1).x, 6);
         }
+
+        [Fact]
+        public void IfsNodeDrawsItsFractalIntoTheRender()
+        {
+            ShaderIFS ifs = new ShaderIFS();
+            ifs.Transform = ca.talvetec.math.fractal.IFS.Linear;
+            ShaderTree tree = new ShaderTree();
+            TreeNode<ShaderTreeItem> root = new TreeNode<ShaderTreeItem>();
+            root.Item = ifs;
+            Image image = new Image();
+            image.Create(24, 24);
+            tree.SetTree(root, image);
+            image = tree.GetImage(24, 24, 0);
+
+            int set = 0;
+            for (int i = 0; i < 24 * 24; i++)
+            {
+                if (image.GetPixel(i % 24, i / 24) != 0)
+                {
+                    set++;
+                }
+            }
+            Assert.True(set > 100);
+        }
     }
 }

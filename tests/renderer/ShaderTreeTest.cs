@@ -47,6 +47,26 @@ namespace ca.talvetec.tests.renderer
                 Assert.Equal(unchecked((int)0xFF00007F), image.GetPixel(0, y));
             }
             Assert.Equal(unchecked((int)0xFFFF007F), image.GetPixel(16, 32));
+
+            // Blue 0.25 added over an image node of the disc with blue 0.25 takes two passes; the
+            // second reads the first pass's pixels, not its own, and starts without a fault.
+            for (int run = 0; run < 3; run++)
+            {
+                ShaderColour quarter = new ShaderColour();
+                quarter.Colour = new Point(0, 0, 0.25, 1);
+                TreeNode<ShaderTreeItem> root = new TreeNode<ShaderTreeItem>();
+                root.Item = quarter;
+                root.AddChild(new ShaderImage());
+                root.GetChild(0).AddChild(quarter);
+                root.GetChild(0).GetChild(0).AddChild(CreateTree().GetChild(0).Item);
+                done.Reset();
+                manager.Start(8, 8, 0, root);
+                Assert.True(done.Wait(10000));
+                for (int i = 0; i < 64; i++)
+                {
+                    Assert.Equal(126, manager.Image.GetRGBA(i % 8, i / 8)[2]);
+                }
+            }
         }
 
         [Fact]
@@ -83,9 +103,14 @@ namespace ca.talvetec.tests.renderer
             Assert.Equal(0.75, mixed.x, 6);
             Assert.Equal(0.6, mixed.y, 6);
 
+            // the mask leaves its input (a child's own colour) as it was
             blend.BlendFunction = ShaderBlend.MaskWhite;
-            Point masked = blend.Process(0, 0, new System.Collections.Generic.List<Point> { black, new Point(half) });
+            Point masked = blend.Process(0, 0, new System.Collections.Generic.List<Point> { black, half });
             Assert.Equal(1.0, masked.w, 6);
+            Assert.Equal(0.5, half.w, 6);
+
+            // colour balance keeps its input's alpha
+            Assert.Equal(0.5, new ShaderColourBalance().Process(0, 0, new System.Collections.Generic.List<Point> { half }).w, 6);
         }
 
         [Fact]

@@ -42,8 +42,8 @@ namespace ca.talvetec.renderer.shader.software
             mCurrentNode--;
 
             // At -1 every pass is done. Otherwise the pass at mCurrentNode + 1 has just finished:
-            // its image node is given the rendered image, and the next pass restarts from row 0 on
-            // the same Image.
+            // its image node is given a copy of the rendered image, and the next pass restarts from
+            // row 0 on the same Image with the same workers (Start may still be walking them).
             if(mCurrentNode == -1)
             {
                 if(mTree.GetTree().Item is shaders.ShaderImage)
@@ -58,12 +58,13 @@ namespace ca.talvetec.renderer.shader.software
             }
             else
             {
-                ((shaders.ShaderImage)mTreeNode[mCurrentNode + 1].Item).Image = Image;
+                Image rendered = new Image();
+                rendered.Create((int[])Image.ImageData.Clone(), Image.Width, Image.Height);
+                ((shaders.ShaderImage)mTreeNode[mCurrentNode + 1].Item).Image = rendered;
 
                 mScanline = 0;
                 mTree.SetTree(mTreeNode[mCurrentNode], Image);
 
-                Init(NumThread);
                 Start();
             }
         }

@@ -38,12 +38,12 @@ namespace ca.talvetec.renderer.shader.software.shaders
 
                     if (input.Count >= 2)
                     {
-                        result = input[1];
+                        result = new Point(input[1]);
                         result.w = avg;
                     }
                     else
                     {
-                        result = input[0];
+                        result = new Point(input[0]);
                         result.w = avg;
                     }
                     return result;

@@ -56,7 +56,7 @@ namespace ca.talvetec.renderer.shader.software.shaders {
 					hsl.y = Math.Min(Math.Max(hsl.y, 0.0), 1.0);
 				}
 
-				return Colour.HSL2RGB(hsl);
+				return Colour.HSL2RGB(hsl) + new Point(0, 0, 0, input[0].w);
 			}
 
 			// No input gives a default Point.

@@ -154,7 +154,7 @@ namespace ca.talvetec.renderer.shader.software.shaders
             }
 
             mPoint = point;
-            return new Point();
+            return base.Process(x, y, input);
         }
     }
 }
