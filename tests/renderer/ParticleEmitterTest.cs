@@ -14,6 +14,11 @@ namespace ca.talvetec.tests.renderer
             public List<Particle> Added = new List<Particle>();
             public List<Particle> Removed = new List<Particle>();
 
+            public int Alive
+            {
+                get { return mParticle.Count; }
+            }
+
             protected override void OnParticleAdded(Particle particle)
             {
                 Added.Add(particle);
@@ -26,7 +31,7 @@ namespace ca.talvetec.tests.renderer
         }
 
         [Fact]
-        public void EmitsMovesAndBouncesParticles()
+        public void EmitsMovesBouncesAndResetsParticles()
         {
             RecordingEmitter emitter = new RecordingEmitter();
             emitter.MaxParticles = 5;
@@ -59,6 +64,12 @@ namespace ca.talvetec.tests.renderer
 
             Assert.Equal(5, emitter.Removed.Count);
             Assert.Equal(0, emitter.GetNumParticle());
+
+            // Reset drops the live particles too, so the emitter refills to MaxParticles and no more.
+            emitter.Simulate(1);
+            emitter.Reset();
+            emitter.Simulate(1);
+            Assert.Equal(5, emitter.Alive);
         }
     }
 }

@@ -58,6 +58,7 @@ namespace ca.talvetec.renderer.particle
         {
             SimulationTime = 0;
             mNumParticle = 0;
+            mParticle.Clear();
         }
 
         public virtual void Simulate(double time)
