@@ -102,15 +102,22 @@ namespace ca.talvetec.tests.xna
                 image.Position.SetPoint(200, 10);
                 image.SetSize(40, 40);
 
+                // Frame 1 (lime) of a 16x8 sheet of 8x8 frames, stretched to 16x16.
+                XnaImage sheet = new XnaImage();
+                sheet.SetSprite(CreateStrip(device, 8, Color.Red, Color.Lime));
+                sheet.Sprite.SetFrame(1);
+                sheet.Position.SetPoint(250, 10);
+                sheet.SetSize(16, 16);
+
                 XnaProgress progress = new XnaProgress();
-                progress.SetSprite(CreateFill(device, 1, 8, Color.White));
+                progress.SetSprite(CreateFill(device, 4, 8, Color.White));
                 progress.Sprite.ShowFullFrame();
                 progress.Position.SetPoint(300, 10);
                 progress.SetSize(100, 8);
                 progress.SetValue(0.25);
 
                 XnaFrame frame = new XnaFrame();
-                frame.SetSprite(CreateStrip(device, 1, Color.Yellow, Color.Yellow, Color.Yellow, Color.Yellow, Color.Yellow, Color.Yellow, Color.Yellow, Color.Yellow));
+                frame.SetSprite(CreateStrip(device, 2, Color.Yellow, Color.Yellow, Color.Yellow, Color.Yellow, Color.Yellow, Color.Yellow, Color.Yellow, Color.Yellow));
                 frame.Position.SetPoint(420, 10);
                 frame.SetSize(40, 30);
 
@@ -133,12 +140,13 @@ namespace ca.talvetec.tests.xna
                 root.Children.Add(disabled);
                 root.Children.Add(label);
                 root.Children.Add(image);
+                root.Children.Add(sheet);
                 root.Children.Add(progress);
                 root.Children.Add(frame);
                 root.Children.Add(inner);
                 inner.Children.Add(nested);
                 inner.Children.Add(hidden);
-                foreach (UIElement element in new UIElement[] { root, button, disabled, label, image, progress, frame, inner, nested, hidden })
+                foreach (UIElement element in new UIElement[] { root, button, disabled, label, image, sheet, progress, frame, inner, nested, hidden })
                 {
                     ((IXnaControl)element).SetRenderer(batch);
                 }
@@ -154,11 +162,14 @@ namespace ca.talvetec.tests.xna
             Assert.Equal(Color.Gray, At(pixels, W, 45, 15));     // disabled button frame
             Assert.Equal(Color.White, At(pixels, W, 112, 12));   // second glyph of the label
             Assert.Equal(Color.Lime, At(pixels, W, 235, 45));    // image stretched to 40x40
+            Assert.Equal(Color.Lime, At(pixels, W, 263, 23));    // sheet frame stretched to 16x16
             Assert.Equal(Color.White, At(pixels, W, 320, 12));   // progress: first quarter
             Assert.Equal(0, At(pixels, W, 330, 12).A);           // ... and nothing after it
             Assert.Equal(Color.Yellow, At(pixels, W, 440, 10));  // frame: top edge
             Assert.Equal(Color.Yellow, At(pixels, W, 440, 39));  // frame: bottom edge
             Assert.Equal(0, At(pixels, W, 440, 25).A);           // frame: no centre fill
+            Assert.Equal(0, At(pixels, W, 465, 10).A);           // ... and no edge past its 40x30
+            Assert.Equal(0, At(pixels, W, 420, 45).A);
             Assert.Equal(Color.Blue, At(pixels, W, 515, 15));    // image in a nested panel
             Assert.Equal(0, At(pixels, W, 545, 15).A);           // hidden image
         }

@@ -56,7 +56,7 @@ namespace ca.talvetec.xna.controls
 
                 Sprite.SetFrame(Frame + 1);
                 Sprite.Position.X = xMiddle;
-                Sprite.Scale.X = xFill;
+                Sprite.Scale.X = xFill / frame.Width;
                 Sprite.Draw(mRenderer);
 
                 Sprite.SetFrame(Frame + 2);
@@ -69,7 +69,7 @@ namespace ca.talvetec.xna.controls
                     Sprite.SetFrame(Frame + 3);
                     Sprite.Position.X = x;
                     Sprite.Position.Y = yMiddle;
-                    Sprite.Scale.Y = yFill;
+                    Sprite.Scale.Y = yFill / frame.Height;
                     Sprite.Draw(mRenderer);
 
                     Sprite.SetFrame(Frame + 4);
@@ -85,7 +85,7 @@ namespace ca.talvetec.xna.controls
 
                 Sprite.SetFrame(Frame + 6);
                 Sprite.Position.X = xMiddle;
-                Sprite.Scale.X = xFill;
+                Sprite.Scale.X = xFill / frame.Width;
                 Sprite.Draw(mRenderer);
 
                 Sprite.SetFrame(Frame + 7);

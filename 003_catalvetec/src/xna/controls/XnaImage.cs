@@ -1,4 +1,5 @@
 using ca.talvetec.math;
+using ca.talvetec.resource;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Image = ca.talvetec.xna.ui.Image;
@@ -33,8 +34,9 @@ namespace ca.talvetec.xna.controls
 
                 if (Stretch && Size.x > 0 && Size.y > 0)
                 {
-                    Sprite.Scale.X = (float)Size.x / (float)Sprite.Texture.Width;
-                    Sprite.Scale.Y = (float)Size.y / (float)Sprite.Texture.Height;
+                    SpriteFrame frame = Sprite.GetFrame(Sprite.GetCurrentFrame());
+                    Sprite.Scale.X = (float)Size.x / (float)(frame != null ? frame.Width : Sprite.Texture.Width);
+                    Sprite.Scale.Y = (float)Size.y / (float)(frame != null ? frame.Height : Sprite.Texture.Height);
                 }
 
                 Sprite.Colour.A = (byte)(GetAbsoluteOpacity() * 255);

@@ -33,13 +33,13 @@ namespace ca.talvetec.xna.controls
 
             if (Sprite.Texture.Height > Sprite.Texture.Width)
             {
-                Sprite.Scale.X = (float)GetProgress() * (float)Size.x;
+                Sprite.Scale.X = (float)GetProgress() * (float)Size.x / (float)Sprite.Texture.Width;
                 Sprite.Scale.Y = ((float)Size.y / (float)Sprite.Texture.Height);
             }
             else
             {
                 Sprite.Scale.X = ((float)Size.x / (float)Sprite.Texture.Width);
-                Sprite.Scale.Y = (float)GetProgress() * (float)Size.y;
+                Sprite.Scale.Y = (float)GetProgress() * (float)Size.y / (float)Sprite.Texture.Height;
             }
 
             Sprite.Colour.A = (byte)(GetAbsoluteOpacity() * 255);
