@@ -93,5 +93,35 @@ namespace ca.talvetec.tests.xna
                 Assert.Equal(-10.0, collider.Check(Shot).Intersection.z, 6);
             }
         }
+
+        [Fact]
+        public void AnObjectGivesItsNearestFaceWithinTheSegment()
+        {
+            // Two faces of a cube at (0, 0, 5), the far one (z 4.5) first in index order.
+            XnaModel model = new XnaModel() { StrideSize = 3, Index = new short[] { 0, 1, 2, 3, 4, 5 } };
+            model.Vertex = new float[] { -1, -1, -0.5f, 2, -1, -0.5f, -1, 2, -0.5f, -1, -1, 0.5f, 2, -1, 0.5f, -1, 2, 0.5f };
+            model.ModelMatrix.Translate(0, 0, 5);
+            ObjectCollider collider = new ObjectCollider() { Model = model, Extents = new Point(0.5, 0.5, 0.5) };
+
+            CollisionOutput output = collider.Check(new CollisionInput() { PreviousPoint = new Point(0, 0, 10), CurrentPoint = new Point(0, 0, 0) });
+            Assert.Equal(5.5, output.Intersection.z, 6);
+            // Ending inside, before the far face.
+            Assert.Null(collider.Check(new CollisionInput() { PreviousPoint = new Point(0, 0, 5.2), CurrentPoint = new Point(0, 0, 5.0) }));
+        }
+
+        [Fact]
+        public void ASphereWithoutExtentsOnEitherSideIsNotHit()
+        {
+            SphereCollider sphere = new SphereCollider() { CurrentPoint = new Point(0, 0, 0) };
+            CollisionInput input = new CollisionInput() { CurrentPoint = new Point(0, 0, 1), Extents = new Point(1, 1, 1) };
+            Assert.Null(sphere.Check(input));
+            input.Extents = null;
+            Assert.Null(sphere.Check(input));
+
+            sphere.Extents = new Point(1, 1, 1);
+            Assert.Null(sphere.Check(input));
+            input.Extents = new Point(1, 1, 1);
+            Assert.NotNull(sphere.Check(input));
+        }
     }
 }

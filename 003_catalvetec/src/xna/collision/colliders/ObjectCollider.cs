@@ -27,6 +27,8 @@ namespace ca.talvetec.xna.collision.colliders
 				{
 					Point startPoint = input.PreviousPoint;
 					Point direction = (input.CurrentPoint-input.PreviousPoint).Normalize();
+					double nearest = input.CurrentPoint.Distance(input.PreviousPoint);
+					Point intersection;
 					
 					int maxLength = Model.Index.Length;
 					int i1 = 0;
@@ -47,11 +49,16 @@ namespace ca.talvetec.xna.collision.colliders
 						p2 *= modelMatrix;
 						p3 *= modelMatrix;
 						
-						if (Intersect.RayTriangle(startPoint, direction, p1, p2, p3, out output.Intersection) == true)
+						if (Intersect.RayTriangle(startPoint, direction, p1, p2, p3, out intersection) == true && intersection.Distance(startPoint) <= nearest)
 						{
-							return output;
+							nearest = intersection.Distance(startPoint);
+							output.Intersection = intersection;
 						}
 					}	
+					if (output.Intersection != null)
+					{
+						return output;
+					}
 				}
 			}
 			return null;

@@ -18,7 +18,7 @@ namespace ca.talvetec.xna.collision.colliders
             }
 
             // Check Sphere - AABB
-            if ( Extents != null )
+            if ( Extents != null && input.Extents != null )
             {
                 if ( Intersect.SphereAABB( input.CurrentPoint, input.Extents.x, CurrentPoint, Extents ) )
                 {
@@ -26,7 +26,7 @@ namespace ca.talvetec.xna.collision.colliders
                 }
             }
             // Check AABB - Sphear
-            else if ( input.Extents != null )
+            else if ( Extents != null && input.Extents != null )
             {
                 if ( Intersect.SphereAABB( CurrentPoint, Extents.x, input.CurrentPoint, input.Extents ) )
                 {
@@ -34,7 +34,7 @@ namespace ca.talvetec.xna.collision.colliders
                 }
             }
             // Check Sphere - Sphere
-            else if ( Intersect.SphereSphereSweep(
+            else if ( Extents != null && input.Extents != null && Intersect.SphereSphereSweep(
                 PreviousPoint,
                 CurrentPoint,
                 Extents.x,
