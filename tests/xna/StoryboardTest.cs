@@ -21,6 +21,19 @@ namespace ca.talvetec.tests.xna
             return track;
         }
 
+        private static void PlayToEnd(Storyboard storyboard)
+        {
+            storyboard.Play();
+            Stopwatch clock = Stopwatch.StartNew();
+            while (storyboard.IsPlaying && clock.Elapsed.TotalSeconds < 5)
+            {
+                Timer.SigTimer();
+                System.Threading.Thread.Sleep(5);
+            }
+
+            Assert.False(storyboard.IsPlaying);
+        }
+
         [Fact]
         public void AStoryboardAnimatesAnElementAndAModel()
         {
@@ -47,15 +60,7 @@ namespace ca.talvetec.tests.xna
             storyboard.Animation.Add(PointTrack(turn, new Point(0, 0, 0), new Point(0, 90, 0)));
             storyboard.Animation.Add(PointTrack(scale, new Point(1, 1, 1), new Point(2, 2, 2)));
 
-            storyboard.Play();
-            Stopwatch clock = Stopwatch.StartNew();
-            while (storyboard.IsPlaying && clock.Elapsed.TotalSeconds < 5)
-            {
-                Timer.SigTimer();
-                System.Threading.Thread.Sleep(5);
-            }
-
-            Assert.False(storyboard.IsPlaying);
+            PlayToEnd(storyboard);
             Assert.Equal(100, element.Position.x, 6);
             Assert.Equal(50, element.Position.y, 6);
             Assert.Equal(40, element.Size.x, 6);
@@ -69,6 +74,22 @@ namespace ca.talvetec.tests.xna
             Assert.Equal(0.0f, world.Right.X, 4);            // x turned onto the z axis
             Assert.Equal(2.0f, Math.Abs(world.Right.Z), 4);
             Assert.Equal(90.0, model.ModelMatrix.GetRotation().y, 6);
+        }
+
+        [Fact]
+        public void AMissingValueKeepsTheCurrentOneOnEveryPlay()
+        {
+            Image element = new Image();
+            element.Position.SetPoint(0, 20);
+            XnaKeyframe position = new XnaKeyframe() { Element = element, Property = XnaKeyframe.TargetProperty.Position };
+            XnaStoryboard storyboard = new XnaStoryboard();
+            storyboard.Animation.Add(PointTrack(position, new Point(double.NaN, double.NaN), new Point(110, double.NaN)));
+
+            PlayToEnd(storyboard);
+            element.Position.SetPoint(50, 60);
+            PlayToEnd(storyboard);
+            Assert.Equal(110, element.Position.x, 6);
+            Assert.Equal(60, element.Position.y, 6);
         }
     }
 }

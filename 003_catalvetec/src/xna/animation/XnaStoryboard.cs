@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using ca.talvetec.animation;
+using ca.talvetec.math;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace ca.talvetec.xna.animation
@@ -12,7 +13,9 @@ namespace ca.talvetec.xna.animation
             {
                 if(keyframe[i] is XnaKeyframeDouble)
                 {
-                    XnaKeyframeDouble xnaKeyframe = (XnaKeyframeDouble)keyframe[i];
+                    // A copy, so the fallback below is not written into the storyboard's own keyframe
+                    XnaKeyframeDouble source = (XnaKeyframeDouble)keyframe[i];
+                    XnaKeyframeDouble xnaKeyframe = new XnaKeyframeDouble() { Value = source.Value, XnaKeyframe = source.XnaKeyframe, OriginatingValue = source.OriginatingValue };
                     // Fall back to the originating value if NaN
                     if(double.IsNaN(xnaKeyframe.Value))
                     {
@@ -41,7 +44,9 @@ namespace ca.talvetec.xna.animation
                 }
                 else if(keyframe[i] is XnaKeyframePoint)
                 {
-                    XnaKeyframePoint xnaKeyframe = (XnaKeyframePoint)keyframe[i];
+                    // A copy, so the fallback below is not written into the storyboard's own keyframe
+                    XnaKeyframePoint source = (XnaKeyframePoint)keyframe[i];
+                    XnaKeyframePoint xnaKeyframe = new XnaKeyframePoint() { Point = new Point(source.Point), XnaKeyframe = source.XnaKeyframe, OriginatingPoint = source.OriginatingPoint };
                     // Fall back to the originating point if NaN
                     if(double.IsNaN(xnaKeyframe.Point.x))
                     {
