@@ -10,6 +10,7 @@ namespace ca.talvetec.tests.framework
     using ca.talvetec.xna.animation;
     using ca.talvetec.xna.collision;
     using ca.talvetec.xna.particle;
+    using ca.talvetec.xna.sound;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Audio;
     using Microsoft.Xna.Framework.Graphics;
@@ -100,6 +101,14 @@ namespace ca.talvetec.tests.framework
                 Assert.IsAssignableFrom<Texture2D>(sceneResource.GetValue("TexWhite"));
                 Assert.Null(sceneResource.GetValue("TexShared"));
                 Assert.IsType<SoundEffect>(sceneResource.GetValue("SndClick"));
+                XnaSound click = new XnaSound((SoundEffect)sceneResource.GetValue("SndClick"));
+                XnaSound.SetMaxInstance(2);
+                XnaSound first = click.CreateInstance(), second = click.CreateInstance();
+                Assert.NotNull(second);
+                Assert.Null(click.CreateInstance());
+                first.Dispose();
+                second.Dispose();
+                XnaSound.SetMaxInstance(16);
                 Assert.True(Assert.IsType<XnaMedia>(sceneResource.GetValue("Music")).Loop);
                 Assert.IsType<BasicEffect>(sceneResource.GetValue("EffPlain"));
                 DualTextureEffect dual = Assert.IsType<DualTextureEffect>(sceneResource.GetValue("EffDual"));

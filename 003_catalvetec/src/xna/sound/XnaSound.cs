@@ -113,7 +113,7 @@ namespace ca.talvetec.xna.sound
 
         public XnaSound CreateInstance()
         {
-            if ( mSound != null && mNumInstance + 1 < mMaxInstance )
+            if ( mSound != null && mNumInstance < mMaxInstance )
             {
                 mNumInstance++;
                 return new XnaSound( mSound.CreateInstance() );
