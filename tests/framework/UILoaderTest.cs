@@ -46,7 +46,7 @@ namespace ca.talvetec.tests.framework
                     "<label name=\"LblExt\" font=\"FontDefault\" text=\"x\" w=\"10\" h=\"10\"/></panel>");
                 string ui = data.Text("ui.xml",
                     "<ui name=\"Root\" w=\"800\" h=\"480\">" +
-                    "<image name=\"ImgBack\" sprite=\"SpriteRed\" x=\"10\" y=\"10\" w=\"20\" h=\"20\"/>" +
+                    "<image name=\"ImgBack\" sprite=\"SpriteRed\" angle=\"0.25\" x=\"10\" y=\"10\" w=\"20\" h=\"20\"/>" +
                     "<label name=\"LblTitle\" font=\"FontDefault\" text=\"Hi\\nthere\" ha=\"1\" va=\"2\" w=\"100\" h=\"20\"/>" +
                     "<button name=\"BtnPlay\" sprite=\"SpriteButton\" font=\"FontDefault\" text=\"Play\" x=\"100\" y=\"100\" w=\"80\" h=\"20\"/>" +
                     "<panel name=\"PanelOptions\" x=\"200\" y=\"50\" w=\"300\" h=\"200\" a=\"0\">" +
@@ -58,6 +58,7 @@ namespace ca.talvetec.tests.framework
                     "<storyboard name=\"ShowOptions\">" +
                     "<keyframes target=\"PanelOptions\" property=\"alpha\"><keyframeDouble time=\"0\" value=\"0\"/><keyframeDouble time=\"0.05\" value=\"1\"/></keyframes>" +
                     "<keyframes target=\"BtnPlay\" property=\"position\"><keyframePoint time=\"0\" x=\"100\" y=\"100\"/><keyframePoint time=\"0.05\" x=\"150\" y=\"120\"/></keyframes>" +
+                    "<keyframes target=\"BtnPlay\" property=\"rotation\"><keyframePoint time=\"0\" z=\"0\"/><keyframePoint time=\"0.05\" z=\"90\"/></keyframes>" +
                     "</storyboard>" +
                     "<storyboardGroup name=\"Panels\"><storyboard name=\"HideOptions\">" +
                     "<keyframes target=\"PanelOptions\" property=\"alpha\"><keyframeDouble time=\"0\" value=\"1\"/><keyframeDouble time=\"0.05\" value=\"0\"/></keyframes>" +
@@ -74,7 +75,7 @@ namespace ca.talvetec.tests.framework
                     new ResourceLoaderWorker(resources, scene, app).LoadSynchronous();
                     worker = new UILoaderWorker(ui, new SpriteBatch(mFixture.GraphicsDevice), scene, app, storyboards);
                     worker.OnLoaded += panel => content = panel;
-                    worker.OnUnknown = node => new XnaLabel();
+                    worker.OnUnknown = node => new Label();
                     worker.Start();
                 });
                 for (int frame = 0; frame < 10 && content == null; frame++)
@@ -86,6 +87,7 @@ namespace ca.talvetec.tests.framework
                 Assert.Equal("Root", content.Name);
                 XnaImage image = Assert.IsType<XnaImage>(content.FindChild("ImgBack"));
                 Assert.Same(scene.GetValue("TexRed"), image.Sprite.Texture);
+                Assert.Equal(0.25, image.Rotation.z, 6);
                 XnaLabel title = Assert.IsType<XnaLabel>(content.FindChild("LblTitle"));
                 Assert.Equal("Hi\nthere", title.Text);
                 Assert.Equal(1, title.Font.TextHorizontalAlignment);
@@ -98,7 +100,7 @@ namespace ca.talvetec.tests.framework
                 Assert.Equal(2, options.Children.Count);
                 Assert.Same(options.Children[0], Assert.IsType<XnaFrame>(content.FindChild("FrmBox")));
                 Assert.Equal(0.5, Assert.IsType<XnaProgress>(content.FindChild("Bar")).GetProgress(), 6);
-                Assert.Equal(3.0, Assert.IsType<XnaLabel>(content.FindChild("Custom")).Size.x);
+                Assert.Equal(3.0, Assert.IsType<Label>(content.FindChild("Custom")).Size.x);
                 Assert.IsType<XnaLabel>(Assert.IsType<XnaPanel>(content.FindChild("PanelExt")).FindChild("LblExt"));
                 Assert.NotNull(storyboards.GetStoryboard("HideOptions"));
 
@@ -111,6 +113,7 @@ namespace ca.talvetec.tests.framework
                 Assert.Equal(1.0, options.Opacity, 6);
                 Assert.Equal(150.0, play.Position.x, 6);
                 Assert.Equal(120.0, play.Position.y, 6);
+                Assert.Equal(System.Math.PI / 2, play.Rotation.z, 6);
 
                 Color[] pixels = mFixture.Render(800, 480, device => content.Draw());
                 Assert.Equal(Color.Red, pixels[15 * 800 + 15]);

@@ -58,7 +58,7 @@ namespace ca.talvetec.ui
                 XmlItem angle = node.GetAttribute("angle");
                 if (angle != null)
                 {
-                    img.Sprite.Rotation = (float)angle.ValueDouble;
+                    img.Rotation.z = angle.ValueDouble;
                 }
                 return img;
             }

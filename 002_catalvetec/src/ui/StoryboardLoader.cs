@@ -134,6 +134,16 @@ namespace ca.talvetec.ui
                                     kf.Point.y = double.NaN;
                                 }
 
+                                item = keyframe_node.GetAttribute("z");
+                                if ( item != null )
+                                {
+                                    kf.Point.z = item.ValueDouble;
+                                }
+                                else
+                                {
+                                    kf.Point.z = double.NaN;
+                                }
+
                                 animation.Add(kf);
                             }
                         }

@@ -150,7 +150,7 @@ namespace ca.talvetec.ui
 
                 if (element != null)
                 {
-                    ((IXnaControl)element).SetRenderer(mSpriteBatch);
+                    if (element is IXnaControl) { ((IXnaControl)element).SetRenderer(mSpriteBatch); }
 					element.Name = child.GetAttributeValue("name");
 	                element.Position.x = child.GetAttributeValueDouble("x");
 					element.Position.y = child.GetAttributeValueDouble("y");
