@@ -9,7 +9,9 @@ namespace ca.talvetec.tests.framework
     using ca.talvetec.io.storage;
     using ca.talvetec.mvc;
     using ca.talvetec.mvc.events.config;
+    using ca.talvetec.mvc.events.device;
     using ca.talvetec.mvc.model;
+    using Microsoft.Xna.Framework;
     using Xunit;
 
     [Collection("Graphics")]
@@ -57,6 +59,20 @@ namespace ca.talvetec.tests.framework
                 }
                 Assert.Equal("Bonjour", locale.GetValue("greeting"));
                 AppModel.Instance.SupportedLocale.Clear();
+            }
+        }
+
+        [Fact]
+        public void PortraitOrLandscapeSupportsBoth()
+        {
+            using (new FrameworkData(mFixture))
+            {
+                new App();
+                DisplayOrientation before = mFixture.Graphics.SupportedOrientations;
+                mFixture.Invoke(() => new SupportedDeviceOrientationEvent(SupportedDeviceOrientationEvent.SupportedOrientation.PortraitOrLandscape).Dispatch());
+                DisplayOrientation both = mFixture.Graphics.SupportedOrientations;
+                mFixture.Invoke(() => { mFixture.Graphics.SupportedOrientations = before; mFixture.Graphics.ApplyChanges(); });
+                Assert.Equal(DisplayOrientation.Portrait | DisplayOrientation.LandscapeLeft, both);
             }
         }
 

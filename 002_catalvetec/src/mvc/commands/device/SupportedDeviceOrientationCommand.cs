@@ -25,7 +25,7 @@ namespace ca.talvetec.mvc.commands.device
 				}
                 else
 				{
-                    g.SupportedOrientations = DisplayOrientation.Portrait;
+                    g.SupportedOrientations = DisplayOrientation.Portrait | DisplayOrientation.LandscapeLeft;
 				}
 
 				g.ApplyChanges();
