@@ -9,6 +9,7 @@ namespace ca.talvetec.tests.framework
     using ca.talvetec.mvc.model;
     using ca.talvetec.scene;
     using ca.talvetec.xna.controls;
+    using ca.talvetec.xna.ui;
     using Xunit;
 
     [Collection("Graphics")]
@@ -32,6 +33,11 @@ namespace ca.talvetec.tests.framework
             public override bool CanNavigateBack()
             {
                 return CanGoBack;
+            }
+
+            protected override UIElement OnUnknownUI(ca.talvetec.xml.XmlNode node)
+            {
+                return new Label();
             }
         }
 
@@ -144,6 +150,48 @@ namespace ca.talvetec.tests.framework
                 new ExitEvent().Dispatch();
                 ExitCommand.ExitDelegate = null;
                 Assert.Equal(1, exits);
+            }
+        }
+
+        [Fact]
+        public void AUIOnlySceneLoadsAndTakesKeysWhileALeftSceneStopsLoading()
+        {
+            using (FrameworkData data = new FrameworkData(mFixture))
+            {
+                string white = data.Png("white.png", 2, 2, Microsoft.Xna.Framework.Color.White);
+                string resources = data.Text("resources.xml", "<resources><texture name=\"TexMenu\" file=\"" + white + "\"/></resources>");
+                LoadingScene loading = new LoadingScene(resources);
+                TestScene menu = new TestScene("menu", resources, null);
+                TestScene name = new TestScene("name", null, data.Text("name.xml", "<ui><field name=\"LblName\" w=\"100\" h=\"20\"/></ui>"));
+                App app = null;
+
+                // The loading scene is left at once, before it has loaded.
+                mFixture.Invoke(() =>
+                {
+                    app = new App();
+                    app.Add(loading);
+                    app.Add(menu);
+                    app.Add(name);
+                    new LoadSceneEvent("menu").Dispatch();
+                    new NavigateToEvent("name").Dispatch();
+                });
+                for (int frame = 0; frame < 6; frame++)
+                {
+                    mFixture.Invoke(() => app.Update());
+                }
+                Assert.Same(name, app.CurrentScene);
+                Assert.Equal(0, menu.LoadedItems);
+
+                Label label = Assert.IsType<Label>(name.Content.FindChild("LblName"));
+                Microsoft.Xna.Framework.Rectangle bounds = mFixture.Invoke(() => mFixture.Window.ClientBounds);
+                mFixture.Invoke(() => name.Content.MouseLeftButtonDown(new ca.talvetec.math.Point(5, 5)));
+                System.Diagnostics.Process.Start("xdotool", $"mousemove {bounds.X + 5} {bounds.Y + 5} keydown a").WaitForExit();
+                for (int frame = 0; frame < 50 && label.Text == null; frame++)
+                {
+                    mFixture.Invoke(() => app.Update());
+                }
+                System.Diagnostics.Process.Start("xdotool", "keyup a").WaitForExit();
+                Assert.Equal("A", label.Text);
             }
         }
     }

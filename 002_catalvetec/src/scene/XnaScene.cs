@@ -35,6 +35,11 @@ namespace ca.talvetec.scene
 			mResourceLoaderWorker.OnItemLoaded -= OnItemLoaded;
 			mResourceLoaderWorker = null;
 			
+			LoadUI();
+		}
+		
+		private void LoadUI()
+		{
 			if (mUIPath != null)
 			{
 				mUILoaderWorker = new UILoaderWorker(mUIPath, new SpriteBatch(AppModel.Instance.Interface.Graphics.GraphicsDevice), mResource, AppModel.Instance.Resource, mStoryboard);
@@ -102,6 +107,8 @@ namespace ca.talvetec.scene
 				
 				mKeyboard = new XnaKeyboard();
 				mKeyboard.OnKeyboardInput += OnKeyboardInput;
+				mKeyboard.OnKeyDown += OnKeyDown;
+				mKeyboard.OnKeyUp += OnKeyUp;
 				
 				if (mResourcePath != null)
 				{
@@ -114,7 +121,7 @@ namespace ca.talvetec.scene
 				}
 				else
 				{
-					OnLoadComplete();
+					LoadUI();
 				}
 			}
 			base.Start();
@@ -122,7 +129,7 @@ namespace ca.talvetec.scene
 		
 		public override void End()
 		{
-			if (mIsLoaded)
+			if (mIsLoaded || mResourceLoaderWorker != null || mUILoaderWorker != null)
 			{
 				if (mResourceLoaderWorker != null)
 				{
@@ -147,6 +154,8 @@ namespace ca.talvetec.scene
 				mTouch = null;
 				
 				mKeyboard.OnKeyboardInput -= OnKeyboardInput;
+				mKeyboard.OnKeyDown -= OnKeyDown;
+				mKeyboard.OnKeyUp -= OnKeyUp;
 				mKeyboard = null;
 				
 				mRenderState = null;
@@ -169,6 +178,7 @@ namespace ca.talvetec.scene
 		public override void Update()
 		{
 			base.Update();
+			mKeyboard.Update();
 			mTouch.Update();
 		}
 		
