@@ -95,6 +95,9 @@ namespace ca.talvetec.tests.game
                 Assert.True(Count(screen, (r, g, b) => r > 200 && g > 170 && b < 100, 396, 252, 400, 254, 404, 256) >= 2);
                 Assert.True(Count(screen, (r, g, b) => b > 200 && b > r + 60, 380, 150, 400, 150, 420, 150) >= 2);
 
+                game.Click("BtnMenu", "game");          // its question keeps the bow as Back's does,
+                game.DrawBow(150);                      // so this full draw does not shoot,
+                game.Back();                            // and one Back hides it
                 game.DrawBow(30);                       // a weak draw lets the arrow down: no shot
                 Thread.Sleep(1000);
                 Shoot(game);                            // straight at the target

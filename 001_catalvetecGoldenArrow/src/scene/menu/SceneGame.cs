@@ -122,6 +122,7 @@ namespace ca.talvetec.GoldenArrow.scene.menu
         private void OnBtnMenuClicked(object sender)
         {
             PlayStoryboard("StoryShowMenuPanel");
+            mShowExit = true;
             if (GoldenArrowModel.Instance.Options.SoundEnabled && mSndButton != null) mSndButton.Play();
         }
         
