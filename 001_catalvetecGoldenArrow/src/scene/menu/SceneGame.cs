@@ -756,6 +756,7 @@ namespace ca.talvetec.GoldenArrow.scene.menu
 
             mHasBowControl = false;
             mShowExit = false;
+            mCameraFollowScale = 0;
             mLookID = -1;
             mBowID = -1;
 
