@@ -147,17 +147,28 @@ namespace ca.talvetec.tests.game
                 Shoot(game);
                 game.Click("BtnNextLevel", "game");
 
-                // Level 2: one arrow into the ground counts as a miss only if its note was dismissed.
+                // Level 2 (its arrows count only if its note was dismissed): the first straight shot
+                // scores as the second (LblScore1 and LblScore2 show the same white pixels), and an
+                // arrow over the range counts as a miss.
                 DismissNote(game);
-                game.Drag(0, 100);
+                Shoot(game);
+                game.Click("BtnNextShot", "game");
+                Shoot(game);
+                StbImageSharp.ImageResult screen = game.Screenshot();
+                Func<int, string> score = y => string.Concat(Enumerable.Range(0, 1000).Select(
+                    i => screen.Data[((y + i / 50) * screen.Width + 720 + i % 50) * 3] > 200 ? '1' : '0'));
+                Assert.Contains("1", score(160));
+                Assert.Equal(score(160), score(190));
+                game.Click("BtnNextShot", "game");
+                game.Drag(0, -100);                     // look 25 degrees up
                 Shoot(game);
 
                 LeaveForMenuAndExit(game);
                 XDocument userData = game.UserData();
-                Assert.Equal(3, Saved(userData, "Player", "TotalHits"));
+                Assert.Equal(5, Saved(userData, "Player", "TotalHits"));
                 Assert.Equal(1, Saved(userData, "Player", "TotalMisses"));
+                Assert.Equal(1, Saved(userData, "ChallengeStats", "TotalMisses"));
                 Assert.InRange(BestEasyScore(userData, 1), 5, 10);
-                Assert.Equal(0, BestEasyScore(userData, 2));
             }
         }
     }

@@ -945,6 +945,8 @@ namespace ca.talvetec.GoldenArrow.scene.menu
                 if (!mOvershoot && (Math.Abs(newPosition.x) > mOvershootRegion.x || Math.Abs(newPosition.y) > mOvershootRegion.y || Math.Abs(newPosition.z) > mOvershootRegion.z))
                 {
                     mOvershoot = true;
+                    GoldenArrowModel.Instance.ChallengeStats.TotalMisses += 1;
+                    GoldenArrowModel.Instance.Player.TotalMisses += 1;
                     GoldenArrowModel.Instance.Level.Score.Add(0);
                     UpdateUI();
                     PlayStoryboard("ShowOvershoot");
