@@ -122,6 +122,7 @@ namespace ca.talvetec.GoldenArrow.scene.menu
         private void OnBtnMenuClicked(object sender)
         {
             PlayStoryboard("StoryShowMenuPanel");
+            mShowExit = true;
             if (GoldenArrowModel.Instance.Options.SoundEnabled && mSndButton != null) mSndButton.Play();
         }
         
@@ -755,6 +756,7 @@ namespace ca.talvetec.GoldenArrow.scene.menu
 
             mHasBowControl = false;
             mShowExit = false;
+            mCameraFollowScale = 0;
             mLookID = -1;
             mBowID = -1;
 
@@ -943,6 +945,8 @@ namespace ca.talvetec.GoldenArrow.scene.menu
                 if (!mOvershoot && (Math.Abs(newPosition.x) > mOvershootRegion.x || Math.Abs(newPosition.y) > mOvershootRegion.y || Math.Abs(newPosition.z) > mOvershootRegion.z))
                 {
                     mOvershoot = true;
+                    GoldenArrowModel.Instance.ChallengeStats.TotalMisses += 1;
+                    GoldenArrowModel.Instance.Player.TotalMisses += 1;
                     GoldenArrowModel.Instance.Level.Score.Add(0);
                     UpdateUI();
                     PlayStoryboard("ShowOvershoot");
