@@ -2,6 +2,7 @@ namespace ca.talvetec.tests.xna
 {
     using System.Collections.Generic;
     using System.Diagnostics;
+    using System.Threading;
     using ca.talvetec.xna.io;
     using Microsoft.Xna.Framework;
     using Xunit;
@@ -35,6 +36,7 @@ namespace ca.talvetec.tests.xna
         private List<XnaTouchPoint> Step(XnaTouch touch, string xdotool, out bool ended)
         {
             if (xdotool != null) XDoTool(xdotool);
+            Thread.Sleep(100); // the X server may not have taken the pointer change when xdotool returns
             mFixture.Invoke(() => { });
             mFixture.Invoke(() => { });
 
