@@ -10,15 +10,20 @@ namespace ca.talvetec.tests.renderer
 
     public class NoiseShaderTest
     {
-        private static Point Render(ShaderTreeItem item, double x, double y)
+        private static ShaderTree Tree(ShaderTreeItem item, int size)
         {
             ShaderTree tree = new ShaderTree();
             TreeNode<ShaderTreeItem> root = new TreeNode<ShaderTreeItem>();
             root.Item = item;
             Image image = new Image();
-            image.Create(16, 16);
+            image.Create(size, size);
             tree.SetTree(root, image);
-            return tree.GetValue(x, y);
+            return tree;
+        }
+
+        private static Point Render(ShaderTreeItem item, double x, double y)
+        {
+            return Tree(item, 16).GetValue(x, y);
         }
 
         [Fact]
@@ -56,13 +61,7 @@ namespace ca.talvetec.tests.renderer
         {
             ShaderIFS ifs = new ShaderIFS();
             ifs.Transform = ca.talvetec.math.fractal.IFS.Linear;
-            ShaderTree tree = new ShaderTree();
-            TreeNode<ShaderTreeItem> root = new TreeNode<ShaderTreeItem>();
-            root.Item = ifs;
-            Image image = new Image();
-            image.Create(24, 24);
-            tree.SetTree(root, image);
-            image = tree.GetImage(24, 24, 0);
+            Image image = Tree(ifs, 24).GetImage(24, 24, 0);
 
             int set = 0;
             for (int i = 0; i < 24 * 24; i++)

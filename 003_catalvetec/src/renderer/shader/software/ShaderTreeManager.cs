@@ -59,7 +59,8 @@ namespace ca.talvetec.renderer.shader.software
             else
             {
                 Image rendered = new Image();
-                rendered.Create((int[])Image.ImageData.Clone(), Image.Width, Image.Height);
+                rendered.Create(Image.Width, Image.Height);
+                rendered.Copy(Image);
                 ((shaders.ShaderImage)mTreeNode[mCurrentNode + 1].Item).Image = rendered;
 
                 mScanline = 0;
