@@ -73,7 +73,8 @@ namespace ca.talvetec.view.controls
 		/// e.g. 'A' is looked up by the name "A", then by "65". Codes with no frame get a dummy
 		/// with X of -1 sized like the original first frame, which Update skips drawing but still
 		/// advances past. Sprites that already have 256 or more frames are left as they are. If the
-		/// first frame is null, missing codes stay null.
+		/// first frame is null, missing codes stay null. The text is then drawn again, since it may
+		/// have been set before the sprite was ready.
 		/// </summary>
 		private void OnSpriteLoaded( object sender )
 		{
@@ -105,6 +106,7 @@ namespace ca.talvetec.view.controls
 				}
 				sprite.Frame = newFrame;
 			}
+			Update();
 		}
 
 		/// <summary>
@@ -201,7 +203,7 @@ namespace ca.talvetec.view.controls
 		public string Text
 		{
 			set{SetValue( TextProperty, value );}
-			get{return (string)GetValue( TextProperty );}
+			get{return Convert.ToString( GetValue( TextProperty ) );}
 		}
 		/// <summary>
 		/// Character kern of the bitmap font (how far to leave between each character)
@@ -485,6 +487,7 @@ namespace ca.talvetec.view.controls
 
 				double kern = Kern;
 				double lead = Lead;
+				Point fontScale = FontScale;
 				double x = startX;
 				double y = startY;
 				//create font area
@@ -602,17 +605,18 @@ namespace ca.talvetec.view.controls
 							canvas.SetValue( Canvas.LeftProperty, x );
 							canvas.SetValue( Canvas.TopProperty, y );
 							canvas.Background = mSprite.GetBrush( charCode );
+							canvas.RenderTransform = new System.Windows.Media.ScaleTransform() { ScaleX = fontScale.X, ScaleY = fontScale.Y };
 							Children.Add( canvas );
 						}
-						// The extent is tracked from unscaled frame sizes at the current position
+						// The extent is tracked from scaled frame sizes at the current position
 						// and becomes the control's Width and Height.
-						if( x + frame.Width > calcWidth )
+						if( x + frame.Width * fontScale.X > calcWidth )
 						{
-							calcWidth = x + frame.Width;
+							calcWidth = x + frame.Width * fontScale.X;
 						}
-						if( y + frame.Height > calcHeight )
+						if( y + frame.Height * fontScale.Y > calcHeight )
 						{
-							calcHeight = y + frame.Height;
+							calcHeight = y + frame.Height * fontScale.Y;
 						}
 						
 						// Advances by the scaled glyph width, or the mask glyph's width, plus
