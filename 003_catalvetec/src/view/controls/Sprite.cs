@@ -61,6 +61,7 @@ namespace ca.talvetec.view.controls
                 sprite.Stop();
                 sprite.mFrame.Clear();
                 sprite.mAnimation.Clear();
+                sprite.mCurrentAnimation = null;
                 StreamLoader loader = new StreamLoader();
                 loader.OnComplete += sprite.OnXmlCompleted;
                 loader.Load(source);
@@ -80,6 +81,8 @@ namespace ca.talvetec.view.controls
                 }
                 sprite.mFrame = newSprite.mFrame;
                 sprite.mAnimation = newSprite.mAnimation;
+                sprite.mCurrentAnimation = null;
+                sprite.mCurrentFrame = 0;
                 sprite.FrameRate = newSprite.FrameRate;
                 sprite.Loop = newSprite.Loop;
                 sprite.HorizontalAlignment = newSprite.HorizontalAlignment;
@@ -258,6 +261,7 @@ namespace ca.talvetec.view.controls
 			Sprite sprite = sender as Sprite;
 			object obj = e.NewValue;
 			sprite.mCurrentAnimation = null;
+			sprite.mCurrentFrame = 0;
 			if (obj is string)
 			{
 				for (int i = 0; i < sprite.mAnimation.Count; i++)

@@ -83,6 +83,10 @@ namespace ca.talvetec.view.controls
 
         private void OnSpriteLoad(object sender)
         {
+            // The name is set again (through null, as an equal value raises no change) so that the
+            // sprite looks it up among the animations just loaded.
+            mSprite.CurrentAnimation = null;
+            mSprite.CurrentAnimation = Animation;
             mSprite.SetFrame(0);
         }
 
