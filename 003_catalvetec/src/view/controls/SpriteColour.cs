@@ -3,7 +3,8 @@
  * held in a dependency property. Setting the property runs the static change callback. The first
  * time, the callback saves the brush's original bitmap. Each time, it builds a new tinted bitmap
  * from that saved copy and puts it in the brush. The constructor hooks the sprite's load event,
- * and the load handler assigns the current colour back to the property.
+ * and the load handler drops the saved bitmap and runs the callback again with the current colour
+ * (assigning the property its own value would raise no change).
  */
 using System.Windows;
 using System.Windows.Media;
@@ -15,10 +16,10 @@ namespace ca.talvetec.view.controls
     public class SpriteColour : Sprite
     {
         #region Variables
-        public static readonly DependencyProperty ColourProperty = DependencyProperty.Register("Colour", typeof(Color), typeof(SpriteColour), new PropertyMetadata(OnColourChange));
+        public static readonly DependencyProperty ColourProperty = DependencyProperty.Register("Colour", typeof(Color), typeof(SpriteColour), new PropertyMetadata(Colors.White, OnColourChange));
 
         /// <summary>
-        /// Untinted image, taken on the first recolour and never replaced. Each new colour is
+        /// Untinted image, taken on the first recolour after each load. Each new colour is
         /// applied to this original rather than to the previous tint.
         /// </summary>
         private BitmapSource mBackup;
@@ -26,7 +27,8 @@ namespace ca.talvetec.view.controls
 
         void OnSpriteLoaded(object sender)
         {
-            Colour = Colour;
+            mBackup = null;
+            OnColourChange(this, default(DependencyPropertyChangedEventArgs));
         }
 
         public Color Colour
@@ -48,7 +50,7 @@ namespace ca.talvetec.view.controls
         public static void OnColourChange(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             SpriteColour sprite = (SpriteColour)sender;
-            Color color = (Color)e.NewValue;
+            Color color = sprite.Colour;
 
             if (sprite.Background != null)
             {
