@@ -210,6 +210,7 @@ namespace ca.talvetec.view.controls
                 if (this.Orientation == LayoutOrientation.Vertical)
                 {
                     curLineY += item.ActualHeight + itemPadding.Bottom;
+                    startIndex = index + 1;
                 }
                 else
                 {

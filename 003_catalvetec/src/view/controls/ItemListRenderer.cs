@@ -424,8 +424,8 @@ namespace ca.talvetec.view.controls
 			// remove all our labels.
 			ItemsSource = null;
 			// Clearing ItemsSource above already ran ItemsSourceChanged, which removes the
-			// elements and unsubscribes. mItemSource still holds the last non-null source, so the
-			// unsubscribe below targets that same collection.
+			// elements, unsubscribes and clears mItemSource, so the unsubscribe below finds
+			// nothing left to do.
 			SelectedItem = null;
 			if (mItemSource != null && mItemSource is System.Collections.Specialized.INotifyCollectionChanged)
 			{
@@ -444,8 +444,8 @@ namespace ca.talvetec.view.controls
 		private static void ItemsSourceChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
 			// Steps run in a fixed order: clear old elements and selection, unsubscribe from the
-			// previous source, build from the new source, subscribe, then lay out. mItemSource is
-			// replaced only when the new value is not null.
+			// previous source, build from the new source, subscribe, then lay out. mItemSource
+			// takes the new value, null included.
 			ItemListRenderer render = (ItemListRenderer)sender;
 
 			// A new item source was assigned!
@@ -464,10 +464,10 @@ namespace ca.talvetec.view.controls
 				((System.Collections.Specialized.INotifyCollectionChanged)render.mItemSource).CollectionChanged -= render.OnCollectionChanged;
 			}
 			// Set new item source
+			render.mItemSource =(System.Collections.IEnumerable)e.NewValue;
 			if (e.NewValue != null)
 			{
 				IDataFilter filter = render.ItemsSourceFilter;
-				render.mItemSource =(System.Collections.IEnumerable)e.NewValue;
 				// index counts only items that pass the filter, so StartIndex skips filtered
 				// positions. Example: source a,b,c,d,e,f, filter excludes c, StartIndex 2,
 				// ItemCount 3: passing items a,b,d,e,f get indexes 0 to 4, elements are made for

@@ -2,9 +2,10 @@
  * Wraps a MediaElement in a Canvas to add three things: a string Source that loads through a
  * stream or a URI, looping at the end, and playback from a given time. Changing Source opens a
  * stream with StreamLoader and hands it to the player. It falls back to a URI when no stream is
- * returned or the player rejects the stream. Play(time) stores a start time that is applied once
- * the player reports Playing. On MediaEnded the player either rewinds and replays or closes the
- * stream. The remaining properties pass straight through to the inner MediaElement.
+ * returned or the player rejects the stream. Play(time) stores a start time that is applied at
+ * once if the player is already playing, else once it reports Playing. On MediaEnded the player
+ * either rewinds and replays or closes the stream. The remaining properties pass straight through
+ * to the inner MediaElement.
  */
 namespace ca.talvetec.view.controls {
 using System;
@@ -178,6 +179,9 @@ using ca.talvetec.io;
 		public void Play(double time) {
 			mStartTime = time;
 			Media.Play();
+			// Already playing: no state change follows, so the seek is made here.
+			if(Media.CurrentState == MediaElementState.Playing)
+				OnMediaCurrentStateChanged(Media, null);
 		}
 		
 		public void Pause() {

@@ -34,7 +34,7 @@ namespace ca.talvetec.view.controls
         public static void OnStateChange(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             VisualStateController controller = (VisualStateController)sender;
-            if (controller.StateControl != null )
+            if (controller.StateControl != null && e.NewValue != null)
             {
                 VisualStateManager.GoToState(controller.StateControl, (string)e.NewValue, controller.UseTransitions);
             }
