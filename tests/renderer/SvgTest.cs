@@ -93,5 +93,37 @@ namespace ca.talvetec.tests.renderer
             AssertPoint(10, 0, path.GetPoint(0).Point);
             AssertPoint(10, 10, path.GetPoint(0).C1);
         }
+
+        [Fact]
+        public void NumbersMayHaveExponents()
+        {
+            BezierPath path = Read("M 1e1 0 L 2.5e-1 1E+1 20 0").Path[0].BezierPath;
+
+            Assert.Equal(3, path.NumPoints);
+            AssertPoint(10, 0, path.GetPoint(0).Point);
+            AssertPoint(0.25, 10, path.GetPoint(1).Point);
+            AssertPoint(20, 0, path.GetPoint(2).Point);
+        }
+
+        [Fact]
+        public void ArcsBecomeCurves()
+        {
+            // A half circle around (10, 0) as two quarters; the radius 5 grows to reach the end point.
+            BezierPath path = Read("M 0 0 A 5 5 0 0 1 20 0 l 5 0").Path[0].BezierPath;
+            double k = 4.0 / 3.0 * System.Math.Tan(System.Math.PI / 8.0) * 10.0;
+
+            Assert.Equal(4, path.NumPoints);
+            AssertPoint(0, -k, path.GetPoint(0).C2);
+            AssertPoint(10 - k, -10, path.GetPoint(1).C1);
+            AssertPoint(10, -10, path.GetPoint(1).Point);
+            AssertPoint(10 + k, -10, path.GetPoint(1).C2);
+            AssertPoint(20, -k, path.GetPoint(2).C1);
+            AssertPoint(20, 0, path.GetPoint(2).Point);
+            AssertPoint(25, 0, path.GetPoint(3).Point);
+
+            // The other sweep, relative, takes the lower half.
+            path = Read("M 0 0 a 10 10 0 0 0 20 0").Path[0].BezierPath;
+            AssertPoint(10, 10, path.GetPoint(1).Point);
+        }
     }
 }

@@ -30,6 +30,16 @@ namespace ca.talvetec.resource.files
                         {
                             dotFound = true;
                         }
+                        else if (str[r] == 'e' || str[r] == 'E')
+                        {
+                            // An exponent, with its own sign, ends the number's fraction.
+                            dotFound = true;
+
+                            if (r + 1 < str.Length && (str[r + 1] == '-' || str[r + 1] == '+'))
+                            {
+                                r++;
+                            }
+                        }
                         else if (str[r] == '.' ||
                             str[r] < '0' ||
                             str[r] > '9')
@@ -57,6 +67,62 @@ namespace ca.talvetec.resource.files
             }
 
             bezierPath.AddPoint(new BezierPoint(point, point + (control - point) * (2.0 / 3.0), true, new Point(), false));
+        }
+
+        // Adds an elliptical arc from its centre form (as in the SVG specification's notes on arcs),
+        // as cubic segments of at most a quarter turn each; without a start, a radius or a way to go it is a line.
+        private static void AddArc(BezierPath bezierPath, BezierPoint previousBezierPoint, double rx, double ry, double angle, bool largeArc, bool sweep, Point point)
+        {
+            if (previousBezierPoint == null || rx == 0 || ry == 0 || point.x == previousBezierPoint.Point.x && point.y == previousBezierPoint.Point.y)
+            {
+                bezierPath.AddPoint(new BezierPoint(point, new Point(), false, new Point(), false));
+                return;
+            }
+
+            Point start = previousBezierPoint.Point;
+            double cos = Math.Cos(angle * Math.PI / 180.0);
+            double sin = Math.Sin(angle * Math.PI / 180.0);
+            // half the chord, turned into the ellipse's axes
+            double x1 = (cos * (start.x - point.x) + sin * (start.y - point.y)) / 2.0;
+            double y1 = (cos * (start.y - point.y) - sin * (start.x - point.x)) / 2.0;
+            // radii too small to reach the end point grow until they do
+            double scale = Math.Sqrt(Math.Max(1.0, x1 * x1 / (rx * rx) + y1 * y1 / (ry * ry)));
+            rx = Math.Abs(rx) * scale;
+            ry = Math.Abs(ry) * scale;
+            double f = Math.Sqrt(Math.Max(0.0, (rx * rx * ry * ry - rx * rx * y1 * y1 - ry * ry * x1 * x1) / (rx * rx * y1 * y1 + ry * ry * x1 * x1))) * (largeArc == sweep ? -1.0 : 1.0);
+            double cx = f * rx * y1 / ry;
+            double cy = -f * ry * x1 / rx;
+            double theta = Math.Atan2((y1 - cy) / ry, (x1 - cx) / rx);
+            double delta = Math.Atan2((-y1 - cy) / ry, (-x1 - cx) / rx) - theta;
+
+            if (sweep && delta < 0)
+            {
+                delta += 2.0 * Math.PI;
+            }
+            else if (!sweep && delta > 0)
+            {
+                delta -= 2.0 * Math.PI;
+            }
+
+            // the centre in the path's axes
+            double mx = cos * cx - sin * cy + (start.x + point.x) / 2.0;
+            double my = sin * cx + cos * cy + (start.y + point.y) / 2.0;
+            int n = (int)Math.Ceiling(Math.Abs(delta) / (Math.PI / 2.0));
+            double d = delta / n;
+            // control points lie along the tangents, k times the derivative away
+            double k = 4.0 / 3.0 * Math.Tan(d / 4.0);
+
+            for (int i = 1; i <= n; i++)
+            {
+                double a0 = theta + d * (i - 1);
+                double a1 = theta + d * i;
+                Point end = i == n ? point : new Point(mx + rx * Math.Cos(a1) * cos - ry * Math.Sin(a1) * sin, my + rx * Math.Cos(a1) * sin + ry * Math.Sin(a1) * cos);
+
+                previousBezierPoint.C2 = previousBezierPoint.Point + new Point(-rx * Math.Sin(a0) * cos - ry * Math.Cos(a0) * sin, -rx * Math.Sin(a0) * sin + ry * Math.Cos(a0) * cos) * k;
+                previousBezierPoint.C2Type = true;
+                previousBezierPoint = new BezierPoint(end, end - new Point(-rx * Math.Sin(a1) * cos - ry * Math.Cos(a1) * sin, -rx * Math.Sin(a1) * sin + ry * Math.Cos(a1) * cos) * k, true, new Point(), false);
+                bezierPath.AddPoint(previousBezierPoint);
+            }
         }
 
         private static void Parse(XmlNode node, ref PathGroup group)
@@ -350,6 +416,28 @@ namespace ca.talvetec.resource.files
 
                                         setC2 = true;
                                         AddQuadratic(bezierPath, previousBezierPoint, c2, currentPoint);
+                                        break;
+
+                                    // draw elliptical arc
+                                    case 'A':
+                                    case 'a':
+
+                                        double rx = GetNumber(ref dStr, ref index);
+                                        double ry = GetNumber(ref dStr, ref index);
+                                        double angle = GetNumber(ref dStr, ref index);
+                                        bool largeArc = GetNumber(ref dStr, ref index) != 0;
+                                        bool sweep = GetNumber(ref dStr, ref index) != 0;
+
+                                        currentPoint = new Point();
+                                        currentPoint.x = GetNumber(ref dStr, ref index);
+                                        currentPoint.y = GetNumber(ref dStr, ref index);
+
+                                        if (cmd == 'a' && previousBezierPoint != null)
+                                        {
+                                            currentPoint += previousBezierPoint.Point;
+                                        }
+
+                                        AddArc(bezierPath, previousBezierPoint, rx, ry, angle, largeArc, sweep, currentPoint);
                                         break;
                                 }
 
