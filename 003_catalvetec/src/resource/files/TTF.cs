@@ -396,7 +396,7 @@ namespace ca.talvetec.resource.files
 
       var subTable = new OffsetSubtable();
       stream.Read( index32, 0, 4 );
-      subTable.ScalerType = Binary.BinaryToUInt( index32 );
+      subTable.ScalerType = Binary.BinaryToUInt( Binary.SwapEndian( index32 ) );
       stream.Read( index16, 0, 2 );
       subTable.NumTables = Binary.BinaryToUShort( Binary.SwapEndian( index16 ) );
       stream.Read( index16, 0, 2 );
@@ -470,11 +470,15 @@ namespace ca.talvetec.resource.files
               if( glyph.NumberOfContours > 0 )
               {
                 simpleGlyph.Contour = new Contour[glyph.NumberOfContours];
+                // A run of repeated flags may go on into the next contour.
+                byte flag = 0;
+                var repeat = 0;
 
                 for( int j = 0; j < glyph.NumberOfContours; j++ )
                 {
                   var numPoint = simpleGlyph.EndPtsOfContours[j];
                   if( j > 0 ) numPoint -= simpleGlyph.EndPtsOfContours[j-1];
+                  else numPoint++;
 
                   var contour = new Contour(numPoint);
 
@@ -482,15 +486,14 @@ namespace ca.talvetec.resource.files
                   {
                     for( int k = 0; k < contour.NumPoint; k++ )
                     {
-                      contour.Flags[k] = (byte)stream.ReadByte();
-                      if( ( contour.Flags[k] & 0x04 ) == 1 )
+                      if( repeat > 0 ) repeat--;
+                      else
                       {
-                        var repeat = (byte)stream.ReadByte();
-
-                        for( int l = 1; l <= repeat; l++ ) contour.Flags[k + l] = contour.Flags[k];
-
-                        k += repeat;
+                        flag = (byte)stream.ReadByte();
+                        if( ( flag & 0x08 ) != 0 ) repeat = stream.ReadByte();
                       }
+
+                      contour.Flags[k] = flag;
                     }
                   }
 
@@ -501,8 +504,8 @@ namespace ca.talvetec.resource.files
                 {
                   for( int k = 0; k < simpleGlyph.Contour[j].NumPoint; k++ )
                   {
-                    if( ( simpleGlyph.Contour[j].Flags[k] & 0x01 ) == 1 ) simpleGlyph.Contour[j].XCoordinates[k] = (Int16)stream.ReadByte();
-                    else
+                    if( ( simpleGlyph.Contour[j].Flags[k] & 0x02 ) != 0 ) simpleGlyph.Contour[j].XCoordinates[k] = (Int16)( ( simpleGlyph.Contour[j].Flags[k] & 0x10 ) != 0 ? stream.ReadByte() : -stream.ReadByte() );
+                    else if( ( simpleGlyph.Contour[j].Flags[k] & 0x10 ) == 0 )
                     {
                       stream.Read(index16, 0, 2);
                       simpleGlyph.Contour[j].XCoordinates[k] = Binary.BinaryToShort(Binary.SwapEndian(index16));
