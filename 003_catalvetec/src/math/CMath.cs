@@ -21,14 +21,22 @@ namespace ca.talvetec.math
     {
       if( r > n ) return 0;
 
-      return ( Factorial( n ) / Factorial( n - r ) );
+      var result = 1;
+
+      for( int i = n - r + 1; i <= n; i++ ) result *= i;
+
+      return result;
     }
 
     public static int Combination( int n, int k )
     {
       if( k > n ) return 0;
 
-      return ( Factorial( n ) / ( Factorial( k ) * Factorial( n - k ) ) );
+      long result = 1;
+
+      for( int i = 1; i <= k; i++ ) result = result * ( n - k + i ) / i;
+
+      return (int)result;
     }
   }
 }
