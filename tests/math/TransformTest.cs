@@ -35,6 +35,28 @@ namespace ca.talvetec.tests.math
         }
 
         [Fact]
+        public void TransposeAndEulerAngleTakeOtherSizes()
+        {
+            Matrix wide = new Matrix(2, 3);
+            wide.SetValue(0, 2, 5);
+            Matrix tall = wide.Transpose();
+            Assert.Equal(3, tall.NumRows);
+            Assert.Equal(2, tall.NumColumns);
+            Assert.Equal(5.0, tall.GetValue(2, 0));
+            Assert.Equal(1.0, tall.GetValue(1, 1));
+
+            // a 3x3 holding the rotation block of a quarter turn about z
+            Matrix turn = new Matrix(4, 4);
+            turn.Rotate(0, 0, 90);
+            Matrix small = new Matrix(3, 3);
+            for (int i = 0; i < 9; i++)
+            {
+                small.SetValue(i / 3, i % 3, turn.GetValue(i / 3, i % 3));
+            }
+            Assert.Equal(90.0, small.GetEulerAngle().z, 6);
+        }
+
+        [Fact]
         public void ScaleIsAppliedBeforeTheRotation()
         {
             Matrix matrix = new Matrix(4, 4);

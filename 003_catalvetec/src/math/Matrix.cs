@@ -304,10 +304,10 @@ namespace ca.talvetec.math
 
     public Matrix Transpose()
     {
-      Matrix matrix = new Matrix(mNumRows, mNumColumns);
+      Matrix matrix = new Matrix(mNumColumns, mNumRows);
       for (int i = 0; i < matrix.mNumRows; i++) {
         for (int j = 0; j < matrix.mNumColumns; j++) {
-          matrix.SetValue(i, j, MMatrix[i + j * matrix.mNumColumns]);
+          matrix.SetValue(i, j, MMatrix[i + j * mNumColumns]);
         }
       }
 
@@ -492,23 +492,23 @@ namespace ca.talvetec.math
       if (mNumRows == mNumColumns && mNumRows > 2) {
         double r2d = 180 / Math.PI;
 
-        angle.y = Math.Asin(MMatrix[2]);
+        angle.y = Math.Asin(GetValue(0, 2));
         double C = Math.Cos(angle.y);
         angle.y *= r2d;
 
         double rotOverC, trX;
         if (Math.Abs(C) > 0.005) {
-          rotOverC = MMatrix[10] / C;
-          trX = -MMatrix[6] / C;
+          rotOverC = GetValue(2, 2) / C;
+          trX = -GetValue(1, 2) / C;
           angle.x = Math.Atan2(trX, rotOverC) * r2d;
-          rotOverC = MMatrix[0] / C;
-          trX = -MMatrix[1] / C;
+          rotOverC = GetValue(0, 0) / C;
+          trX = -GetValue(0, 1) / C;
           angle.z = Math.Atan2(trX, rotOverC) * r2d;
         } else {
           angle.x = 0;
 
-          rotOverC = MMatrix[5];
-          trX = MMatrix[4];
+          rotOverC = GetValue(1, 1);
+          trX = GetValue(1, 0);
           angle.z = Math.Atan2(trX, rotOverC) * r2d;
         }
 
