@@ -52,6 +52,18 @@ namespace ca.talvetec.tests.math
         }
 
         [Fact]
+        public void TwintrianStaysFiniteFarFromTheCentre()
+        {
+            new IFS().SetSeed(3);
+            for (int i = 0; i < 50; i++)
+            {
+                Point p = IFS.Twintrian(new Point(3, 4));
+                Assert.False(double.IsNaN(p.x) || double.IsNaN(p.y));
+            }
+            Assert.Equal(0.0, IFS.Twintrian(new Point()).x);
+        }
+
+        [Fact]
         public void FanTurnsBackInTheSecondHalfOfEachSector()
         {
             // theta = atan2(x, y); sectors are pi wide, so 3pi/4 lies in the second half

@@ -525,7 +525,10 @@ namespace ca.talvetec.math.fractal
             double rndc = rnd * r * _c;
             double s = Math.Sin(rndc);
             double c = Math.Cos(rndc);
-            double log = Math.Log(s * s + c);
+
+            if (s == 0) return point;
+
+            double log = Math.Log(s * s) + c;
 
             return new Point(point.x * log, point.x * (log - Math.PI * s));
         }
