@@ -71,5 +71,33 @@ namespace ca.talvetec.tests.renderer
             emitter.Simulate(1);
             Assert.Equal(5, emitter.Alive);
         }
+
+        [Fact]
+        public void BoxAwayFromTheOriginBouncesAtItsFarEdges()
+        {
+            ParticleCollisionUpdateGenerator box = new ParticleCollisionUpdateGenerator();
+            box.X = 10;
+            box.Y = 20;
+            box.Width = 5;
+            box.Height = 5;
+
+            // inside, 1 by 1, moving right: stays where it moved
+            Particle inside = new Particle();
+            inside.Position.SetPoint(11, 21, 0);
+            inside.Force.SetPoint(1, 1, 0);
+            box.Generate(inside, 1);
+            Assert.Equal(12.0, inside.Position.x, 6);
+            Assert.Equal(22.0, inside.Position.y, 6);
+            Assert.Equal(1.0, inside.Force.x, 6);
+
+            // past the far corner: held at 15 - 1 and 25 - 1, force turned round
+            Particle outside = new Particle();
+            outside.Position.SetPoint(13.5, 23.5, 0);
+            outside.Force.SetPoint(1, 1, 0);
+            box.Generate(outside, 1);
+            Assert.Equal(14.0, outside.Position.x, 6);
+            Assert.Equal(24.0, outside.Position.y, 6);
+            Assert.Equal(-1.0, outside.Force.y, 6);
+        }
     }
 }

@@ -21,23 +21,23 @@ namespace ca.talvetec.renderer.particle.sample {
 			double _y = particle.Position.y;
 			double _width = particle.Scale.x;
 			double _height = particle.Scale.y;
-			// The low edges compare against X and Y, while the far edges compare the particle's
-			// extent against Width and Height directly. X and y are checked separately, so a
-			// corner hit reflects the force on both axes.
+			// The low edges compare against X and Y, the far edges compare the particle's extent
+			// against X + Width and Y + Height. X and y are checked separately, so a corner hit
+			// reflects the force on both axes.
 			if(_x < X) {
 				particle.Position.x = X;
 				particle.Force = particle.Force.Reflect(new Point(1, 0)) * Bounce;
 			}
-			else if(_x + _width > Width) {
-				particle.Position.x = Width-_width;
+			else if(_x + _width > X + Width) {
+				particle.Position.x = X + Width-_width;
 				particle.Force = particle.Force.Reflect(new Point(-1, 0)) * Bounce;
 			}
 			if(_y < Y) {
 				particle.Position.y = Y;
 				particle.Force = particle.Force.Reflect(new Point(0, 1)) * Bounce;
 			}
-			else if(_y + _height > Height) {
-				particle.Position.y = Height-_height;
+			else if(_y + _height > Y + Height) {
+				particle.Position.y = Y + Height-_height;
 				particle.Force = particle.Force.Reflect(new Point(0, -1)) * Bounce;
 			}
 		}
