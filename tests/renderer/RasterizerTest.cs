@@ -68,6 +68,32 @@ namespace ca.talvetec.tests.renderer
         }
 
         [Fact]
+        public void SpansCutAtTheEdgesKeepTheirDepth()
+        {
+            for (int pass = 0; pass < 2; pass++)
+            {
+                Rasterizer rasterizer = CreateRasterizer();
+                rasterizer.EnableBackfaceCulling = false;
+                // twice the buffer's width, turned about y: depth runs from 0 to 2 across it
+                Rectangle rectangle = new Rectangle(2, 0.5);
+                rectangle.SetRotation(0, 30, 0);
+                ImageTexture texture = new ImageTexture();
+                texture.Image.Add(new Image());
+                texture.Image[0].Create(1, 1);
+                rectangle.Material.Texture = texture;
+
+                if (pass == 0)
+                    rasterizer.Render(rectangle);
+                else
+                    rasterizer.RenderSimple(rectangle);
+
+                // the middle of the row lies on the rectangle's centre, at depth 1
+                Assert.Equal(1.0, rasterizer.DepthBuffer[10 * 20 + 10], 1);
+                Assert.Equal(2.0, rasterizer.DepthBuffer[10 * 20] + rasterizer.DepthBuffer[10 * 20 + 19], 1);
+            }
+        }
+
+        [Fact]
         public void RendersAnImageTexture()
         {
             Rasterizer rasterizer = CreateRasterizer();

@@ -428,8 +428,12 @@ namespace ca.talvetec.renderer.rasterizer
                                         continue;
                                     }
 
+                                    zCur = zStart + zStep * -startX;
                                     uCur = uStart + uStep * -startX;
                                     vCur = vStart + vStep * -startX;
+                                    rCur = rStart + rStep * -startX;
+                                    gCur = gStart + gStep * -startX;
+                                    bCur = bStart + bStep * -startX;
                                     startX = 0;
                                 }
                                 else if( startX >= mWidth )
@@ -438,8 +442,12 @@ namespace ca.talvetec.renderer.rasterizer
                                     {
                                         continue;
                                     }
+                                    zCur = zStart + zStep * ( startX - ( mWidth - 1 ) );
                                     uCur = uStart + uStep * ( startX - ( mWidth - 1 ) );
                                     vCur = vStart + vStep * ( startX - ( mWidth - 1 ) );
+                                    rCur = rStart + rStep * ( startX - ( mWidth - 1 ) );
+                                    gCur = gStart + gStep * ( startX - ( mWidth - 1 ) );
+                                    bCur = bStart + bStep * ( startX - ( mWidth - 1 ) );
                                     startX = mWidth - 1;
                                 }
 
@@ -722,6 +730,7 @@ namespace ca.talvetec.renderer.rasterizer
                                         continue;
                                     }
 
+                                    zCur = zStart + zStep * -startX;
                                     uCur = uStart + uStep * -startX;
                                     vCur = vStart + vStep * -startX;
                                     startX = 0;
@@ -732,6 +741,7 @@ namespace ca.talvetec.renderer.rasterizer
                                     {
                                         continue;
                                     }
+                                    zCur = zStart + zStep * ( startX - ( mWidth - 1 ) );
                                     uCur = uStart + uStep * ( startX - ( mWidth - 1 ) );
                                     vCur = vStart + vStep * ( startX - ( mWidth - 1 ) );
                                     startX = mWidth - 1;
