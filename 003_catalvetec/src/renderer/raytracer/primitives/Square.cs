@@ -29,9 +29,9 @@ namespace ca.talvetec.renderer.raytracer.primitives {
 				RayIntersectTest _result = new RayIntersectTest(this);
 				_result.Point = _point;
 				Point _topLeft = GetPosition() - GetScale();
-				// Each UV coordinate is 0 at position minus scale, 1 at the centre and 2 at
+				// Each UV coordinate is 0 at position minus scale, 0.5 at the centre and 1 at
 				// position plus scale.
-				Point _tmpUV = (_result.Point - _topLeft) / GetScale();
+				Point _tmpUV = (_result.Point - _topLeft) / (GetScale() * 2.0);
 				Point _absNormal = Normal.Absolute();
 				// The dominant normal axis is dropped and the other two become UV. Ties prefer x,
 				// then y.
