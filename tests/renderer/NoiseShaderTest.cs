@@ -73,5 +73,25 @@ namespace ca.talvetec.tests.renderer
             }
             Assert.True(set > 100);
         }
+
+        [Fact]
+        public void IfsNodeAddsItsIntensityForEachHitOnAPixel()
+        {
+            ShaderIFS ifs = new ShaderIFS();
+            ifs.Transform = ca.talvetec.math.fractal.IFS.Linear;
+            ifs.NumIteration = 40;
+            Image image = new Image();
+            image.Create(8, 8);
+            ifs.Init(image);
+            ifs.Process(0, 0, new System.Collections.Generic.List<Point>());
+
+            // forty hits at most, each worth 1 on the pixel it lands on
+            int alpha = 0;
+            for (int i = 0; i < 64; i++)
+            {
+                alpha += ifs.Image.GetRGBA(i % 8, i / 8)[3];
+            }
+            Assert.InRange(alpha, 1, 40);
+        }
     }
 }

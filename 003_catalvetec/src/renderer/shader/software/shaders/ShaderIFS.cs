@@ -145,7 +145,7 @@ namespace ca.talvetec.renderer.shader.software.shaders
                     pixels[1] = (byte)(mFinalColour.y * 255);
                     pixels[2] = (byte)(mFinalColour.z * 255);
                     
-                    int a = pixels[3] + Intensity;                    
+                    int a = mImage.GetRGBA(pixX, pixY)[3] + Intensity;
                     if (a > 255) a = 255;
                     pixels[3] = (byte)(a);
                                         
