@@ -38,7 +38,7 @@ namespace ca.talvetec.tests.io
         }
 
         [Fact]
-        public void WritesTheGreyPaletteOfAn8BitImage()
+        public void WritesTheGreyPaletteOfAn8BitImageAndReadsItBack()
         {
             byte[] image = { 0, 64, 128, 255 };
             MemoryStream file = new MemoryStream();
@@ -52,6 +52,8 @@ namespace ca.talvetec.tests.io
             Assert.Equal(54 + 1024, header.BitmapOffset);
             Assert.Equal(new byte[] { 200, 200, 200, 0 }, new byte[] { bytes[54 + 800], bytes[55 + 800], bytes[56 + 800], bytes[57 + 800] });
             Assert.Equal(image, new byte[] { bytes[1078], bytes[1079], bytes[1082], bytes[1083] });
+            // Palette indices come back as written, not swapped as if they were colours.
+            Assert.Equal(image, BMP.Load(new MemoryStream(bytes)));
         }
     }
 }

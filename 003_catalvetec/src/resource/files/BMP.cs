@@ -1,7 +1,7 @@
 /*
  * Reads and writes uncompressed BMP images as raw pixel byte arrays. GetHeader reads the 54 bytes
  * of file and info header in order. Load checks those fields, reads the pixel bytes that follow,
- * and swaps each pixel's first and third bytes so colour comes out red first. Write emits a header
+ * and, at 24 and 32 bits, swaps each pixel's first and third bytes so colour comes out red first. Write emits a header
  * and swaps back to the file's blue-first order. Pixel arrays have no row padding (the file's rows
  * are padded to 4 bytes), and rows keep their stored order.
  */
@@ -76,8 +76,10 @@ namespace ca.talvetec.resource.files
                 }
 
                 // The guard i + 2 < length stops at the last whole pixel. A pixel stored as 30,
-                // 20, 10 becomes 10, 20, 30; in 32-bit data the fourth byte is stepped over.
-                for(int i = 0; i + 2 < image.Length; i += increment)
+                // 20, 10 becomes 10, 20, 30; in 32-bit data the fourth byte is stepped over. Below
+                // 24 bits a pixel holds no such triple (at 8 bits it is a palette index), and the
+                // bytes stay as stored, as Write stores them.
+                for(int i = 0; header.BitsPerPixel >= 24 && i + 2 < image.Length; i += increment)
                 {
                     byte temp = image[i];
 
