@@ -45,6 +45,23 @@ namespace ca.talvetec.tests.renderer
         }
 
         [Fact]
+        public void SplitsFacesOfFiveAndMoreCornersIntoFans()
+        {
+            // Point k lies at x = k and its UV at u = k / 10.
+            const string Points = "v 0 0 0\nv 1 0 0\nv 2 0 0\nv 3 0 0\nv 4 0 0\nv 5 0 0\n";
+            PolygonMesh mesh = Read(Points + "f 1 2 3 4 5 6\nf 6 1 2\n");
+            Assert.Equal(new[] { 0, 1, 2, 0, 2, 3, 0, 3, 4, 4, 5, 0, 5, 0, 1 }, mesh.Index);
+
+            mesh = Read(Points + "vt 0 0\nvt 0.1 0\nvt 0.2 0\nvt 0.3 0\nvt 0.4 0\nf 1/1 2/2 3/3 4/4 5/5\n");
+            Assert.Equal(9, mesh.NumIndices);
+            for (int i = 0; i < 9; i++)
+            {
+                Assert.Equal(new[] { 0, 1, 2, 0, 2, 3, 3, 4, 0 }[i], mesh.Point[i * 3]);
+                Assert.Equal(mesh.Point[i * 3] / 10, mesh.UV[i * 2], 9);
+            }
+        }
+
+        [Fact]
         public void ReadsNormalsAndMoreUVsThanPoints()
         {
             const string Triangle = "v 0 0 0\nv 1 0 0\nv 0 1 0\n";

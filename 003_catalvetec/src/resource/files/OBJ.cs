@@ -27,7 +27,8 @@ namespace ca.talvetec.resource.files
         else if( line.StartsWith( "f " ) )
         {
           indexCount++;
-          if( line.Split( new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries ).Length >= 5 ) indexCount++;
+          var parts = line.Split( new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries );
+          if( parts.Length >= 5 ) indexCount += parts.Length - 4;
         }
       }
 
@@ -97,6 +98,32 @@ namespace ca.talvetec.resource.files
             for( int i = 1; i < parts.Length; i++ )
             {
               var indices = parts[ i ].Split( '/' );
+
+              // From the fifth corner on, the last four entries are the first corner and the three
+              // before this one. They become a triangle of the fan and the start of the next (the
+              // first corner and the last two), so the split after the loop ends the face as a quad's.
+              if( i >= 5 )
+              {
+                index[ ii + 1 ] = index[ ii - 1 ];
+                index[ ii ] = index[ ii - 2 ];
+                index[ ii - 1 ] = index[ ii - 4 ];
+
+                if( textureIndex != null )
+                {
+                  textureIndex[ii + 1] = textureIndex[ii - 1];
+                  textureIndex[ii] = textureIndex[ii - 2];
+                  textureIndex[ii - 1] = textureIndex[ii - 4];
+                }
+
+                if( normalIndex != null )
+                {
+                  normalIndex[ii + 1] = normalIndex[ii - 1];
+                  normalIndex[ii] = normalIndex[ii - 2];
+                  normalIndex[ii - 1] = normalIndex[ii - 4];
+                }
+
+                ii += 2;
+              }
 
               if( ii < index.Length )
               {
