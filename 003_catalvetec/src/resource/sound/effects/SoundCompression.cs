@@ -37,7 +37,7 @@ namespace ca.talvetec.resource.sound.effects
 
                 if (peak > Threshold)
                 {
-                    ratio = (1 / peak) * (1 - Threshold);
+                    ratio = (1 / (peak - Threshold)) * (1 - Threshold);
                 }
             }
 
@@ -45,11 +45,11 @@ namespace ca.talvetec.resource.sound.effects
             {
                 if (input[i] > Threshold)
                 {
-                    output[i] = Threshold + (input[i] * ratio);
+                    output[i] = Threshold + ((input[i] - Threshold) * ratio);
                 }
                 else if (input[i] < -Threshold)
                 {
-                    output[i] = -Threshold + (input[i] * ratio);
+                    output[i] = -Threshold + ((input[i] + Threshold) * ratio);
                 }
                 else
                 {
