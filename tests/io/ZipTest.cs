@@ -31,5 +31,35 @@ namespace ca.talvetec.tests.io
                 Assert.Equal(string.Concat(Enumerable.Repeat("contents of level/1.xml;", 20)), reader.ReadToEnd());
             Assert.Null(zip.GetStream("absent.txt"));
         }
+
+        private class Unseekable : MemoryStream
+        {
+            public override bool CanSeek
+            {
+                get { return false; }
+            }
+        }
+
+        [Fact]
+        public void ListsEntriesWhoseSizesFollowTheirData()
+        {
+            // Written to a stream it cannot seek, an archive gives each entry's sizes in a data
+            // descriptor after its data, and zero in the entry's header.
+            MemoryStream file = new Unseekable();
+            using (ZipArchive archive = new ZipArchive(file, ZipArchiveMode.Create, true))
+            {
+                foreach (string name in new string[] { "a.txt", "b.txt", "c.txt" })
+                {
+                    using (StreamWriter writer = new StreamWriter(archive.CreateEntry(name).Open()))
+                        writer.Write("contents of " + name);
+                }
+            }
+
+            Zip zip = new Zip();
+            zip.Open(new MemoryStream(file.ToArray()));
+
+            Assert.Equal(new string[] { "a.txt", "b.txt", "c.txt" }, zip.FileList.Select(h => h.Filename).ToArray());
+            Assert.Equal("contents of c.txt".Length, zip.FileList[2].UncompressedSize);
+        }
     }
 }

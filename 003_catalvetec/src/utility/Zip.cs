@@ -31,6 +31,12 @@ namespace ca.talvetec.utility
                 {
                     stream.Read(l, 0, l.Length);
                     uint sig = BitConverter.ToUInt32(l, 0);
+                    if (sig == 0x08074B50)
+                    {
+                        // The data descriptor after an entry's data: crc, compressed and uncompressed size.
+                        stream.Seek(12, SeekOrigin.Current);
+                        continue;
+                    }
                     if (sig != 0x04034B50)
                     {
                         break;
@@ -69,6 +75,28 @@ namespace ca.talvetec.utility
                         field = new byte[header.ExtraFieldLength];
                         stream.Read(field, 0, header.ExtraFieldLength);
                         header.Extrafield = Encoding.UTF8.GetString(field, 0, field.Length);
+                    }
+                    if ((header.GenBitFlag & 8) != 0 && header.CompressedSize == 0)
+                    {
+                        // The sizes are only in the descriptor after the data: the first one whose
+                        // compressed size is its distance from the data's start.
+                        long start = stream.Position;
+                        for (long p = start; p + 16 <= stream.Length; p++)
+                        {
+                            stream.Position = p;
+                            stream.Read(l, 0, l.Length);
+                            if (BitConverter.ToUInt32(l, 0) != 0x08074B50) continue;
+                            stream.Read(l, 0, l.Length);
+                            uint crc = BitConverter.ToUInt32(l, 0);
+                            stream.Read(l, 0, l.Length);
+                            if (BitConverter.ToInt32(l, 0) != p - start) continue;
+                            header.Crc = crc;
+                            header.CompressedSize = (int)(p - start);
+                            stream.Read(l, 0, l.Length);
+                            header.UncompressedSize = BitConverter.ToInt32(l, 0);
+                            break;
+                        }
+                        stream.Position = start;
                     }
                     FileList.Add(header);
                     stream.Seek(header.CompressedSize, SeekOrigin.Current);
