@@ -44,6 +44,8 @@ namespace ca.talvetec.tests.framework
                     "<music name=\"Music\" file=\"" + wav + "\" loop=\"true\"/>" +
                     "<effect name=\"EffPlain\"><diffuse r=\"1\" g=\"0\" b=\"0\"/></effect>" +
                     "<effect name=\"EffDual\"><texture name=\"TexWhite\"/><texture name=\"TexShared\"/></effect>" +
+                    "<effect name=\"EffSwap\" copy=\"EffDual\"><texture name=\"TexShared\"/><texture name=\"TexWhite\"/></effect>" +
+                    "<effect name=\"EffTex\"><texture name=\"TexWhite\"/></effect><effect name=\"EffTexCopy\" copy=\"EffTex\"/>" +
                     "<sprite name=\"SpriteWhite\" texture=\"TexWhite\"/>" +
                     "<font name=\"FontDefault\" sprite=\"SpriteWhite\"/>" +
                     "<shape name=\"Box\" type=\"cube\" extentX=\"1\" extentY=\"1\" extentZ=\"1\" effect=\"EffDual\" x=\"2\"/>" +
@@ -90,7 +92,7 @@ namespace ca.talvetec.tests.framework
 
                 Assert.True(finished);
                 Assert.Equal(new[] { gameThread }, threads);
-                Assert.Equal(new[] { "TexWhite", "TexShared", "SndClick", "Music", "EffPlain", "EffDual", "SpriteWhite", "FontDefault",
+                Assert.Equal(new[] { "TexWhite", "TexShared", "SndClick", "Music", "EffPlain", "EffDual", "EffSwap", "EffTex", "EffTexCopy", "SpriteWhite", "FontDefault",
                     "Box", "Land", "Sparks", "MoveBox", "Intro", "Collision", "", "SpriteExt", "Custom" }, names);
                 Assert.Equal(names.Count, indices.Count);
                 for (int i = 0; i < indices.Count; i++)
@@ -113,6 +115,11 @@ namespace ca.talvetec.tests.framework
                 Assert.IsType<BasicEffect>(sceneResource.GetValue("EffPlain"));
                 DualTextureEffect dual = Assert.IsType<DualTextureEffect>(sceneResource.GetValue("EffDual"));
                 Assert.Same(shared, dual.Texture2);
+                // A copy keeps the source's textures and puts each of its own in its slot, in order.
+                DualTextureEffect swap = Assert.IsType<DualTextureEffect>(sceneResource.GetValue("EffSwap"));
+                Assert.Same(shared, swap.Texture);
+                Assert.Same(dual.Texture, swap.Texture2);
+                Assert.Same(dual.Texture, Assert.IsType<BasicEffect>(sceneResource.GetValue("EffTexCopy")).Texture);
                 Assert.IsType<XnaSprite>(sceneResource.GetValue("SpriteWhite"));
                 Assert.IsType<XnaBitmapFont>(sceneResource.GetValue("FontDefault"));
                 XnaModel box = Assert.IsType<XnaModel>(sceneResource.GetValue("Box"));

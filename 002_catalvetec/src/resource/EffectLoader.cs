@@ -28,6 +28,16 @@ namespace ca.talvetec.resource
                         (!dual && source is BasicEffect))
                     {
                         effect = source.Clone();
+                        // Clone leaves the textures out, so the copy takes them from the source
+                        if (effect is BasicEffect)
+                        {
+                            ((BasicEffect)effect).Texture = ((BasicEffect)source).Texture;
+                        }
+                        else
+                        {
+                            ((DualTextureEffect)effect).Texture = ((DualTextureEffect)source).Texture;
+                            ((DualTextureEffect)effect).Texture2 = ((DualTextureEffect)source).Texture2;
+                        }
                     }
                 }
             }
@@ -120,7 +130,7 @@ namespace ca.talvetec.resource
                             }
                             else
                             {
-                                if (((DualTextureEffect)effect).Texture == null)
+                                if (texIndex == 0)
                                 {
                                     ((DualTextureEffect)effect).Texture = (Texture2D)texture;
                                 }
