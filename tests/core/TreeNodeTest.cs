@@ -52,5 +52,18 @@ namespace ca.talvetec.tests.core
             Assert.Same(copy.GetChild(0), copy.DepthSearch("d").Parent);
             Assert.Equal(5, root.Size);
         }
+
+        [Fact]
+        public void SettingTheParentMovesTheNodeIntoItsChildren()
+        {
+            TreeNode<string> root = Make();
+            TreeNode<string> g = new TreeNode<string>() { Item = "g" };
+
+            g.Parent = root.GetChild(1);
+            Assert.Same(g, root.DepthSearch("g"));
+            g.Parent = root;
+            Assert.Equal(new[] { "a", "b", "c", "g", "d", "e", "f" }, root.BreadthFlatten());
+            Assert.Equal(6, root.Size);
+        }
     }
 }

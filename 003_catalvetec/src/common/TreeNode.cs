@@ -36,11 +36,11 @@ namespace ca.talvetec.common
             {
                 if (mParent != null)
                 {
-                    if (value != null)
-                    {
-                        value.Children.Add(this);
-                    }
                     mParent.RemoveChild(this);
+                }
+                if (value != null)
+                {
+                    value.Children.Add(this);
                 }
                 mParent = value;
             }

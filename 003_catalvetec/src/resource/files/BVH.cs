@@ -49,7 +49,6 @@ namespace ca.talvetec.resource.files
 								{
 									var child = new ca.talvetec.common.TreeNode<Bone>();
 									child.Parent = node;
-									node.Children.Add(child);
 									ReadHierarchy(reader, line, child, bvhChannel);
 								}
 								
