@@ -55,6 +55,8 @@ namespace ca.talvetec.tests.renderer
         {
             Skeleton skeleton = Read(new MemoryStream(Encoding.ASCII.GetBytes(Walk)));
             AssertWalk(skeleton);
+            // A copy holds the same bones, and so plays the same motion.
+            AssertWalk(new Skeleton(skeleton));
 
             MemoryStream written = new MemoryStream();
             BVH.Write(written, skeleton);

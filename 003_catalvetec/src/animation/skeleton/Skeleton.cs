@@ -46,6 +46,8 @@ namespace ca.talvetec.animation.skeleton
         public Skeleton(Skeleton skeleton)
         {
             RootBone = new TreeNode<Bone>(skeleton.RootBone);
+            // The copied tree holds the same bones, so the animation that moves them is shared too
+            Animation = skeleton.Animation;
         }
 
         public Bone GetBone(String name)
