@@ -44,6 +44,14 @@ namespace ca.talvetec.tests.renderer
             sprite.Play(2);
             sprite.Stop();
             Assert.Equal(new[] { sprite.Frame[4] }, shown);
+
+            // A frame named while an animation is selected is the named one, not a step.
+            shown.Clear();
+            sprite.SetFrame("icon");
+            Assert.Equal(new[] { sprite.GetFrame("icon") }, shown);
+
+            // A copy draws from the same sheet.
+            Assert.Equal("sheet.png", new Sprite(sprite).Image);
         }
     }
 }

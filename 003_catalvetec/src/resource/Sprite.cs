@@ -63,7 +63,7 @@ using ca.talvetec.xml;
 		Timer mTimer;
 		/// <summary>
 		/// Animation being played, or null to step through Frame in order; only Play(string) sets
-		/// it.
+		/// it, and SetFrame(string) clears it.
 		/// </summary>
 		SpriteAnimation mCurrentAnimation;
 		/// <summary>
@@ -129,6 +129,7 @@ using ca.talvetec.xml;
 			mTimer.OnTimer += new Timer.OnTimerDelegate(OnTimer);	
 
 			Loop = sprite.Loop;
+			Image = sprite.Image;
 			
 			// The lists are shared by reference, not copied, so Import, Clear or AddFrame on
 			// either sprite changes both.
@@ -331,10 +332,11 @@ using ca.talvetec.xml;
         /// 			
 		/// <param name="name">Name of the frame.</param>
 		public void SetFrame(string name) {
-			// The found index is passed to SetFrame(int), which reads it as a step of the current
-			// animation when one is selected.
+			// The found index is an index into Frame, so the animation is deselected before it is
+			// passed to SetFrame(int), which would read it as a step of that animation.
 			for(int i = 0; i < Frame.Count; i++) {	
 				if(Frame[i].Name == name) {
+					mCurrentAnimation = null;
 					SetFrame(i);
 					return;
 				}
