@@ -18,8 +18,10 @@ namespace ca.talvetec.tests.xna
             mFixture = fixture;
         }
 
-        [Fact]
-        public void AModelBuiltFromAMeshDrawsWhereTheCameraLooks()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)] // a skinned model created without a skeleton draws as a plain one
+        public void AModelBuiltFromAMeshDrawsWhereTheCameraLooks(bool skinned)
         {
             const int W = 64, H = 64;
 
@@ -29,7 +31,8 @@ namespace ca.talvetec.tests.xna
                 device.RasterizerState = RasterizerState.CullNone;
 
                 BasicEffect effect = new BasicEffect(device) { DiffuseColor = new Vector3(1, 0, 0) };
-                XnaModel model = new XnaModel() { ShaderEffect = effect };
+                XnaModel model = skinned ? new XnaSkeleton() : new XnaModel();
+                model.ShaderEffect = effect;
                 model.Create(new Cube(1, 1, 1), XnaModel.DrawType.Static, VertexPositionNormalTexture.VertexDeclaration, device);
                 model.ModelMatrix.Translate(-3, 0, 0);
 

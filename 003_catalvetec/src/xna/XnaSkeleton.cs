@@ -95,7 +95,9 @@ namespace ca.talvetec.xna
 
         public override void Draw(Matrix projectionMatrix, Matrix viewMatrix)
         {
-            UpdateSkeleton();
+            // Created without a skeleton, the model has no bones to move and draws as it is
+            if (mBone != null)
+                UpdateSkeleton();
             
             base.Draw(projectionMatrix, viewMatrix);
         }
