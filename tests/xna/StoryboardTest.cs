@@ -90,6 +90,14 @@ namespace ca.talvetec.tests.xna
             PlayToEnd(storyboard);
             Assert.Equal(110, element.Position.x, 6);
             Assert.Equal(60, element.Position.y, 6);
+
+            // A missing rotation keeps the element's own angle, which is in radians.
+            element.Rotation.z = Math.PI / 2;
+            XnaKeyframe rotation = new XnaKeyframe() { Element = element, Property = XnaKeyframe.TargetProperty.Rotation };
+            XnaStoryboard turn = new XnaStoryboard();
+            turn.Animation.Add(PointTrack(rotation, new Point(0, 0, double.NaN), new Point(0, 0, double.NaN)));
+            PlayToEnd(turn);
+            Assert.Equal(Math.PI / 2, element.Rotation.z, 6);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace ca.talvetec.xna.animation
       }
       else if( this.XnaKeyframe.Property == XnaKeyframe.TargetProperty.Rotation )
       {
-        if( this.XnaKeyframe.Element != null ) OriginatingPoint.SetPoint( this.XnaKeyframe.Element.Rotation.x, this.XnaKeyframe.Element.Rotation.y, this.XnaKeyframe.Element.Rotation.z );
+        if( this.XnaKeyframe.Element != null ) OriginatingPoint.SetPoint( this.XnaKeyframe.Element.Rotation.x, this.XnaKeyframe.Element.Rotation.y, this.XnaKeyframe.Element.Rotation.z / 0.017453292522222223 ); // the element's radians, in the keyframes' degrees
         if( this.XnaKeyframe.Model != null )
         {
           var rotation = this.XnaKeyframe.Model.ModelMatrix.GetRotation();
