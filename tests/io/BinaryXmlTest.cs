@@ -53,6 +53,8 @@ namespace ca.talvetec.tests.io
             Assert.Equal("1AF", NumberConvert.DecToHex(431));
             Assert.Equal("0", NumberConvert.DecToHex(0));
             Assert.Equal(255, NumberConvert.HexToDec(NumberConvert.DecToHex(255)));
+            Assert.Equal("FF102030", NumberConvert.DecToHex(unchecked((int)0xFF102030)));
+            Assert.Equal(-1, NumberConvert.HexToDec(NumberConvert.DecToHex(-1)));
         }
     }
 }

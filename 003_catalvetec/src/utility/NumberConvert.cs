@@ -63,11 +63,13 @@ namespace ca.talvetec.utility
         public static String DecToHex( int value )
         {
             byte number = 0;
-            String str = value == 0 ? "0" : "";
-            while ( value > 0 )
+            // A negative value gives its 32-bit pattern, as a colour's 0xAARRGGBB; HexToDec reads it back
+            uint bits = (uint)value;
+            String str = bits == 0 ? "0" : "";
+            while ( bits > 0 )
             {
-                number = (byte)( value % 16 );
-                value /= 16;
+                number = (byte)( bits % 16 );
+                bits /= 16;
 
                 if ( number == 10 )
                 {
