@@ -53,8 +53,9 @@ namespace ca.talvetec.tests.math
             RayIntersectTest squareHit = scene.FindIntersection(new Ray(new Point(3.5, 0.5, 0), new Point(0, 0, 1)));
             Assert.IsType<Square>(squareHit.Object);
             Assert.Equal(3.0, squareHit.Point.z, 9);
-            Assert.Equal(1.5, squareHit.UV.x, 9);
-            Assert.Equal(1.5, squareHit.UV.y, 9);
+            // UV runs 0 to 1 across the square
+            Assert.Equal(0.75, squareHit.UV.x, 9);
+            Assert.Equal(0.75, squareHit.UV.y, 9);
         }
 
         [Fact]

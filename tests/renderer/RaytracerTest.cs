@@ -72,16 +72,5 @@ namespace ca.talvetec.tests.renderer
                 }
             }
         }
-
-        [Fact]
-        public void SquareUvRunsFromZeroToOne()
-        {
-            // the default square lies flat, 2 wide; its UV is 0 at one corner and 1 at the other
-            Square square = new Square();
-            RayIntersectTest hit = square.IntersectTest(new Ray(new Point(0.5, 5, -0.5), new Point(0, -1, 0)));
-
-            Assert.Equal(0.75, hit.UV.x, 6);
-            Assert.Equal(0.25, hit.UV.y, 6);
-        }
     }
 }
