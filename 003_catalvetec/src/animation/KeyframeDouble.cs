@@ -37,14 +37,14 @@ namespace ca.talvetec.animation
         /// </summary>
         public override Keyframe Interpolate(Keyframe keyframe, double delta)
         {
-            KeyframeDouble Value = new KeyframeDouble();
+            KeyframeDouble result = new KeyframeDouble();
             // A keyframe that is not a KeyframeDouble makes this cast throw InvalidCastException.
             KeyframeDouble keyframeDouble = (KeyframeDouble)keyframe;
             // For example, 2 blended toward 6 by 0.5 gives 4; delta 0 gives this value and delta 1
             // gives the other's.
-            Value.Value = this.Value + (keyframeDouble.Value - this.Value) * delta;
+            result.Value = this.Value + (keyframeDouble.Value - this.Value) * delta;
 
-            return Value; 
+            return result; 
         }
 
     }
