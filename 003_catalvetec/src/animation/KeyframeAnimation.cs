@@ -127,20 +127,20 @@ namespace ca.talvetec.animation
                 }
                 else
                 {
-                    Keyframe f1 = mKeyframe[index - 1];
-                    Keyframe f2 = mKeyframe[index];
+                    Keyframe previous = mKeyframe[index - 1];
+                    Keyframe next = mKeyframe[index];
 
-                    double t = (time - f1.Time) / (f2.Time - f1.Time);
+                    double t = (time - previous.Time) / (next.Time - previous.Time);
 
                     if (Easing != null)
                     {
                         t = Easing.Ease(t);
                     }
 
-                    Keyframe f3 = f1.Interpolate(f2, t);
-                    f3.Time = time;
+                    Keyframe frame = previous.Interpolate(next, t);
+                    frame.Time = time;
 
-                    return f3;
+                    return frame;
                 }
             }
             else
