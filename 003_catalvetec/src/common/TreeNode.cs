@@ -72,20 +72,20 @@ namespace ca.talvetec.common
         }
 
         /**
-         * @brief Copies node2 into node1
+         * @brief Copies source into destination
          *
-         * @param node1 Destination node
-         * @param node2 Source node
+         * @param destination Destination node
+         * @param source Source node
          */
-        private static void Copy(TreeNode<T> node1, TreeNode<T> node2)
+        private static void Copy(TreeNode<T> destination, TreeNode<T> source)
         {
-            if (node1 != null && node2 != null)
+            if (destination != null && source != null)
             {
-                node1.mItem = node2.mItem;
-                for (int i = 0; i < node2.NumChildren; i++)
+                destination.mItem = source.mItem;
+                for (int i = 0; i < source.NumChildren; i++)
                 {
-                    node1.AddChild(node2.GetChild(i).Item);
-                    Copy(node1.GetChild(node1.NumChildren - 1), node2.GetChild(i));
+                    destination.AddChild(source.GetChild(i).Item);
+                    Copy(destination.GetChild(destination.NumChildren - 1), source.GetChild(i));
                 }
             }
         }
