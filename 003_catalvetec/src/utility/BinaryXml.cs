@@ -15,7 +15,7 @@ namespace ca.talvetec.utility
         // Parse the xmlNode into an XmlNode with data from stream
         private int ParseNode(ref XmlNode xmlNode, MemoryStream stream)
         {
-            byte[] tryParse = new byte[8];
+            byte[] bytes = new byte[8];
             string type;
             int i, j, result, numChildren, numLoops;
             int size = 0;
@@ -29,8 +29,8 @@ namespace ca.talvetec.utility
                 if (numChildren > 0)
                 {
                     // Get the number of loops
-                    stream.Read(tryParse, 0, 4);
-                    numLoops = Binary.BinaryToInt(tryParse);
+                    stream.Read(bytes, 0, 4);
+                    numLoops = Binary.BinaryToInt(bytes);
                     size += 4;
 
                     // Every loop reads at least one byte, so there cannot be
@@ -85,8 +85,8 @@ namespace ca.talvetec.utility
                     else if (type == "s")
                     {
                         // String, read length first
-                        stream.Read(tryParse, 0, 4);
-                        result = Binary.BinaryToInt(tryParse);
+                        stream.Read(bytes, 0, 4);
+                        result = Binary.BinaryToInt(bytes);
 
                         size += 4;
 
@@ -101,42 +101,42 @@ namespace ca.talvetec.utility
                             result = (int)bytesAvailable;
                         }
 
-                        byte[] sString = new byte[result];
-                        stream.Read(sString, 0, result);
+                        byte[] stringBytes = new byte[result];
+                        stream.Read(stringBytes, 0, result);
 
-                        currentNode.Value = Encoding.UTF8.GetString(sString, 0, sString.Length);
+                        currentNode.Value = Encoding.UTF8.GetString(stringBytes, 0, stringBytes.Length);
 
                         size += result;
                     }
                     else if (type == "h")
                     {
                         // 16 bit short
-                        stream.Read(tryParse, 0, 2);
-                        currentNode.ValueInt = Binary.BinaryToShort(tryParse);
+                        stream.Read(bytes, 0, 2);
+                        currentNode.ValueInt = Binary.BinaryToShort(bytes);
 
                         size += 2;
                     }
                     else if (type == "i")
                     {
                         // 32 bit int
-                        stream.Read(tryParse, 0, 4);
-                        currentNode.ValueInt = Binary.BinaryToInt(tryParse);
+                        stream.Read(bytes, 0, 4);
+                        currentNode.ValueInt = Binary.BinaryToInt(bytes);
 
                         size += 4;
                     }
                     else if (type == "f")
                     {
                         // float
-                        stream.Read(tryParse, 0, 4);
-                        currentNode.ValueDouble = Binary.BinaryToFloat(tryParse);
+                        stream.Read(bytes, 0, 4);
+                        currentNode.ValueDouble = Binary.BinaryToFloat(bytes);
 
                         size += 4;
                     }
                     else if (type == "F")
                     {
                         // double
-                        stream.Read(tryParse, 0, 8);
-                        currentNode.ValueDouble = Binary.BinaryToDouble(tryParse);
+                        stream.Read(bytes, 0, 8);
+                        currentNode.ValueDouble = Binary.BinaryToDouble(bytes);
 
                         size += 8;
                     }
@@ -241,7 +241,7 @@ namespace ca.talvetec.utility
             // Gets the ID and pushes data into the specific model
             XmlNode xml = new XmlNode();
             
-            byte[] tryParse = new byte[4];
+            byte[] bytes = new byte[4];
             int id, i, numChildren;
             MemoryStream stream = new MemoryStream(buffer, false);
 
@@ -249,15 +249,15 @@ namespace ca.talvetec.utility
             if (size < 4) return xml;
 
             // Get the ID
-            stream.Read(tryParse, 0, 4);
-            id = Binary.BinaryToInt(tryParse);
+            stream.Read(bytes, 0, 4);
+            id = Binary.BinaryToInt(bytes);
 
             numChildren = this.mFormatDescriptor.NumChildren;
             // Find message with ID
             for (i = 0; i < numChildren; i++)
             {
-                int mID = this.mFormatDescriptor.GetChild(i).GetAttribute("ID", 0).ValueInt;
-                if (mID == id)
+                int messageId = this.mFormatDescriptor.GetChild(i).GetAttribute("ID", 0).ValueInt;
+                if (messageId == id)
                 {
                     // Found matching message
                     xml = Xml.Load(this.mFormatDescriptor.GetChild(i).ToString(false));
