@@ -7,7 +7,7 @@ namespace ca.talvetec.xml
 		public static XmlNode Load(string xmlBuffer)
 		{
 			XmlNode node = new XmlNode();
-			XmlNode n = node;
+			XmlNode current = node;
 			
 			try
 			{
@@ -19,55 +19,55 @@ namespace ca.talvetec.xml
 					{
 						case System.Xml.XmlNodeType.Element:
 							
-							if (n == node && node.Name.Length == 0)
+							if (current == node && node.Name.Length == 0)
 							{
-								n.Name = reader.Name;
+								current.Name = reader.Name;
 							}
-							else if (n != null)
+							else if (current != null)
 							{
 								XmlNode xmlNode = new XmlNode();
 								xmlNode.Name = reader.Name;
 								
-								n.AddChild(xmlNode); 
-								n = n.GetChild(n.NumChildren-1);
+								current.AddChild(xmlNode); 
+								current = current.GetChild(current.NumChildren-1);
 							}
 							
-							bool b = reader.IsEmptyElement;
+							bool isEmpty = reader.IsEmptyElement;
 							
 							while (reader.MoveToNextAttribute())
 							{
-								n.AddAttribute(new XmlItem(reader.Name, reader.Value));
+								current.AddAttribute(new XmlItem(reader.Name, reader.Value));
 							}
 							
 							// If empty, move to parent node
-							if (b)
+							if (isEmpty)
 							{
-								n = n.Parent;
+								current = current.Parent;
 							}
 							
 							break;
 							
 						case System.Xml.XmlNodeType.Text:
 							
-							if (n != null)
+							if (current != null)
 							{
-								n.Value = reader.Value;
+								current.Value = reader.Value;
 							}
 							
 							break;
 
 						case System.Xml.XmlNodeType.CDATA:
 							
-							if (n != null)
+							if (current != null)
 							{
-								n.Value = reader.Value;
+								current.Value = reader.Value;
 							}
 							
 							break;
 							
 						case System.Xml.XmlNodeType.EndElement:
 
-							n = n.Parent;
+							current = current.Parent;
 							
 							break;
 							
