@@ -108,7 +108,7 @@ namespace ca.talvetec.math
 
         public void Rotate(double x, double y, double z, double w)
         {
-            w = w * 0.017453292522222223;
+            w = w * CMath.PI180;
             double s = Math.Sin(w * 0.5);
             this.w = Math.Cos(w * 0.5);
             this.x = x * s;
