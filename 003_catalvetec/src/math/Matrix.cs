@@ -316,9 +316,7 @@ namespace ca.talvetec.math
 
     public Matrix Inverse()
     {
-      Matrix matrix;
-
-      matrix = new Matrix(4, 4);
+      Matrix matrix = new Matrix(4, 4);
 
       // the inverse scales first too, so its rotation is S R^T S^-1 and the translation is scaled back
       matrix.MMatrix[0] = MMatrix[0];
