@@ -70,15 +70,15 @@ namespace ca.talvetec.math
         double det = 0;
 
         for (int i = 0; i < size; i++) {
-          Matrix nM = new Matrix(size - 1, size - 1);
+          Matrix minor = new Matrix(size - 1, size - 1);
 
           for (int j = 0; j < size - 1; j++) {
             for (int k = 0; k < size - 1; k++) {
-              nM.SetValue(j, k, matrix.GetValue(j + 1, k >= i ? k + 1 : k));
+              minor.SetValue(j, k, matrix.GetValue(j + 1, k >= i ? k + 1 : k));
             }
           }
 
-          det += matrix.GetValue(0, i) * Math.Pow(-1, 0 + i) * GetDeterminant(nM, size - 1);
+          det += matrix.GetValue(0, i) * Math.Pow(-1, 0 + i) * GetDeterminant(minor, size - 1);
         }
         return det;
       }
