@@ -25,13 +25,13 @@ namespace ca.talvetec.math {
 					for(int _j=_i; _j<_n; _j+=_mTwo) {
 						// This is the array index of the butterfly partner, m complex slots after
 						// _j.
-						int _mPlusOne = (_j + _m) * 2;
+						int _partner = (_j + _m) * 2;
 						double[] _tmp = new double[2]{
-							_wPow[0]*input[_mPlusOne] - _wPow[1]*input[_mPlusOne+1],
-							_wPow[1]*input[_mPlusOne] + _wPow[0]*input[_mPlusOne+1]
+							_wPow[0]*input[_partner] - _wPow[1]*input[_partner+1],
+							_wPow[1]*input[_partner] + _wPow[0]*input[_partner+1]
 						};
-						input[_mPlusOne] = input[_j*2] - _tmp[0];
-						input[_mPlusOne+1] = input[_j*2+1] - _tmp[1];
+						input[_partner] = input[_j*2] - _tmp[0];
+						input[_partner+1] = input[_j*2+1] - _tmp[1];
 						input[_j*2] += _tmp[0];
 						input[_j*2+1] += _tmp[1];
 					}
