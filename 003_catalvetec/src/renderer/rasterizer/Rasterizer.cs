@@ -292,7 +292,7 @@ namespace ca.talvetec.renderer.rasterizer
 
                         largest = ( p0.Point.y > p1.Point.y ? ( p0.Point.y > p2.Point.y ? p0 : p2 ) : ( p1.Point.y > p2.Point.y ? p1 : p2 ) );
                         temp = ( p0.Point.y < p1.Point.y ? ( p0.Point.y < p2.Point.y ? p0 : p2 ) : ( p1.Point.y < p2.Point.y ? p1 : p2 ) );
-                        middle = ( ( ( (Object)largest ) != ( (Object)p0 ) && ( (Object)temp ) != ( (Object)p0 ) ) ? p0 : ( ( (Object)largest ) != ( (Object)p1 ) && ( (Object)temp ) != ( (Object)p1 ) ? p1 : p2 ) );
+                        middle = ( ( largest != p0 && temp != p0 ) ? p0 : ( largest != p1 && temp != p1 ? p1 : p2 ) );
 
                         maxRow = (int)largest.Point.y;
                         minRow = (int)temp.Point.y;
@@ -621,7 +621,7 @@ namespace ca.talvetec.renderer.rasterizer
 
                         largest = ( p0.Point.y > p1.Point.y ? ( p0.Point.y > p2.Point.y ? p0 : p2 ) : ( p1.Point.y > p2.Point.y ? p1 : p2 ) );
                         temp = ( p0.Point.y < p1.Point.y ? ( p0.Point.y < p2.Point.y ? p0 : p2 ) : ( p1.Point.y < p2.Point.y ? p1 : p2 ) );
-                        middle = ( ( ( (Object)largest ) != ( (Object)p0 ) && ( (Object)temp ) != ( (Object)p0 ) ) ? p0 : ( ( (Object)largest ) != ( (Object)p1 ) && ( (Object)temp ) != ( (Object)p1 ) ? p1 : p2 ) );
+                        middle = ( ( largest != p0 && temp != p0 ) ? p0 : ( largest != p1 && temp != p1 ? p1 : p2 ) );
 
                         maxRow = (int)largest.Point.y;
                         minRow = (int)temp.Point.y;
