@@ -478,18 +478,18 @@ namespace ca.talvetec.renderer.rasterizer
                                         {
                                             texel0 = textureData[0][(int)( v * ( textureHeight[0] - 1 ) ) * textureWidth[0] + (int)( u * ( textureWidth[0] - 1 ) )];
                                             mPixel[offset + col] = unchecked( (int)0xFF000000
-                                                                 | ( (int)( rCur * ( ( texel0 & (int)0x00FF0000 ) >> 16 ) ) ) << 16
-                                                                 | ( (int)( gCur * ( ( texel0 & (int)0x0000FF00 ) >> 8 )) ) << 8
-                                                                 | ( (int)( bCur * ( ( texel0 & (int)0x000000FF ) ) ) ) );
+                                                                 | ( (int)( rCur * ( ( texel0 & 0x00FF0000 ) >> 16 ) ) ) << 16
+                                                                 | ( (int)( gCur * ( ( texel0 & 0x0000FF00 ) >> 8 )) ) << 8
+                                                                 | ( (int)( bCur * ( ( texel0 & 0x000000FF ) ) ) ) );
                                         }
                                         else
                                         {
                                             texel0 = textureData[0][(int)( v * ( textureHeight[0] - 1 ) ) * textureWidth[0] + (int)( u * ( textureWidth[0] - 1 ) )];
                                             texel1 = textureData[1][(int)( v * ( textureHeight[1] - 1 ) ) * textureWidth[1] + (int)( u * ( textureWidth[1] - 1 ) )];
                                             mPixel[offset + col] = unchecked( (int)0xFF000000
-                                                                 | ( (int)( rCur * ( ( texel0 & (int)0x00FF0000 ) >> 16 ) * ( ( texel1 & (int)0x00FF0000 ) >> 16 ) * InvByte ) ) << 16
-                                                                 | ( (int)( gCur * ( ( texel0 & (int)0x0000FF00 ) >> 8 ) * ( ( texel1 & (int)0x0000FF00 ) >> 8 ) * InvByte ) ) << 8
-                                                                 | ( (int)( bCur * ( ( texel0 & (int)0x000000FF ) ) * ( ( texel1 & (int)0x000000FF ) ) * InvByte ) ) );
+                                                                 | ( (int)( rCur * ( ( texel0 & 0x00FF0000 ) >> 16 ) * ( ( texel1 & 0x00FF0000 ) >> 16 ) * InvByte ) ) << 16
+                                                                 | ( (int)( gCur * ( ( texel0 & 0x0000FF00 ) >> 8 ) * ( ( texel1 & 0x0000FF00 ) >> 8 ) * InvByte ) ) << 8
+                                                                 | ( (int)( bCur * ( ( texel0 & 0x000000FF ) ) * ( ( texel1 & 0x000000FF ) ) * InvByte ) ) );
                                         }
                                     }
 
@@ -775,9 +775,9 @@ namespace ca.talvetec.renderer.rasterizer
                                             texel0 = textureData[0][(int)( v * ( textureHeight[0] - 1 ) ) * textureWidth[0] + (int)( u * ( textureWidth[0] - 1 ) )];
                                             texel1 = textureData[1][(int)( v * ( textureHeight[1] - 1 ) ) * textureWidth[1] + (int)( u * ( textureWidth[1] - 1 ) )];
                                             mPixel[offset + col] = unchecked( (int)0xFF000000
-                                                                 | ( (int)( ( ( texel0 & (int)0x00FF0000 ) >> 16 ) * ( ( texel1 & (int)0x00FF0000 ) >> 16 ) * InvByte ) ) << 16
-                                                                 | ( (int)( ( ( texel0 & (int)0x0000FF00 ) >> 8 ) * ( ( texel1 & (int)0x0000FF00 ) >> 8 ) * InvByte ) ) << 8
-                                                                 | ( (int)( ( ( texel0 & (int)0x000000FF ) ) * ( ( texel1 & (int)0x000000FF ) ) * InvByte ) ) );
+                                                                 | ( (int)( ( ( texel0 & 0x00FF0000 ) >> 16 ) * ( ( texel1 & 0x00FF0000 ) >> 16 ) * InvByte ) ) << 16
+                                                                 | ( (int)( ( ( texel0 & 0x0000FF00 ) >> 8 ) * ( ( texel1 & 0x0000FF00 ) >> 8 ) * InvByte ) ) << 8
+                                                                 | ( (int)( ( ( texel0 & 0x000000FF ) ) * ( ( texel1 & 0x000000FF ) ) * InvByte ) ) );
                                         }
                                     }
 
