@@ -181,7 +181,7 @@ namespace ca.talvetec.renderer.rasterizer
             double zStart, zEnd, zCur, zStep, uStart, uEnd, uCur, uStep, u, vStart, vEnd, vCur, vStep, v;
             double rStart, rEnd, rCur, rStep, gStart, gEnd, gCur, gStep, bStart, bEnd, bCur, bStep;
 
-            Vertex p0, p1, p2, temp, largest, middle;
+            Vertex p0, p1, p2, smallest, largest, middle;
 
             Point v0point = new Point( );
             Point v1point = new Point( );
@@ -291,11 +291,11 @@ namespace ca.talvetec.renderer.rasterizer
                         p2.Point.y = ( ViewPort.y + p2.Point.y * ViewPort.w ) * 0.5 + mFrameBufferHalfSize.y;
 
                         largest = ( p0.Point.y > p1.Point.y ? ( p0.Point.y > p2.Point.y ? p0 : p2 ) : ( p1.Point.y > p2.Point.y ? p1 : p2 ) );
-                        temp = ( p0.Point.y < p1.Point.y ? ( p0.Point.y < p2.Point.y ? p0 : p2 ) : ( p1.Point.y < p2.Point.y ? p1 : p2 ) );
-                        middle = ( ( largest != p0 && temp != p0 ) ? p0 : ( largest != p1 && temp != p1 ? p1 : p2 ) );
+                        smallest = ( p0.Point.y < p1.Point.y ? ( p0.Point.y < p2.Point.y ? p0 : p2 ) : ( p1.Point.y < p2.Point.y ? p1 : p2 ) );
+                        middle = ( ( largest != p0 && smallest != p0 ) ? p0 : ( largest != p1 && smallest != p1 ? p1 : p2 ) );
 
                         maxRow = (int)largest.Point.y;
-                        minRow = (int)temp.Point.y;
+                        minRow = (int)smallest.Point.y;
                         midRow = (int)middle.Point.y;
 
                         skipLow = 0; skipMid = 0;
@@ -328,40 +328,40 @@ namespace ca.talvetec.renderer.rasterizer
                                 midRow = mHeight - 1;
                             }
 
-                            inv0 = ( largest.Point.y - temp.Point.y );
-                            inv1 = ( middle.Point.y - temp.Point.y );
+                            inv0 = ( largest.Point.y - smallest.Point.y );
+                            inv1 = ( middle.Point.y - smallest.Point.y );
                             inv2 = ( largest.Point.y - middle.Point.y );
 
                             inv0 = ( inv0 == 0 ? 0 : 1 / inv0 );
                             inv1 = ( inv1 == 0 ? 0 : 1 / inv1 );
                             inv2 = ( inv2 == 0 ? 0 : 1 / inv2 );
 
-                            dx0 = ( largest.Point.x - temp.Point.x ) * inv0;
-                            dx1 = ( middle.Point.x - temp.Point.x ) * inv1;
+                            dx0 = ( largest.Point.x - smallest.Point.x ) * inv0;
+                            dx1 = ( middle.Point.x - smallest.Point.x ) * inv1;
                             dx2 = ( largest.Point.x - middle.Point.x ) * inv2;
 
-                            dz0 = ( largest.Point.z - temp.Point.z ) * inv0;
-                            dz1 = ( middle.Point.z - temp.Point.z ) * inv1;
+                            dz0 = ( largest.Point.z - smallest.Point.z ) * inv0;
+                            dz1 = ( middle.Point.z - smallest.Point.z ) * inv1;
                             dz2 = ( largest.Point.z - middle.Point.z ) * inv2;
 
-                            du0 = ( largest.UV.x - temp.UV.x ) * inv0 * mesh.Material.TextureScale.x;
-                            du1 = ( middle.UV.x - temp.UV.x ) * inv1 * mesh.Material.TextureScale.x;
+                            du0 = ( largest.UV.x - smallest.UV.x ) * inv0 * mesh.Material.TextureScale.x;
+                            du1 = ( middle.UV.x - smallest.UV.x ) * inv1 * mesh.Material.TextureScale.x;
                             du2 = ( largest.UV.x - middle.UV.x ) * inv2 * mesh.Material.TextureScale.x;
 
-                            dv0 = ( largest.UV.y - temp.UV.y ) * inv0 * mesh.Material.TextureScale.y;
-                            dv1 = ( middle.UV.y - temp.UV.y ) * inv1 * mesh.Material.TextureScale.y;
+                            dv0 = ( largest.UV.y - smallest.UV.y ) * inv0 * mesh.Material.TextureScale.y;
+                            dv1 = ( middle.UV.y - smallest.UV.y ) * inv1 * mesh.Material.TextureScale.y;
                             dv2 = ( largest.UV.y - middle.UV.y ) * inv2 * mesh.Material.TextureScale.y;
 
-                            dr0 = ( largest.Colour.x - temp.Colour.x ) * inv0;
-                            dr1 = ( middle.Colour.x - temp.Colour.x ) * inv1;
+                            dr0 = ( largest.Colour.x - smallest.Colour.x ) * inv0;
+                            dr1 = ( middle.Colour.x - smallest.Colour.x ) * inv1;
                             dr2 = ( largest.Colour.x - middle.Colour.x ) * inv2;
 
-                            dg0 = ( largest.Colour.y - temp.Colour.y ) * inv0;
-                            dg1 = ( middle.Colour.y - temp.Colour.y ) * inv1;
+                            dg0 = ( largest.Colour.y - smallest.Colour.y ) * inv0;
+                            dg1 = ( middle.Colour.y - smallest.Colour.y ) * inv1;
                             dg2 = ( largest.Colour.y - middle.Colour.y ) * inv2;
 
-                            db0 = ( largest.Colour.z - temp.Colour.z ) * inv0;
-                            db1 = ( middle.Colour.z - temp.Colour.z ) * inv1;
+                            db0 = ( largest.Colour.z - smallest.Colour.z ) * inv0;
+                            db1 = ( middle.Colour.z - smallest.Colour.z ) * inv1;
                             db2 = ( largest.Colour.z - middle.Colour.z ) * inv2;
 
                             for( row = minRow; row < maxRow; row++ )
@@ -369,23 +369,23 @@ namespace ca.talvetec.renderer.rasterizer
 
                                 offset = ( mHeight - 1 - row ) * mWidth;
                                 steps = row - minRow + skipLow;
-                                startX = (int)( temp.Point.x + dx0 * steps );
-                                zStart = temp.Point.z + dz0 * steps;
-                                uStart = temp.UV.x * mesh.Material.TextureScale.x + du0 * steps;
-                                vStart = temp.UV.y * mesh.Material.TextureScale.y + dv0 * steps;
-                                rStart = temp.Colour.x + dr0 * steps;
-                                gStart = temp.Colour.y + dg0 * steps;
-                                bStart = temp.Colour.z + db0 * steps;
+                                startX = (int)( smallest.Point.x + dx0 * steps );
+                                zStart = smallest.Point.z + dz0 * steps;
+                                uStart = smallest.UV.x * mesh.Material.TextureScale.x + du0 * steps;
+                                vStart = smallest.UV.y * mesh.Material.TextureScale.y + dv0 * steps;
+                                rStart = smallest.Colour.x + dr0 * steps;
+                                gStart = smallest.Colour.y + dg0 * steps;
+                                bStart = smallest.Colour.z + db0 * steps;
 
                                 if( row < midRow )
                                 {
-                                    endX = (int)( temp.Point.x + dx1 * steps );
-                                    zEnd = temp.Point.z + dz1 * steps;
-                                    uEnd = temp.UV.x * mesh.Material.TextureScale.x + du1 * steps;
-                                    vEnd = temp.UV.y * mesh.Material.TextureScale.y + dv1 * steps;
-                                    rEnd = temp.Colour.x + dr1 * steps;
-                                    gEnd = temp.Colour.y + dg1 * steps;
-                                    bEnd = temp.Colour.z + db1 * steps;
+                                    endX = (int)( smallest.Point.x + dx1 * steps );
+                                    zEnd = smallest.Point.z + dz1 * steps;
+                                    uEnd = smallest.UV.x * mesh.Material.TextureScale.x + du1 * steps;
+                                    vEnd = smallest.UV.y * mesh.Material.TextureScale.y + dv1 * steps;
+                                    rEnd = smallest.Colour.x + dr1 * steps;
+                                    gEnd = smallest.Colour.y + dg1 * steps;
+                                    bEnd = smallest.Colour.z + db1 * steps;
                                 }
                                 else
                                 {
@@ -563,7 +563,7 @@ namespace ca.talvetec.renderer.rasterizer
             double invSpan, inv0, inv1, inv2;
             double dx0, dx1, dx2, dz0, dz1, dz2, du0, du1, du2, dv0, dv1, dv2;
             double zStart, zEnd, zCur, zStep, uStart, uEnd, uCur, uStep, u, vStart, vEnd, vCur, vStep, v;
-            Vertex p0, p1, p2, temp, largest, middle;
+            Vertex p0, p1, p2, smallest, largest, middle;
 
             for( int i = 0, length = mesh.NumIndices; i < length; i += 3 )
             {
@@ -620,11 +620,11 @@ namespace ca.talvetec.renderer.rasterizer
                         p2.Point.y = ( ViewPort.y + p2.Point.y * ViewPort.w ) * 0.5 + mFrameBufferHalfSize.y;
 
                         largest = ( p0.Point.y > p1.Point.y ? ( p0.Point.y > p2.Point.y ? p0 : p2 ) : ( p1.Point.y > p2.Point.y ? p1 : p2 ) );
-                        temp = ( p0.Point.y < p1.Point.y ? ( p0.Point.y < p2.Point.y ? p0 : p2 ) : ( p1.Point.y < p2.Point.y ? p1 : p2 ) );
-                        middle = ( ( largest != p0 && temp != p0 ) ? p0 : ( largest != p1 && temp != p1 ? p1 : p2 ) );
+                        smallest = ( p0.Point.y < p1.Point.y ? ( p0.Point.y < p2.Point.y ? p0 : p2 ) : ( p1.Point.y < p2.Point.y ? p1 : p2 ) );
+                        middle = ( ( largest != p0 && smallest != p0 ) ? p0 : ( largest != p1 && smallest != p1 ? p1 : p2 ) );
 
                         maxRow = (int)largest.Point.y;
-                        minRow = (int)temp.Point.y;
+                        minRow = (int)smallest.Point.y;
                         midRow = (int)middle.Point.y;
 
                         skipLow = 0; skipMid = 0;
@@ -657,28 +657,28 @@ namespace ca.talvetec.renderer.rasterizer
                                 midRow = mHeight - 1;
                             }
 
-                            inv0 = ( largest.Point.y - temp.Point.y );
-                            inv1 = ( middle.Point.y - temp.Point.y );
+                            inv0 = ( largest.Point.y - smallest.Point.y );
+                            inv1 = ( middle.Point.y - smallest.Point.y );
                             inv2 = ( largest.Point.y - middle.Point.y );
 
                             inv0 = ( inv0 == 0 ? 0 : 1 / inv0 );
                             inv1 = ( inv1 == 0 ? 0 : 1 / inv1 );
                             inv2 = ( inv2 == 0 ? 0 : 1 / inv2 );
 
-                            dx0 = ( largest.Point.x - temp.Point.x ) * inv0;
-                            dx1 = ( middle.Point.x - temp.Point.x ) * inv1;
+                            dx0 = ( largest.Point.x - smallest.Point.x ) * inv0;
+                            dx1 = ( middle.Point.x - smallest.Point.x ) * inv1;
                             dx2 = ( largest.Point.x - middle.Point.x ) * inv2;
 
-                            dz0 = ( largest.Point.z - temp.Point.z ) * inv0;
-                            dz1 = ( middle.Point.z - temp.Point.z ) * inv1;
+                            dz0 = ( largest.Point.z - smallest.Point.z ) * inv0;
+                            dz1 = ( middle.Point.z - smallest.Point.z ) * inv1;
                             dz2 = ( largest.Point.z - middle.Point.z ) * inv2;
 
-                            du0 = ( largest.UV.x - temp.UV.x ) * inv0 * mesh.Material.TextureScale.x;
-                            du1 = ( middle.UV.x - temp.UV.x ) * inv1 * mesh.Material.TextureScale.x;
+                            du0 = ( largest.UV.x - smallest.UV.x ) * inv0 * mesh.Material.TextureScale.x;
+                            du1 = ( middle.UV.x - smallest.UV.x ) * inv1 * mesh.Material.TextureScale.x;
                             du2 = ( largest.UV.x - middle.UV.x ) * inv2 * mesh.Material.TextureScale.x;
 
-                            dv0 = ( largest.UV.y - temp.UV.y ) * inv0 * mesh.Material.TextureScale.y;
-                            dv1 = ( middle.UV.y - temp.UV.y ) * inv1 * mesh.Material.TextureScale.y;
+                            dv0 = ( largest.UV.y - smallest.UV.y ) * inv0 * mesh.Material.TextureScale.y;
+                            dv1 = ( middle.UV.y - smallest.UV.y ) * inv1 * mesh.Material.TextureScale.y;
                             dv2 = ( largest.UV.y - middle.UV.y ) * inv2 * mesh.Material.TextureScale.y;
 
                             for( row = minRow; row < maxRow; row++ )
@@ -686,17 +686,17 @@ namespace ca.talvetec.renderer.rasterizer
 
                                 offset = ( mHeight - 1 - row ) * mWidth;
                                 steps = row - minRow + skipLow;
-                                startX = (int)( temp.Point.x + dx0 * steps );
-                                zStart = temp.Point.z + dz0 * steps;
-                                uStart = temp.UV.x * mesh.Material.TextureScale.x + du0 * steps;
-                                vStart = temp.UV.y * mesh.Material.TextureScale.y + dv0 * steps;
+                                startX = (int)( smallest.Point.x + dx0 * steps );
+                                zStart = smallest.Point.z + dz0 * steps;
+                                uStart = smallest.UV.x * mesh.Material.TextureScale.x + du0 * steps;
+                                vStart = smallest.UV.y * mesh.Material.TextureScale.y + dv0 * steps;
 
                                 if( row < midRow )
                                 {
-                                    endX = (int)( temp.Point.x + dx1 * steps );
-                                    zEnd = temp.Point.z + dz1 * steps;
-                                    uEnd = temp.UV.x * mesh.Material.TextureScale.x + du1 * steps;
-                                    vEnd = temp.UV.y * mesh.Material.TextureScale.y + dv1 * steps;
+                                    endX = (int)( smallest.Point.x + dx1 * steps );
+                                    zEnd = smallest.Point.z + dz1 * steps;
+                                    uEnd = smallest.UV.x * mesh.Material.TextureScale.x + du1 * steps;
+                                    vEnd = smallest.UV.y * mesh.Material.TextureScale.y + dv1 * steps;
                                 }
                                 else
                                 {
