@@ -52,7 +52,7 @@ namespace ca.talvetec.renderer.shape.primitives
 
 			for ( int i = 0; i < numPoint; i += 2 )
 			{
-				double angle = ( isFill ? ( (double)i / (double)( numPoint - 2 ) * ( cutoff * 3.141592654 ) ) : ( (double)i / (double)numPoint * ( cutoff * 3.141592654 ) ) );
+				double angle = ( isFill ? ( (double)i / (double)( numPoint - 2 ) * ( cutoff * ca.talvetec.math.CMath.PI ) ) : ( (double)i / (double)numPoint * ( cutoff * ca.talvetec.math.CMath.PI ) ) );
 
 				ca.talvetec.math.Point inner = new ca.talvetec.math.Point( Math.Cos( angle ) * innerRadius, Math.Sin( angle ) * innerRadius );
 				ca.talvetec.math.Point outer = new ca.talvetec.math.Point( Math.Cos( angle ) * outerRadius, Math.Sin( angle ) * outerRadius );

@@ -18,7 +18,7 @@ namespace ca.talvetec.renderer.shape.primitives
             for(int i = 0; i < ringExtent; i++)
             {
                 double s = i / (numRings - 1.0);
-                double r1 = s * 3.141592654;
+                double r1 = s * CMath.PI;
                 double y = Math.Cos(r1) * radius;
                 double r = Math.Sin(r1) * radius;
 
