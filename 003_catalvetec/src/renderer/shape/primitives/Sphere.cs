@@ -18,16 +18,16 @@ namespace ca.talvetec.renderer.shape.primitives
             for(int i = 0; i < ringExtent; i++)
             {
                 double s = i / (numRings - 1.0);
-                double r1 = s * CMath.PI;
-                double y = Math.Cos(r1) * radius;
-                double r = Math.Sin(r1) * radius;
+                double ringAngle = s * CMath.PI;
+                double y = Math.Cos(ringAngle) * radius;
+                double r = Math.Sin(ringAngle) * radius;
 
                 for (int j = 0; j < numSegments; j++ )
                 {
                     double t = j / (numSegments - 1.0);
-                    double r2 = t * 6.283185308;
-                    double x = Math.Cos(r2) * r;
-                    double z = Math.Sin(r2) * r;
+                    double segmentAngle = t * 6.283185308;
+                    double x = Math.Cos(segmentAngle) * r;
+                    double z = Math.Sin(segmentAngle) * r;
 
                     SetPoint(pIndex, new Point(x, z, y));
                     SetUV(pIndex, new Point(t, s));
