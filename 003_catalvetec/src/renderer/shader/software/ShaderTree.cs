@@ -111,7 +111,7 @@ namespace ca.talvetec.renderer.shader.software
                             }
 
                         }
-                        colour /= (double)count;
+                        colour /= count;
                     }
                     // NO ANTI-ALIASING
                     else

@@ -209,7 +209,7 @@ namespace ca.talvetec.renderer.shader.software
         /// </summary>
         public double GetProgress()
         {
-            double progress = (double)mScanline / Convert.ToDouble(Image.Height);
+            double progress = mScanline / Convert.ToDouble(Image.Height);
 
             if(mTreeNode.Count > 0)
             {

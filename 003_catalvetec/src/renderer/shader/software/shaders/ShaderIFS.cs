@@ -149,7 +149,7 @@ namespace ca.talvetec.renderer.shader.software.shaders
                     if (a > 255) a = 255;
                     pixels[3] = (byte)(a);
                                         
-                    mImage.SetPixel(pixX ,pixY, (int)pixels[0],(int)pixels[1],(int)pixels[2],(int)pixels[3]);
+                    mImage.SetPixel(pixX ,pixY, pixels[0],pixels[1],pixels[2],pixels[3]);
                 }
             }
 
