@@ -140,17 +140,17 @@ namespace ca.talvetec.resource
             Copy(image, 0, 0, 0, 0, image.mWidth, image.mHeight);
         }
 
-        public void Copy(Image image, int srcX, int srcY, int dstX, int dstY)
+        public void Copy(Image image, int dstX, int dstY, int srcX, int srcY)
         {
-            Copy(image, srcX, srcY, dstX, dstY, image.mWidth, image.mHeight);
+            Copy(image, dstX, dstY, srcX, srcY, image.mWidth, image.mHeight);
         }
 
         /// <summary>
-        /// Going by the indexing, dstX and dstY with dstWidth and dstHeight select the block read
-        /// from the given image, and srcX and srcY place it in this image. Nothing happens if this
+        /// Going by the indexing, srcX and srcY with srcWidth and srcHeight select the block read
+        /// from the given image, and dstX and dstY place it in this image. Nothing happens if this
         /// image has no pixels.
         /// </summary>
-        public void Copy(Image image, int srcX, int srcY, int dstX, int dstY, int dstWidth, int dstHeight)
+        public void Copy(Image image, int dstX, int dstY, int srcX, int srcY, int srcWidth, int srcHeight)
         {
             if(mImage == null)
             {
@@ -161,15 +161,15 @@ namespace ca.talvetec.resource
 
             int[] src = image.ImageData;
 
-            int sourceRight  = dstX + dstWidth;
-            int sourceBottom = dstY + dstHeight;
+            int sourceRight  = srcX + srcWidth;
+            int sourceBottom = srcY + srcHeight;
 
             int wi = mWidth;
             int sWi2 = image.mWidth;
 
-            if(sourceRight - dstX > wi - srcX)
+            if(sourceRight - srcX > wi - dstX)
             {
-                sourceRight = dstX + wi - srcX;
+                sourceRight = srcX + wi - dstX;
             }
 
             if(sourceRight > sWi2)
@@ -184,13 +184,13 @@ namespace ca.talvetec.resource
 
             // Rows are counted from the top in both images, and copying stops at this image's last
             // row.
-            for(i = dstY; i < sourceBottom && srcY < mHeight; ++srcY, ++i)
+            for(i = srcY; i < sourceBottom && dstY < mHeight; ++dstY, ++i)
             {
-                sWi = srcX;
+                sWi = dstX;
 
-                for(x = dstX; x < sourceRight; x++)
+                for(x = srcX; x < sourceRight; x++)
                 {
-                    SetPixel(sWi++, srcY, src[i * sWi2 + x]);
+                    SetPixel(sWi++, dstY, src[i * sWi2 + x]);
                 }
             }
         }
