@@ -157,24 +157,24 @@ namespace ca.talvetec.resource
                 return;
             }
 
-            int sWi, i, x;
+            int targetX, i, x;
 
             int[] src = image.ImageData;
 
             int sourceRight  = srcX + srcWidth;
             int sourceBottom = srcY + srcHeight;
 
-            int wi = mWidth;
-            int sWi2 = image.mWidth;
+            int width = mWidth;
+            int sourceWidth = image.mWidth;
 
-            if(sourceRight - srcX > wi - dstX)
+            if(sourceRight - srcX > width - dstX)
             {
-                sourceRight = srcX + wi - dstX;
+                sourceRight = srcX + width - dstX;
             }
 
-            if(sourceRight > sWi2)
+            if(sourceRight > sourceWidth)
             {
-                sourceRight = sWi2;
+                sourceRight = sourceWidth;
             }
 
             if(sourceBottom > image.mHeight)
@@ -186,11 +186,11 @@ namespace ca.talvetec.resource
             // row.
             for(i = srcY; i < sourceBottom && dstY < mHeight; ++dstY, ++i)
             {
-                sWi = dstX;
+                targetX = dstX;
 
                 for(x = srcX; x < sourceRight; x++)
                 {
-                    SetPixel(sWi++, dstY, src[i * sWi2 + x]);
+                    SetPixel(targetX++, dstY, src[i * sourceWidth + x]);
                 }
             }
         }
