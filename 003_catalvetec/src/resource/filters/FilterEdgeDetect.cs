@@ -68,7 +68,7 @@ namespace ca.talvetec.resource.filters
             int imgWidth = image.Width;
             int imgHeight = image.Height;
             int imgStride = imgWidth;
-            double[] outup = new double[4];
+            double[] output = new double[4];
             double[] output2 = new double[4];
             Matrix m = new Matrix(3, 3);
 
@@ -93,21 +93,21 @@ namespace ca.talvetec.resource.filters
                 {
                     if (algorithm == Algorithm.Sobel)
                     {
-                        FilterPixel(x, y, image, matrix, outup);
+                        FilterPixel(x, y, image, matrix, output);
                         FilterPixel(x, y, image, m, output2);
 
-                        for (i = 0; i < outup.Length; i++)
+                        for (i = 0; i < output.Length; i++)
                         {
-                            outup[i] = Clip(Math.Abs(outup[i]) + Math.Abs(output2[i]));
+                            output[i] = Clip(Math.Abs(output[i]) + Math.Abs(output2[i]));
                         }
                     }
                     else
                     {
-                        FilterPixel(x, y, image, matrix, outup);
+                        FilterPixel(x, y, image, matrix, output);
                     }
 
-                    outup[3] = 255;
-                    imgData[x + y * imgStride] = (Clip(outup[3]) << 24) | (Clip(outup[0]) << 16) | (Clip(outup[1]) << 8) | (Clip(outup[2]));
+                    output[3] = 255;
+                    imgData[x + y * imgStride] = (Clip(output[3]) << 24) | (Clip(output[0]) << 16) | (Clip(output[1]) << 8) | (Clip(output[2]));
                 }
             }
 
