@@ -14,7 +14,7 @@ namespace ca.talvetec.resource.filters {
 			int imageWidth = image.Width;
 			int imageHeight = image.Height;
 			int offset = 4;
-			int size = newWidth * offset, offset2, offset3;
+			int size = newWidth * offset, rowStart, sourceY;
 			double rx, ry;
 			int[] resize;
 			double[] result = new double[4];
@@ -38,14 +38,14 @@ namespace ca.talvetec.resource.filters {
 
 			// Filter each sampled pixel.
 			for(int iy = 0; iy < newHeight; iy++) {
-				offset3 = (int)(iy * ry);
-				offset2 = iy * newWidth;
+				sourceY = (int)(iy * ry);
+				rowStart = iy * newWidth;
 				for(int ix = 0; ix < newWidth; ix++) {
 					// Source coordinates truncate, e.g. halving a 100-pixel width gives rx = 2, so
 					// target column 7 reads source column 14.
 					int i = (int)(ix * rx);
-					FilterPixel(i, offset3, image, matrix, result);
-					int loc = ix + offset2;
+					FilterPixel(i, sourceY, image, matrix, result);
+					int loc = ix + rowStart;
 					// result[3] fills the top byte and result[0], [1] and [2] fill the next three,
 					// each passed through Clip first.
 					resize[loc] = Clip(result[3]) << 24 | Clip(result[0]) << 16 | Clip(result[1]) << 8 | Clip(result[2]);
