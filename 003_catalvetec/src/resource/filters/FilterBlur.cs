@@ -47,22 +47,22 @@ namespace ca.talvetec.resource.filters
 
       for( int y = 0; y < vBlur; y++ )
       {
-        var val = y - vRadius;
+        var vDistance = y - vRadius;
 
-        if( val < 0 ) val *= -1;
+        if( vDistance < 0 ) vDistance *= -1;
 
         for( int x = 0; x < hBlur; x++ )
         {
-          var vals = x - hRadius;
+          var hDistance = x - hRadius;
 
-          if( vals < 0 ) vals *= -1;
+          if( hDistance < 0 ) hDistance *= -1;
 
           double value;
 
-          if( val == 0 && vals == 0 ) value = intensity;
+          if( vDistance == 0 && hDistance == 0 ) value = intensity;
           else
           {
-            value = ( 1.0 - (double)( val + vals ) / (double)( vRadius + hRadius ) ) * strength;
+            value = ( 1.0 - (double)( vDistance + hDistance ) / (double)( vRadius + hRadius ) ) * strength;
           }
 
           mat.SetValue( y, x, value );
