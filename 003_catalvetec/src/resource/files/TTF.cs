@@ -391,34 +391,34 @@ namespace ca.talvetec.resource.files
 
     public static void Load(Stream stream)
     {
-      var index16 = new byte[ 2 ];
-      var index32 = new byte[ 4 ];
+      var shortBuffer = new byte[ 2 ];
+      var intBuffer = new byte[ 4 ];
 
       var subTable = new OffsetSubtable();
-      stream.Read( index32, 0, 4 );
-      subTable.ScalerType = Binary.BinaryToUInt( Binary.SwapEndian( index32 ) );
-      stream.Read( index16, 0, 2 );
-      subTable.NumTables = Binary.BinaryToUShort( Binary.SwapEndian( index16 ) );
-      stream.Read( index16, 0, 2 );
-      subTable.SearchRange = Binary.BinaryToUShort( Binary.SwapEndian( index16 ) );
-      stream.Read( index16, 0, 2 );
-      subTable.EntrySelector = Binary.BinaryToUShort( Binary.SwapEndian( index16 ) );
-      stream.Read( index16, 0, 2 );
-      subTable.RangeShift = Binary.BinaryToUShort( Binary.SwapEndian( index16 ) );
+      stream.Read( intBuffer, 0, 4 );
+      subTable.ScalerType = Binary.BinaryToUInt( Binary.SwapEndian( intBuffer ) );
+      stream.Read( shortBuffer, 0, 2 );
+      subTable.NumTables = Binary.BinaryToUShort( Binary.SwapEndian( shortBuffer ) );
+      stream.Read( shortBuffer, 0, 2 );
+      subTable.SearchRange = Binary.BinaryToUShort( Binary.SwapEndian( shortBuffer ) );
+      stream.Read( shortBuffer, 0, 2 );
+      subTable.EntrySelector = Binary.BinaryToUShort( Binary.SwapEndian( shortBuffer ) );
+      stream.Read( shortBuffer, 0, 2 );
+      subTable.RangeShift = Binary.BinaryToUShort( Binary.SwapEndian( shortBuffer ) );
 
       var tables = new TableDirectory[ subTable.NumTables ];
 
       for( int i = 0; i < subTable.NumTables; i++ )
       {
         tables[i] = new TableDirectory();
-        stream.Read( index32, 0, 4 );
-        tables[i].Tag = Binary.BinaryToUInt( Binary.SwapEndian( index32 ) );
-        stream.Read( index32, 0, 4 );
-        tables[i].CheckSum = Binary.BinaryToUInt( Binary.SwapEndian( index32 ) );
-        stream.Read( index32, 0, 4 );
-        tables[i].Offset = Binary.BinaryToUInt( Binary.SwapEndian( index32 ) );
-        stream.Read( index32, 0, 4 );
-        tables[i].Length = Binary.BinaryToUInt( Binary.SwapEndian( index32 ) );
+        stream.Read( intBuffer, 0, 4 );
+        tables[i].Tag = Binary.BinaryToUInt( Binary.SwapEndian( intBuffer ) );
+        stream.Read( intBuffer, 0, 4 );
+        tables[i].CheckSum = Binary.BinaryToUInt( Binary.SwapEndian( intBuffer ) );
+        stream.Read( intBuffer, 0, 4 );
+        tables[i].Offset = Binary.BinaryToUInt( Binary.SwapEndian( intBuffer ) );
+        stream.Read( intBuffer, 0, 4 );
+        tables[i].Length = Binary.BinaryToUInt( Binary.SwapEndian( intBuffer ) );
       }
 
       for (int i = 0; i < tables.Length; i++)
@@ -432,16 +432,16 @@ namespace ca.talvetec.resource.files
             stream.Seek( item.Offset, SeekOrigin.Begin );
 
             var glyph = new GLYF();
-            stream.Read( index16, 0, 2 );
-            glyph.NumberOfContours = Binary.BinaryToShort( Binary.SwapEndian( index16 ) );
-            stream.Read( index16, 0, 2 );
-            glyph.XMin = Binary.BinaryToShort( Binary.SwapEndian( index16 ) );
-            stream.Read( index16, 0, 2 );
-            glyph.YMin = Binary.BinaryToShort( Binary.SwapEndian( index16 ) );
-            stream.Read( index16, 0, 2 );
-            glyph.XMax = Binary.BinaryToShort( Binary.SwapEndian( index16 ) );
-            stream.Read( index16, 0, 2 );
-            glyph.YMax = Binary.BinaryToShort( Binary.SwapEndian( index16 ) );
+            stream.Read( shortBuffer, 0, 2 );
+            glyph.NumberOfContours = Binary.BinaryToShort( Binary.SwapEndian( shortBuffer ) );
+            stream.Read( shortBuffer, 0, 2 );
+            glyph.XMin = Binary.BinaryToShort( Binary.SwapEndian( shortBuffer ) );
+            stream.Read( shortBuffer, 0, 2 );
+            glyph.YMin = Binary.BinaryToShort( Binary.SwapEndian( shortBuffer ) );
+            stream.Read( shortBuffer, 0, 2 );
+            glyph.XMax = Binary.BinaryToShort( Binary.SwapEndian( shortBuffer ) );
+            stream.Read( shortBuffer, 0, 2 );
+            glyph.YMax = Binary.BinaryToShort( Binary.SwapEndian( shortBuffer ) );
 
             if( glyph.NumberOfContours > 0 )
             {
@@ -450,12 +450,12 @@ namespace ca.talvetec.resource.files
               simpleGlyph.EndPtsOfContours = new UInt16[ glyph.NumberOfContours ];
               for( int j = 0; j < glyph.NumberOfContours; j++ )
               {
-                stream.Read( index16, 0, 2 );
-                simpleGlyph.EndPtsOfContours[j] = Binary.BinaryToUShort( Binary.SwapEndian( index16 ) );
+                stream.Read( shortBuffer, 0, 2 );
+                simpleGlyph.EndPtsOfContours[j] = Binary.BinaryToUShort( Binary.SwapEndian( shortBuffer ) );
               }
 
-              stream.Read( index16, 0, 2 );
-              simpleGlyph.InstructionLength = Binary.BinaryToUShort( Binary.SwapEndian( index16 ) );
+              stream.Read( shortBuffer, 0, 2 );
+              simpleGlyph.InstructionLength = Binary.BinaryToUShort( Binary.SwapEndian( shortBuffer ) );
               if( simpleGlyph.InstructionLength > 0 )
               {
                 simpleGlyph.Instructions = new byte[simpleGlyph.InstructionLength];
@@ -507,8 +507,8 @@ namespace ca.talvetec.resource.files
                     if( ( simpleGlyph.Contour[j].Flags[k] & 0x02 ) != 0 ) simpleGlyph.Contour[j].XCoordinates[k] = (Int16)( ( simpleGlyph.Contour[j].Flags[k] & 0x10 ) != 0 ? stream.ReadByte() : -stream.ReadByte() );
                     else if( ( simpleGlyph.Contour[j].Flags[k] & 0x10 ) == 0 )
                     {
-                      stream.Read(index16, 0, 2);
-                      simpleGlyph.Contour[j].XCoordinates[k] = Binary.BinaryToShort(Binary.SwapEndian(index16));
+                      stream.Read(shortBuffer, 0, 2);
+                      simpleGlyph.Contour[j].XCoordinates[k] = Binary.BinaryToShort(Binary.SwapEndian(shortBuffer));
                     }
                   }
                 }
