@@ -202,19 +202,19 @@ namespace ca.talvetec.resource.files
 
           pi = 0;
           ui = 0;
-          var textureCount = 0;
+          var uvOffset = 0;
 
           for (int i = 0; i < index.Length; i++)
           {
             ii = index[i] * 3;
-            textureCount = ( textureIndex != null ? textureIndex[i] : index[i] ) * 2;
+            uvOffset = ( textureIndex != null ? textureIndex[i] : index[i] ) * 2;
 
             shape.Point[pi] = point[ii];
             shape.Point[pi+1] = point[ii+1];
             shape.Point[pi+2] = point[ii+2];
 
-            shape.UV[ui] = uv[textureCount];
-            shape.UV[ui + 1] = uv[textureCount + 1];
+            shape.UV[ui] = uv[uvOffset];
+            shape.UV[ui + 1] = uv[uvOffset + 1];
 
             if( normalIndex != null ) Array.Copy( normal, normalIndex[i] * 3, shape.Normal, pi, 3 );
 
