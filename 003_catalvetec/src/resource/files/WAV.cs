@@ -59,7 +59,7 @@ namespace ca.talvetec.resource.files
                             int size = Binary.BinaryToInt(intBuffer);
                             long remaining = Math.Max(0L, stream.Length - stream.Position);
                             if (size < 0 || size > remaining)
-                                size = (int)Math.Min(remaining, (long)int.MaxValue);
+                                size = (int)Math.Min(remaining, int.MaxValue);
                             buffer = new byte[size];
                             stream.Read(buffer, 0, buffer.Length);
                             break;
