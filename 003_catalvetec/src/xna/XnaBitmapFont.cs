@@ -157,7 +157,7 @@ namespace ca.talvetec.xna
 					double wordLength = 0;
 					if (text[i] == ' ')
 					{
-						wordLength += GetWidth((int)text[i]) + Kern;
+						wordLength += GetWidth(text[i]) + Kern;
 					}
 					else
 					{
@@ -169,7 +169,7 @@ namespace ca.talvetec.xna
 								j--;
 								break;
 							}
-							wordLength += GetWidth((int)text[j]) + Kern;
+							wordLength += GetWidth(text[j]) + Kern;
 						}
 						i = j;
 					}
@@ -181,7 +181,7 @@ namespace ca.talvetec.xna
 				}
 				else
 				{
-					width += GetWidth((int)text[i]) + Kern;
+					width += GetWidth(text[i]) + Kern;
 				}
 			}
 			return width;
@@ -214,7 +214,7 @@ namespace ca.talvetec.xna
 				}
 				else if (maxWidth > 0)
 				{
-					width += GetWidth((int)text[i]) + Kern;
+					width += GetWidth(text[i]) + Kern;
 					if (width > maxWidth)
 					{
 						width = 0;
@@ -230,7 +230,7 @@ namespace ca.talvetec.xna
 							{
 								break;
 							}
-							wordLength += GetWidth((int)text[j]) + Kern;
+							wordLength += GetWidth(text[j]) + Kern;
 						}
 						if (width + wordLength > maxWidth)
 						{
@@ -267,7 +267,7 @@ namespace ca.talvetec.xna
 				}
 				else
 				{
-					width += GetWidth((int)text[i]) + Kern;
+					width += GetWidth(text[i]) + Kern;
 				}
 			}
 			if (width > maxWidth)
@@ -373,7 +373,7 @@ namespace ca.talvetec.xna
 			int charCode = 0;
 			if (Passworded)
 			{
-				charCode = (int)PasswordChr;
+				charCode = PasswordChr;
 				spaceWidth = GetWidth(charCode);
 			}
 
@@ -384,7 +384,7 @@ namespace ca.talvetec.xna
 			{
 				if (!Passworded)
 				{
-					charCode = (int)text[i];
+					charCode = text[i];
 					spaceWidth = GetWidth(charCode);
 					if (charCode == '\n')
 					{
@@ -406,7 +406,7 @@ namespace ca.talvetec.xna
 							{
 								break;
 							}
-							wordLength += GetWidth((int)text[j]) + Kern;
+							wordLength += GetWidth(text[j]) + Kern;
 						}
 						if (x + wordLength > maxX)
 						{
