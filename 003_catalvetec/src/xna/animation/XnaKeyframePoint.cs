@@ -46,22 +46,22 @@ namespace ca.talvetec.xna.animation
 
     public override Keyframe Interpolate( Keyframe keyframe, double delta )
     {
-      var f = new KeyframePoint( Time, Point );
+      var keyframeA = new KeyframePoint( Time, Point );
 
-      if( double.IsNaN( Point.x ) ) f.Point.x = OriginatingPoint.x;
-      if( double.IsNaN( Point.y ) ) f.Point.y = OriginatingPoint.y;
-      if( double.IsNaN( Point.z ) ) f.Point.z = OriginatingPoint.z;
-      if( double.IsNaN( Point.w ) ) f.Point.w = OriginatingPoint.w;
+      if( double.IsNaN( Point.x ) ) keyframeA.Point.x = OriginatingPoint.x;
+      if( double.IsNaN( Point.y ) ) keyframeA.Point.y = OriginatingPoint.y;
+      if( double.IsNaN( Point.z ) ) keyframeA.Point.z = OriginatingPoint.z;
+      if( double.IsNaN( Point.w ) ) keyframeA.Point.w = OriginatingPoint.w;
 
-      var kf = (KeyframePoint)keyframe;
-      var k = new KeyframePoint( kf.Time, kf.Point );
+      var tempKeyframeB = (KeyframePoint)keyframe;
+      var keyframeB = new KeyframePoint( tempKeyframeB.Time, tempKeyframeB.Point );
 
-      if( double.IsNaN( kf.Point.x ) ) k.Point.x = OriginatingPoint.x;
-      if( double.IsNaN( kf.Point.y ) ) k.Point.y = OriginatingPoint.y;
-      if( double.IsNaN( kf.Point.z ) ) k.Point.z = OriginatingPoint.z;
-      if( double.IsNaN( kf.Point.w ) ) k.Point.w = OriginatingPoint.w;
+      if( double.IsNaN( tempKeyframeB.Point.x ) ) keyframeB.Point.x = OriginatingPoint.x;
+      if( double.IsNaN( tempKeyframeB.Point.y ) ) keyframeB.Point.y = OriginatingPoint.y;
+      if( double.IsNaN( tempKeyframeB.Point.z ) ) keyframeB.Point.z = OriginatingPoint.z;
+      if( double.IsNaN( tempKeyframeB.Point.w ) ) keyframeB.Point.w = OriginatingPoint.w;
 
-      var frame = (KeyframePoint)f.Interpolate( k, delta );
+      var frame = (KeyframePoint)keyframeA.Interpolate( keyframeB, delta );
 
       return new XnaKeyframePoint() { Time = frame.Time, Point = frame.Point, XnaKeyframe = this.XnaKeyframe, OriginatingPoint = OriginatingPoint };
     }
