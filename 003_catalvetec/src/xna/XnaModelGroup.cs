@@ -15,7 +15,7 @@ namespace ca.talvetec.xna
 
         public override void Create( PolygonMesh mesh, DrawType drawType, VertexDeclaration vertexDeclaration, GraphicsDevice graphicsDevice )
         {
-            int ivs = 0;
+            int offset = 0;
             int vsStart = 0;
             int uvsStart = 0;
 
@@ -24,11 +24,11 @@ namespace ca.talvetec.xna
             {
                 vsStart = Index[ i ] * mVertexDeclaration.StrideSize;
                 uvsStart = Index[ i ] * 2;
-                ivs = mVertexDeclaration.Texture1Offset;
-                if ( ivs != -1 )
+                offset = mVertexDeclaration.Texture1Offset;
+                if ( offset != -1 )
                 {
-                    Vertex[ vsStart + ivs ] = (float)(UVTranslate.x + mesh.UV[ uvsStart ] * UVScale.x);
-                    Vertex[ vsStart + ivs + 1 ] = (float)(UVTranslate.y + mesh.UV[ uvsStart + 1 ] * UVScale.y);
+                    Vertex[ vsStart + offset ] = (float)(UVTranslate.x + mesh.UV[ uvsStart ] * UVScale.x);
+                    Vertex[ vsStart + offset + 1 ] = (float)(UVTranslate.y + mesh.UV[ uvsStart + 1 ] * UVScale.y);
                 }
             }
         }
