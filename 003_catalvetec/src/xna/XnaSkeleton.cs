@@ -29,8 +29,8 @@ namespace ca.talvetec.xna
 
             if (SkeletonObject != null)
             {
-                int index = mVertexDeclaration.BoneIndexOffset;
-                int weight = mVertexDeclaration.BoneWeightOffset;
+                int boneIndexOffset = mVertexDeclaration.BoneIndexOffset;
+                int boneWeightOffset = mVertexDeclaration.BoneWeightOffset;
 
                 mBone = SkeletonObject.RootBone.DepthFlatten();
 
@@ -50,8 +50,8 @@ namespace ca.talvetec.xna
                     {
                         int l = Index[k] * StrideSize;
 
-                        Vertex[l + index] = (float)boneIndex;
-                        Vertex[l + weight] = 1;
+                        Vertex[l + boneIndexOffset] = (float)boneIndex;
+                        Vertex[l + boneWeightOffset] = 1;
                     }
                 }
 
@@ -66,14 +66,14 @@ namespace ca.talvetec.xna
 
             ca.talvetec.math.Point point = new ca.talvetec.math.Point();
             Bone bone;
-            int index = mVertexDeclaration.BoneIndexOffset;
+            int boneIndexOffset = mVertexDeclaration.BoneIndexOffset;
 
             int pointIndex = 0;
             int vertexIndex = 0, vertexIndexLength = Vertex.Length;
            
             while (vertexIndex < vertexIndexLength)
             {
-                bone = mBone[(int)Vertex[vertexIndex + index]];
+                bone = mBone[(int)Vertex[vertexIndex + boneIndexOffset]];
 
                 point.x = Point[pointIndex] - bone.Offset.x;
                 point.y = Point[pointIndex + 1] - bone.Offset.y;
