@@ -1,6 +1,7 @@
 using System;
 using ca.talvetec.math;
 using ca.talvetec.resource;
+using ca.talvetec.xna.ui;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Button = ca.talvetec.xna.ui.Button;
@@ -68,8 +69,8 @@ namespace ca.talvetec.xna.controls
                     Font.TextAreaWidth = Size.x;
                     Font.TextAreaHeight = Size.y;
 
-                    Font.TextHorizontalAlignment = 1;
-                    Font.TextVerticalAlignment = 1;
+                    Font.TextHorizontalAlignment = (int)HorizontalAlignment.Centre;
+                    Font.TextVerticalAlignment = (int)VerticalAlignment.Centre;
 
                     Font.Colour.A = opacity;
 
