@@ -164,7 +164,7 @@ namespace ca.talvetec.view.controls
 		{
 			get
 			{
-				return (object)GetValue(SelectedItemProperty);
+				return GetValue(SelectedItemProperty);
 			}
 			set
 			{

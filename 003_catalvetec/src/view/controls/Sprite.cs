@@ -98,7 +98,7 @@ namespace ca.talvetec.view.controls
 			((StreamLoader)sender).OnComplete -= OnXmlCompleted;
 			if (e.State == StreamCompleteState.Completed)
 			{
-				Stream stream = e.Stream as Stream;
+				Stream stream = e.Stream;
 				StreamReader reader = new StreamReader(stream);
                 string str = reader.ReadToEnd();
                 stream.Close();
@@ -251,7 +251,7 @@ namespace ca.talvetec.view.controls
 		// CurrentAnimation property
 		public object CurrentAnimation
 		{
-			get { return (object)GetValue(CurrentAnimationProperty); }
+			get { return GetValue(CurrentAnimationProperty); }
 			set { SetValue(CurrentAnimationProperty, value); }
 		}
 		
@@ -307,7 +307,7 @@ namespace ca.talvetec.view.controls
             get { 
                 TimeSpan t = mTimer.Interval;
                 if (t.TotalMilliseconds != 0)
-                    return (int)(1000 / (double)mTimer.Interval.TotalMilliseconds);
+                    return (int)(1000 / mTimer.Interval.TotalMilliseconds);
                 else
                     return 0;
         	}

@@ -62,7 +62,7 @@ namespace ca.talvetec.view.controls
                 WriteableBitmap dstBitmap = new WriteableBitmap(sprite.mBackup.PixelWidth, sprite.mBackup.PixelHeight);
                 WriteableBitmap srcBitmap = new WriteableBitmap(sprite.mBackup);
 
-                MultiplyBlend(dstBitmap, srcBitmap, (double)(color.R) / 255.0, (double)(color.G) / 255.0, (double)(color.B) / 255.0);
+                MultiplyBlend(dstBitmap, srcBitmap, color.R / 255.0, color.G / 255.0, color.B / 255.0);
 
                 ((ImageBrush)sprite.Background).ImageSource = dstBitmap;
             }
@@ -83,9 +83,9 @@ namespace ca.talvetec.view.controls
                 {
                     int srcPixel = srcBitmap.Pixels[j * srcBitmap.PixelWidth + i];
 
-                    double srcRed = ((double)((srcPixel & 0x00ff0000) >> 16)) / 255.0;
-                    double srcGreen = ((double)((srcPixel & 0x0000ff00) >> 8)) / 255.0;
-                    double srcBlue = ((double)(srcPixel & 0x000000ff)) / 255.0;
+                    double srcRed = ((srcPixel & 0x00ff0000) >> 16) / 255.0;
+                    double srcGreen = ((srcPixel & 0x0000ff00) >> 8) / 255.0;
+                    double srcBlue = (srcPixel & 0x000000ff) / 255.0;
 
                     srcRed *= r;
                     srcGreen *= g;

@@ -36,7 +36,7 @@ namespace ca.talvetec.view.controls.sound
         /// </summary>
         public object Source
         {
-            get { return (object)base.GetValue( SourceProperty ); }
+            get { return base.GetValue( SourceProperty ); }
             set { base.SetValue( SourceProperty, value ); }
         }
 
