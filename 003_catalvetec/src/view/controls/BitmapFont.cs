@@ -330,7 +330,6 @@ namespace ca.talvetec.view.controls
 					}
 					else
 					{
-						double wordLength;
 						int _i;
 						for( _i = i; _i < text.Length; ++_i )
 						{
@@ -341,8 +340,7 @@ namespace ca.talvetec.view.controls
 								_i--; //we want the next line to start with the current word
 								break;
 							}
-							wordLength = GetWidth( (int)text[_i] ) + kern;
-							wordLength2 += wordLength;
+							wordLength2 += GetWidth( (int)text[_i] ) + kern;
 						}
 						i = _i;
 					}

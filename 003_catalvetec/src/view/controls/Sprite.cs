@@ -226,8 +226,7 @@ namespace ca.talvetec.view.controls
 		public static void OnIsPlayingChange(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
             Sprite sprite = sender as Sprite;
-			bool flag = (bool)e.NewValue;
-			if (flag)
+			if ((bool)e.NewValue)
 				sprite.Play();
 			else
 				sprite.Stop();
@@ -305,8 +304,7 @@ namespace ca.talvetec.view.controls
         public int FrameRate
         {
             get { 
-                TimeSpan t = mTimer.Interval;
-                if (t.TotalMilliseconds != 0)
+                if (mTimer.Interval.TotalMilliseconds != 0)
                     return (int)(1000 / mTimer.Interval.TotalMilliseconds);
                 else
                     return 0;
