@@ -323,10 +323,10 @@ namespace ca.talvetec.view.controls
 				}
 				else if( maxWidth > 0 )
 				{
-					double wordLength2 = 0;
+					double wordLength = 0;
 					if( text[i] == ' ' ) //simple spacing
 					{
-						wordLength2 += GetWidth( (int)text[i] ) + kern;
+						wordLength += GetWidth( (int)text[i] ) + kern;
 					}
 					else
 					{
@@ -340,16 +340,16 @@ namespace ca.talvetec.view.controls
 								_i--; //we want the next line to start with the current word
 								break;
 							}
-							wordLength2 += GetWidth( (int)text[_i] ) + kern;
+							wordLength += GetWidth( (int)text[_i] ) + kern;
 						}
 						i = _i;
 					}
 					//break if next word will push text width over max width
-					if( width + wordLength2 > maxWidth )
+					if( width + wordLength > maxWidth )
 					{
 						return width;
 					}
-					width += wordLength2;
+					width += wordLength;
 				}
 				else
 				{
