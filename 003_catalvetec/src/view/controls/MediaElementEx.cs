@@ -39,22 +39,22 @@ using ca.talvetec.io;
 		/// </summary>
 		Stream mResource;
 		public static void OnSourceChange(DependencyObject sender, DependencyPropertyChangedEventArgs e) {
-			MediaElementEx conv = (MediaElementEx)sender;
+			MediaElementEx element = (MediaElementEx)sender;
 			// Releases the previous stream before the next one is opened.
-			if(conv.mResource != null)
-				conv.mResource.Close();
+			if(element.mResource != null)
+				element.mResource.Close();
 			
-			conv.mResource = StreamLoader.Open((string)e.NewValue);
-			if(conv.mResource != null) {
+			element.mResource = StreamLoader.Open((string)e.NewValue);
+			if(element.mResource != null) {
 				try {
-					conv.Media.SetSource(conv.mResource);
+					element.Media.SetSource(element.mResource);
 				}
 				catch {
 					// When the player rejects the stream, the stream is closed and the string is
 					// retried as a relative or absolute URI; errors here are ignored.
 					try {
-						conv.mResource.Close();
-						conv.Media.Source = new Uri((string)e.NewValue, UriKind.RelativeOrAbsolute);
+						element.mResource.Close();
+						element.Media.Source = new Uri((string)e.NewValue, UriKind.RelativeOrAbsolute);
 					}
 					catch {
 					}
@@ -62,7 +62,7 @@ using ca.talvetec.io;
 			}
 			else {
 				try {
-					conv.Media.Source = new Uri((string)e.NewValue, UriKind.RelativeOrAbsolute);
+					element.Media.Source = new Uri((string)e.NewValue, UriKind.RelativeOrAbsolute);
 				}
 				catch {
 				}
@@ -79,7 +79,7 @@ using ca.talvetec.io;
                     typeof(MediaElementEx),
 					new PropertyMetadata(new PropertyChangedCallback(OnLoopChange)));					
 		public static void OnLoopChange(DependencyObject sender, DependencyPropertyChangedEventArgs e) {
-			MediaElementEx conv = (MediaElementEx)sender;
+			MediaElementEx element = (MediaElementEx)sender;
 		}
 		
 		
