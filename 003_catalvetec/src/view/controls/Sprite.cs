@@ -98,7 +98,7 @@ namespace ca.talvetec.view.controls
 			((StreamLoader)sender).OnComplete -= OnXmlCompleted;
 			if (e.State == StreamCompleteState.Completed)
 			{
-				Stream stream = e.Stream as Stream;
+				Stream stream = e.Stream;
 				StreamReader reader = new StreamReader(stream);
                 string str = reader.ReadToEnd();
                 stream.Close();
@@ -226,8 +226,7 @@ namespace ca.talvetec.view.controls
 		public static void OnIsPlayingChange(DependencyObject sender, DependencyPropertyChangedEventArgs e)
 		{
             Sprite sprite = sender as Sprite;
-			bool flag = (bool)e.NewValue;
-			if (flag)
+			if ((bool)e.NewValue)
 				sprite.Play();
 			else
 				sprite.Stop();
@@ -251,7 +250,7 @@ namespace ca.talvetec.view.controls
 		// CurrentAnimation property
 		public object CurrentAnimation
 		{
-			get { return (object)GetValue(CurrentAnimationProperty); }
+			get { return GetValue(CurrentAnimationProperty); }
 			set { SetValue(CurrentAnimationProperty, value); }
 		}
 		
@@ -305,9 +304,8 @@ namespace ca.talvetec.view.controls
         public int FrameRate
         {
             get { 
-                TimeSpan t = mTimer.Interval;
-                if (t.TotalMilliseconds != 0)
-                    return (int)(1000 / (double)mTimer.Interval.TotalMilliseconds);
+                if (mTimer.Interval.TotalMilliseconds != 0)
+                    return (int)(1000 / mTimer.Interval.TotalMilliseconds);
                 else
                     return 0;
         	}
