@@ -166,22 +166,13 @@ namespace ca.talvetec.resource
                     ( ( XnaSkeleton )model ).SkeletonObject = polygon_mesh.SkeletonObject;
                 }
 
-                item = node.GetAttribute("ux");
-                XmlItem item2;
-                {
-                    item2 = node.GetAttribute("uy");
-                }
-                model.UVTranslate.SetPoint(item != null ? item.ValueDouble : 0, item2 != null ? item2.ValueDouble : 0);
+                XmlItem ux = node.GetAttribute("ux");
+                XmlItem uy = node.GetAttribute("uy");
+                model.UVTranslate.SetPoint(ux != null ? ux.ValueDouble : 0, uy != null ? uy.ValueDouble : 0);
 
-                XmlItem item3;
-                {
-                    item3 = node.GetAttribute("usx");
-                }
-                XmlItem item4;
-                {
-                    item4 = node.GetAttribute("usy");
-                }
-                model.UVScale.SetPoint(item3 != null ? item3.ValueDouble : 1, item4 != null ? item4.ValueDouble : 1);
+                XmlItem usx = node.GetAttribute("usx");
+                XmlItem usy = node.GetAttribute("usy");
+                model.UVScale.SetPoint(usx != null ? usx.ValueDouble : 1, usy != null ? usy.ValueDouble : 1);
 
                 if ( ( item = node.GetAttribute("uvPlanar") ) != null )
                 {
@@ -210,19 +201,10 @@ namespace ca.talvetec.resource
 
                 model.ModelMatrix.Rotate(node.GetAttributeValueDouble("rx"), node.GetAttributeValueDouble("ry"), node.GetAttributeValueDouble("rz"));
 
-                XmlItem item5;
-                {
-                    item5 = node.GetAttribute("sx");
-                }
-                XmlItem item6;
-                {
-                    item6 = node.GetAttribute("sy");
-                }
-                XmlItem item7;
-                {
-                    item7 = node.GetAttribute("sz");
-                }
-                model.ModelMatrix.Scale(item5 != null ? item5.ValueDouble : 1, item6 != null ? item6.ValueDouble : 1, item7 != null ? item7.ValueDouble : 1);
+                XmlItem sx = node.GetAttribute("sx");
+                XmlItem sy = node.GetAttribute("sy");
+                XmlItem sz = node.GetAttribute("sz");
+                model.ModelMatrix.Scale(sx != null ? sx.ValueDouble : 1, sy != null ? sy.ValueDouble : 1, sz != null ? sz.ValueDouble : 1);
                 model.ModelMatrix.Translate(node.GetAttributeValueDouble("x"), node.GetAttributeValueDouble("y"), node.GetAttributeValueDouble("z"));
 
                 if ( node.NumChildren > 0 )
@@ -278,38 +260,20 @@ namespace ca.talvetec.resource
                             group.Name = item.Value;
                         }
 
-                        item = child.GetAttribute("ux");
-                        XmlItem item2;
-                        {
-                            item2 = child.GetAttribute("uy");
-                        }
-                        group.UVTranslate.SetPoint(item != null ? item.ValueDouble : 0, item2 != null ? item2.ValueDouble : 0);
+                        XmlItem ux = child.GetAttribute("ux");
+                        XmlItem uy = child.GetAttribute("uy");
+                        group.UVTranslate.SetPoint(ux != null ? ux.ValueDouble : 0, uy != null ? uy.ValueDouble : 0);
 
-                        XmlItem item3;
-                        {
-                            item3 = child.GetAttribute("usx");
-                        }
-                        XmlItem item4;
-                        {
-                            item4 = child.GetAttribute("usy");
-                        }
-                        group.UVScale.SetPoint(item3 != null ? item3.ValueDouble : 1, item4 != null ? item4.ValueDouble : 1);
+                        XmlItem usx = child.GetAttribute("usx");
+                        XmlItem usy = child.GetAttribute("usy");
+                        group.UVScale.SetPoint(usx != null ? usx.ValueDouble : 1, usy != null ? usy.ValueDouble : 1);
 
                         group.ModelMatrix.Rotate(child.GetAttributeValueDouble("rx"), child.GetAttributeValueDouble("ry"), child.GetAttributeValueDouble("rz"));
 
-                        XmlItem item5;
-                        {
-                            item5 = child.GetAttribute("sx");
-                        }
-                        XmlItem item6;
-                        {
-                            item6 = child.GetAttribute("sy");
-                        }
-                        XmlItem item7;
-                        {
-                            item7 = child.GetAttribute("sz");
-                        }
-                        group.ModelMatrix.Scale(item5 != null ? item5.ValueDouble : 1, item6 != null ? item6.ValueDouble : 1, item7 != null ? item7.ValueDouble : 1);
+                        XmlItem sx = child.GetAttribute("sx");
+                        XmlItem sy = child.GetAttribute("sy");
+                        XmlItem sz = child.GetAttribute("sz");
+                        group.ModelMatrix.Scale(sx != null ? sx.ValueDouble : 1, sy != null ? sy.ValueDouble : 1, sz != null ? sz.ValueDouble : 1);
                         group.ModelMatrix.Translate(child.GetAttributeValueDouble("x"), child.GetAttributeValueDouble("y"), child.GetAttributeValueDouble("z"));
 
                         object effect = resource.GetValue(child.GetAttributeValue("effect"));
