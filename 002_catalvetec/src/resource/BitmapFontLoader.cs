@@ -48,11 +48,11 @@ namespace ca.talvetec.resource
                 bitmap.TextAreaWidth = node.GetAttributeValueDouble("w");
                 bitmap.TextAreaHeight = node.GetAttributeValueDouble("h");
 
-                XmlItem item2;
-                XmlItem item3;
-                XmlItem item4;
-                XmlItem item5;
-                Microsoft.Xna.Framework.Vector4 c = new Microsoft.Xna.Framework.Vector4((item2=node.GetAttribute("r")) != null ? (float)item2.ValueDouble : 1, (item3=node.GetAttribute("g")) != null ? (float)item3.ValueDouble : 1, (item4=node.GetAttribute("b")) != null ? (float)item4.ValueDouble : 1, (item5=node.GetAttribute("a")) != null ? (float)item5.ValueDouble : 1);
+                XmlItem r = node.GetAttribute("r");
+                XmlItem g = node.GetAttribute("g");
+                XmlItem b = node.GetAttribute("b");
+                XmlItem a = node.GetAttribute("a");
+                Microsoft.Xna.Framework.Vector4 c = new Microsoft.Xna.Framework.Vector4(r != null ? (float)r.ValueDouble : 1, g != null ? (float)g.ValueDouble : 1, b != null ? (float)b.ValueDouble : 1, a != null ? (float)a.ValueDouble : 1);
                 bitmap.Colour = Microsoft.Xna.Framework.Color.FromNonPremultiplied(c);
 
                 return bitmap;

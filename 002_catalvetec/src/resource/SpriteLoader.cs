@@ -50,10 +50,11 @@ namespace ca.talvetec.resource
             sprite.Position.Y = (float)node.GetAttributeValueDouble("y");
 
             XmlItem item;
-            XmlItem item2;
-            XmlItem item3;
-            XmlItem item4;
-            Microsoft.Xna.Framework.Vector4 c = new Microsoft.Xna.Framework.Vector4((item=node.GetAttribute("r")) != null ? (float)item.ValueDouble : 1, (item2=node.GetAttribute("g")) != null ? (float)item2.ValueDouble : 1, (item3=node.GetAttribute("b")) != null ? (float)item3.ValueDouble : 1, (item4=node.GetAttribute("a")) != null ? (float)item4.ValueDouble : 1);
+            XmlItem r = node.GetAttribute("r");
+            XmlItem g = node.GetAttribute("g");
+            XmlItem b = node.GetAttribute("b");
+            XmlItem a = node.GetAttribute("a");
+            Microsoft.Xna.Framework.Vector4 c = new Microsoft.Xna.Framework.Vector4(r != null ? (float)r.ValueDouble : 1, g != null ? (float)g.ValueDouble : 1, b != null ? (float)b.ValueDouble : 1, a != null ? (float)a.ValueDouble : 1);
             sprite.Colour = Microsoft.Xna.Framework.Color.FromNonPremultiplied(c);
             sprite.Rotation = (float)node.GetAttributeValueDouble("angle");
 
