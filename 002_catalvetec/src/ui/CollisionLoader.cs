@@ -22,8 +22,7 @@ namespace ca.talvetec.ui
 		/// <returns>An initialized CollisionManager.</returns>
 		public static CollisionManager Load(XmlNode node, UIElement element, UILoaderWorker.OnUnknownDelegate OnUnknown)
 		{
-			CollisionManager storyboard = new CollisionManager();
-			return storyboard;
+			return new CollisionManager();
 		}
 	}
 }
