@@ -130,11 +130,11 @@ namespace ca.talvetec.resource
                             case "initial":
                             case "update":
                                 // create generator
-                                ParticleUpdateGenerator gene2 = null;
+                                ParticleUpdateGenerator updateGenerator = null;
                                 switch (className)
                                 {
                                     case "constantForce":
-                                        gene2 = new ca.talvetec.renderer.particle.generator.ParticleConstantForceGenerator(
+                                        updateGenerator = new ca.talvetec.renderer.particle.generator.ParticleConstantForceGenerator(
                                             new ca.talvetec.math.Point(
                                                 child.GetAttributeValueDouble("fx"),
                                                 child.GetAttributeValueDouble("fy"),
@@ -145,7 +145,7 @@ namespace ca.talvetec.resource
                                                 child.GetAttributeValueDouble("az")));
                                         break;
                                     case "force":
-                                        gene2 = new ca.talvetec.renderer.particle.generator.ParticleForceGenerator(
+                                        updateGenerator = new ca.talvetec.renderer.particle.generator.ParticleForceGenerator(
                                             new ca.talvetec.math.Point(
                                                 child.GetAttributeValueDouble("minFx"),
                                                 child.GetAttributeValueDouble("minFy"),
@@ -164,8 +164,8 @@ namespace ca.talvetec.resource
                                                 child.GetAttributeValueDouble("maxAz")));
                                         break;
                                     case "update":
-                                        gene2 = new ca.talvetec.renderer.particle.generator.ParticleUpdateGenerator();
-                                        ((ca.talvetec.renderer.particle.generator.ParticleUpdateGenerator)gene2).LifeFalloff = child.GetAttributeValueDouble("lifeFalloff");
+                                        updateGenerator = new ca.talvetec.renderer.particle.generator.ParticleUpdateGenerator();
+                                        ((ca.talvetec.renderer.particle.generator.ParticleUpdateGenerator)updateGenerator).LifeFalloff = child.GetAttributeValueDouble("lifeFalloff");
                                         break;
                                     default:
                                         if (OnUnknown != null)
@@ -174,20 +174,20 @@ namespace ca.talvetec.resource
                                             object replacement = OnUnknown(child, null);
                                             if (replacement is ParticleUpdateGenerator)
                                             {
-                                                gene2 = (ParticleUpdateGenerator)replacement;
+                                                updateGenerator = (ParticleUpdateGenerator)replacement;
                                             }
                                         }
                                         break;
                                 }
-                                if (gene2 != null)
+                                if (updateGenerator != null)
                                 {
                                     if (type == "initial")
                                     {
-                                        particles.InitialUpdateGenerator.AddLast(gene2);
+                                        particles.InitialUpdateGenerator.AddLast(updateGenerator);
                                     }
                                     else
                                     {
-                                        particles.ParticleUpdateGenerator.AddLast(gene2);
+                                        particles.ParticleUpdateGenerator.AddLast(updateGenerator);
                                     }
                                 }
                                 break;
