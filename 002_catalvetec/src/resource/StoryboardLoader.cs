@@ -83,8 +83,8 @@ namespace ca.talvetec.resource
                         animation.Easing = easing;
 
                         // read keyframes
-                        int length2 = child.NumChildren;
-                        for (int j = 0; j < length2; j++)
+                        int frameCount = child.NumChildren;
+                        for (int j = 0; j < frameCount; j++)
                         {
                             XmlNode frames = child.GetChild(j);
                             if (frames.Name == "keyframeDouble")
