@@ -32,14 +32,14 @@ namespace ca.talvetec.GoldenArrow.animation
 
             XnaKeyframeCircle kf = (XnaKeyframeCircle)keyframe;
 
-            double a1 = Angle + (kf.Angle - Angle) * delta;
-            double r2 = Radius + (kf.Radius - Radius) * delta;
+            double angle = Angle + (kf.Angle - Angle) * delta;
+            double radius = Radius + (kf.Radius - Radius) * delta;
 
             double factor = 57.29577951308232;
 
             XnaKeyframePoint newKeyframe = new XnaKeyframePoint();
 
-            newKeyframe.Point = new Point(OriginatingPoint.x + Math.Sin(a1 / factor) * r2, OriginatingPoint.y + Math.Cos(a1 / factor) * r2, OriginatingPoint.z);
+            newKeyframe.Point = new Point(OriginatingPoint.x + Math.Sin(angle / factor) * radius, OriginatingPoint.y + Math.Cos(angle / factor) * radius, OriginatingPoint.z);
             newKeyframe.XnaKeyframe = XnaKeyframe;
             newKeyframe.OriginatingPoint = OriginatingPoint;
 
