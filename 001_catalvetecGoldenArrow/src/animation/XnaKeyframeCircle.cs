@@ -21,7 +21,7 @@ namespace ca.talvetec.GoldenArrow.animation
                     Point p = base.XnaKeyframe.Model.ModelMatrix.GetTranslation();
                     OriginatingPoint.SetPoint(p.x, p.y, p.z);
 
-                    double factor = 57.29577951308232;
+                    double factor = 180.0 / Math.PI;
                     base.Point.SetPoint(OriginatingPoint.x + Math.Sin(Angle / factor) * Radius, OriginatingPoint.y + Math.Cos(Angle / factor) * Radius, OriginatingPoint.z);
                 }
             }
@@ -35,7 +35,7 @@ namespace ca.talvetec.GoldenArrow.animation
             double angle = Angle + (kf.Angle - Angle) * delta;
             double radius = Radius + (kf.Radius - Radius) * delta;
 
-            double factor = 57.29577951308232;
+            double factor = 180.0 / Math.PI;
 
             XnaKeyframePoint newKeyframe = new XnaKeyframePoint();
 
