@@ -318,7 +318,7 @@ namespace ca.talvetec.GoldenArrow.scene.menu
                 mFOV = keyframeDouble.Value;
             }
 
-            mProjectionMatrix.SetMatrix(ViewMatrix.Perspective(mFOV, (double)mGraphicsDevice.Viewport.AspectRatio, 1.0, mProjectionFar));
+            mProjectionMatrix.SetMatrix(ViewMatrix.Perspective(mFOV, mGraphicsDevice.Viewport.AspectRatio, 1.0, mProjectionFar));
         }
 
         private void OnStoryAimStart(object sender)
@@ -624,7 +624,7 @@ namespace ca.talvetec.GoldenArrow.scene.menu
                     shape.SetAttributeValue("effect", animationName);
 
                     shape.SetAttributeValue("x", position.x.ToString());
-                    shape.SetAttributeValue("y", (position.y + (double)extent - 1.0).ToString());
+                    shape.SetAttributeValue("y", (position.y + extent - 1.0).ToString());
                     shape.SetAttributeValue("z", position.z.ToString());
                     shape.SetAttributeValue("usy", "-1");
 
@@ -764,7 +764,7 @@ namespace ca.talvetec.GoldenArrow.scene.menu
             {
                 mProjectionMatrix = new XnaMatrix();
                 mFOV = 45.0;
-                mProjectionMatrix.SetMatrix(ViewMatrix.Perspective(mFOV, (double)mGraphicsDevice.Viewport.AspectRatio, 1.0, mProjectionFar));
+                mProjectionMatrix.SetMatrix(ViewMatrix.Perspective(mFOV, mGraphicsDevice.Viewport.AspectRatio, 1.0, mProjectionFar));
                 mViewMatrix = new XnaMatrix();
                 mViewMatrix.Invert = true;
 
