@@ -45,7 +45,7 @@ namespace ca.talvetec.GoldenArrow.scene
                 mLblProgress = (Label)mContent.FindChild("LblProgress");
             }
 
-            mLoadScene = (XnaScene)AppModel.Instance.LoadScene;
+            mLoadScene = AppModel.Instance.LoadScene;
             if( mLoadScene != null)
             {
                 mLoadScene.OnSceneItemLoading += new ca.talvetec.scene.XnaScene.OnSceneItemLoadingDelegate(this.onSceneItemLoading);
