@@ -393,14 +393,14 @@ namespace ca.talvetec.GoldenArrow.scene.menu
 				if(button != null)
 				{
 					button.OnClick += new Button.OnClickDelegate(OnBtnOptionsSoundClicked);
-					((XnaButton)(object)button).Text = GoldenArrowModel.Instance.Options.SoundEnabled ? "On" : "Off";
+					((XnaButton)button).Text = GoldenArrowModel.Instance.Options.SoundEnabled ? "On" : "Off";
 				}
 				
 				button = ((mContent as Panel).FindChild("BtnOptionsMusic") as Button);
 				if(button != null)
 				{
 					button.OnClick += new Button.OnClickDelegate(OnBtnOptionsMusicClicked);
-					((XnaButton)(object)button).Text = GoldenArrowModel.Instance.Options.MusicEnabled ? "On" : "Off";
+					((XnaButton)button).Text = GoldenArrowModel.Instance.Options.MusicEnabled ? "On" : "Off";
 				}
 				
 				button = ((mContent as Panel).FindChild("BtnStatsBack") as Button);
