@@ -153,32 +153,32 @@ namespace ca.talvetec.GoldenArrow.scene.menu
 			GoldenArrowModel.Instance.Player.TotalMisses = 0;
 			GoldenArrowModel.Instance.Player.TotalScore = 0;
 
-			Label label = (((mContent as Panel).FindChild("LblStatsArrowsShot")) as Label);
+			Label label = ((mContent.FindChild("LblStatsArrowsShot")) as Label);
 			if(label != null)
 			{
 				label.Text = GoldenArrowModel.Instance.Player.TotalShots.ToString();
 			}
-			label = (((mContent as Panel).FindChild("LblStatsArrowsHit")) as Label);
+			label = ((mContent.FindChild("LblStatsArrowsHit")) as Label);
 			if(label != null)
 			{
 				label.Text = GoldenArrowModel.Instance.Player.TotalHits.ToString();
 			}
-			label = (((mContent as Panel).FindChild("LblStatsArrowsMissed")) as Label);
+			label = ((mContent.FindChild("LblStatsArrowsMissed")) as Label);
 			if(label != null)
 			{
 				label.Text = GoldenArrowModel.Instance.Player.TotalMisses.ToString();
 			}
-			label = (((mContent as Panel).FindChild("LblStatsAccuracy")) as Label);
+			label = ((mContent.FindChild("LblStatsAccuracy")) as Label);
 			if(label != null)
 			{
 				label.Text = GoldenArrowModel.Instance.Player.Accuracy.ToString();
 			}
-			label = (((mContent as Panel).FindChild("LblStatsAccuracy")) as Label);
+			label = ((mContent.FindChild("LblStatsAccuracy")) as Label);
 			if(label != null)
 			{
 				label.Text = string.Format("{0:0.0}%", GoldenArrowModel.Instance.Player.Accuracy * 100.0);
 			}
-			label = (((mContent as Panel).FindChild("LblStatsAvgScore")) as Label);
+			label = ((mContent.FindChild("LblStatsAvgScore")) as Label);
 			if(label != null)
 			{
 				label.Text = string.Format("{0:0.00}", GoldenArrowModel.Instance.Player.AverageScore);
@@ -334,191 +334,191 @@ namespace ca.talvetec.GoldenArrow.scene.menu
 
 			if(mContent != null)
 			{
-				Button button = ((mContent as Panel).FindChild("BtnPlay") as Button);
+				Button button = (mContent.FindChild("BtnPlay") as Button);
 				if(button != null)
 				{
 					button.OnClick += new Button.OnClickDelegate(OnBtnPlayClicked);
 				}
 
-				button = ((mContent as Panel).FindChild("BtnOptions") as Button);
+				button = (mContent.FindChild("BtnOptions") as Button);
 				if(button != null)
 				{
 					button.OnClick += new Button.OnClickDelegate(OnBtnOptionsClicked);
 				}
 				
-				button = ((mContent as Panel).FindChild("BtnStats") as Button);
+				button = (mContent.FindChild("BtnStats") as Button);
 				if(button != null)
 				{
 					button.OnClick += new Button.OnClickDelegate(OnBtnStatsClicked);
 				}
 				
-				button = ((mContent as Panel).FindChild("BtnExit") as Button);
+				button = (mContent.FindChild("BtnExit") as Button);
 				if(button != null)
 				{
 					button.OnClick += new Button.OnClickDelegate(OnBtnExitClicked);
 				}
 				
-				button = ((mContent as Panel).FindChild("BtnHelp") as Button);
+				button = (mContent.FindChild("BtnHelp") as Button);
 				if(button != null)
 				{
 					button.OnClick += new Button.OnClickDelegate(OnBtnHelpClicked);
 				}
 
-				button = ((mContent as Panel).FindChild("BtnMoreApps") as Button);
+				button = (mContent.FindChild("BtnMoreApps") as Button);
 				if(button != null)
 				{
 					button.OnClick += new Button.OnClickDelegate(OnBtnMoreAppsClicked);
 				}
 
-				button = ((mContent as Panel).FindChild("BtnBuyNow") as Button);
+				button = (mContent.FindChild("BtnBuyNow") as Button);
 				if(button != null)
 				{
 					button.OnClick += new Button.OnClickDelegate(OnBtnBuyNowClicked);
 					button.Visible = AppModel.Instance.IsTrial;
 				}
 				
-				button = ((mContent as Panel).FindChild("BtnBack") as Button);
+				button = (mContent.FindChild("BtnBack") as Button);
 				if(button != null)
 				{
 					button.OnClick += new Button.OnClickDelegate(OnBtnBackClicked);
 				}
 				
-				button = ((mContent as Panel).FindChild("BtnOptionsBack") as Button);
+				button = (mContent.FindChild("BtnOptionsBack") as Button);
 				if(button != null)
 				{
 					button.OnClick += new Button.OnClickDelegate(OnBtnBackClicked);
 				}
 				
-				button = ((mContent as Panel).FindChild("BtnOptionsSound") as Button);
+				button = (mContent.FindChild("BtnOptionsSound") as Button);
 				if(button != null)
 				{
 					button.OnClick += new Button.OnClickDelegate(OnBtnOptionsSoundClicked);
 					((XnaButton)button).Text = GoldenArrowModel.Instance.Options.SoundEnabled ? "On" : "Off";
 				}
 				
-				button = ((mContent as Panel).FindChild("BtnOptionsMusic") as Button);
+				button = (mContent.FindChild("BtnOptionsMusic") as Button);
 				if(button != null)
 				{
 					button.OnClick += new Button.OnClickDelegate(OnBtnOptionsMusicClicked);
 					((XnaButton)button).Text = GoldenArrowModel.Instance.Options.MusicEnabled ? "On" : "Off";
 				}
 				
-				button = ((mContent as Panel).FindChild("BtnStatsBack") as Button);
+				button = (mContent.FindChild("BtnStatsBack") as Button);
 				if(button != null)
 				{
 					button.OnClick += new Button.OnClickDelegate(OnBtnBackClicked);
 				}
 				
-				button = ((mContent as Panel).FindChild("BtnStatsClear") as Button);
+				button = (mContent.FindChild("BtnStatsClear") as Button);
 				if(button != null)
 				{
 					button.OnClick += new Button.OnClickDelegate(OnBtnStatsClearClicked);
 				}
 				
-				button = ((mContent as Panel).FindChild("BtnStatsClearOk") as Button);
+				button = (mContent.FindChild("BtnStatsClearOk") as Button);
 				if(button != null)
 				{
 					button.OnClick += new Button.OnClickDelegate(OnBtnStatsClearOkClicked);
 				}
 				
-				button = ((mContent as Panel).FindChild("BtnStatsClearCancel") as Button);
+				button = (mContent.FindChild("BtnStatsClearCancel") as Button);
 				if(button != null)
 				{
 					button.OnClick += new Button.OnClickDelegate(OnBtnStatsClearCancelClicked);
 				}
 
-				Frame frame = ((mContent as Panel).FindChild("BtnPlayEasy") as Frame);
+				Frame frame = (mContent.FindChild("BtnPlayEasy") as Frame);
 				if(frame != null)
 				{
 					frame.OnMouseLeftButtonUp += new UIElement.OnMouseLeftButtonUpDelegate(OnBtnPlayEasyClicked);
 				}
 
-				frame = ((mContent as Panel).FindChild("BtnPlayMedium") as Frame);
+				frame = (mContent.FindChild("BtnPlayMedium") as Frame);
 				if(frame != null)
 				{
 					frame.OnMouseLeftButtonUp += new UIElement.OnMouseLeftButtonUpDelegate(OnBtnPlayMediumClicked);
 				}
 				
-				frame = ((mContent as Panel).FindChild("BtnPlayHard") as Frame);
+				frame = (mContent.FindChild("BtnPlayHard") as Frame);
 				if(frame != null)
 				{
 					frame.OnMouseLeftButtonUp += new UIElement.OnMouseLeftButtonUpDelegate(OnBtnPlayHardClicked);
 				}
 				
-				frame = ((mContent as Panel).FindChild("BtnPlayRobinHood") as Frame);
+				frame = (mContent.FindChild("BtnPlayRobinHood") as Frame);
 				if(frame != null)
 				{
 					frame.OnMouseLeftButtonUp += new UIElement.OnMouseLeftButtonUpDelegate(OnBtnPlayRobinHoodClicked);
 				}
 				
-				frame = ((mContent as Panel).FindChild("BtnLevel1") as Frame);
+				frame = (mContent.FindChild("BtnLevel1") as Frame);
 				if(frame != null)
 				{
 					frame.OnMouseLeftButtonUp += new UIElement.OnMouseLeftButtonUpDelegate(OnBtnLevelClicked);
 				}
 				
-				frame = ((mContent as Panel).FindChild("BtnLevel2") as Frame);
+				frame = (mContent.FindChild("BtnLevel2") as Frame);
 				if(frame != null)
 				{
 					frame.OnMouseLeftButtonUp += new UIElement.OnMouseLeftButtonUpDelegate(OnBtnLevelClicked);
 				}
 				
-				frame = ((mContent as Panel).FindChild("BtnLevel3") as Frame);
+				frame = (mContent.FindChild("BtnLevel3") as Frame);
 				if(frame != null)
 				{
 					frame.OnMouseLeftButtonUp += new UIElement.OnMouseLeftButtonUpDelegate(OnBtnLevelClicked);
 				}
 				
-				frame = ((mContent as Panel).FindChild("BtnLevel4") as Frame);
+				frame = (mContent.FindChild("BtnLevel4") as Frame);
 				if(frame != null)
 				{
 					frame.OnMouseLeftButtonUp += new UIElement.OnMouseLeftButtonUpDelegate(OnBtnLevelClicked);
 				}
 				
-				frame = ((mContent as Panel).FindChild("BtnLevel5") as Frame);
+				frame = (mContent.FindChild("BtnLevel5") as Frame);
 				if(frame != null)
 				{
 					frame.OnMouseLeftButtonUp += new UIElement.OnMouseLeftButtonUpDelegate(OnBtnLevelClicked);
 				}
 				
-				button = ((mContent as Panel).FindChild("BtnLevelListBack") as Button);
+				button = (mContent.FindChild("BtnLevelListBack") as Button);
 				if(button != null)
 				{
 					button.OnClick += new Button.OnClickDelegate(OnBtnLevelListBackClicked);
 				}
 
-				Label label = ((mContent as Panel).FindChild("LblStatsArrowsShot") as Label);
+				Label label = (mContent.FindChild("LblStatsArrowsShot") as Label);
 				if(label != null)
 				{
 					label.Text = GoldenArrowModel.Instance.Player.TotalShots.ToString();
 				}
-				label = ((mContent as Panel).FindChild("LblStatsArrowsHit") as Label);
+				label = (mContent.FindChild("LblStatsArrowsHit") as Label);
 				if(label != null)
 				{
 					label.Text = GoldenArrowModel.Instance.Player.TotalHits.ToString();
 				}
-				label = ((mContent as Panel).FindChild("LblStatsArrowsMissed") as Label);
+				label = (mContent.FindChild("LblStatsArrowsMissed") as Label);
 				if(label != null)
 				{
 					label.Text = GoldenArrowModel.Instance.Player.TotalMisses.ToString();
 				}
-				label = ((mContent as Panel).FindChild("LblStatsAccuracy") as Label);
+				label = (mContent.FindChild("LblStatsAccuracy") as Label);
 				if(label != null)
 				{
 					label.Text = GoldenArrowModel.Instance.Player.Accuracy.ToString();
 				}
-				label = ((mContent as Panel).FindChild("LblStatsAccuracy") as Label);
+				label = (mContent.FindChild("LblStatsAccuracy") as Label);
 				if(label != null)
 				{
 					label.Text = string.Format("{0:0.0}%", GoldenArrowModel.Instance.Player.Accuracy * 100.0);
 				}
-				label = ((mContent as Panel).FindChild("LblStatsAvgScore") as Label);
+				label = (mContent.FindChild("LblStatsAvgScore") as Label);
 				if(label != null)
 				{
 					label.Text = string.Format("{0:0.00}", GoldenArrowModel.Instance.Player.AverageScore);
 				}
 				
-				mLblLevelListDifficulty = ((mContent as Panel).FindChild("LblLevelListDifficulty") as Label);
+				mLblLevelListDifficulty = (mContent.FindChild("LblLevelListDifficulty") as Label);
 			}
 
 			base.OnLoadComplete();
@@ -556,7 +556,7 @@ namespace ca.talvetec.GoldenArrow.scene.menu
 				scores = GoldenArrowModel.Instance.Player.LevelRobinHoodScore;
 			}
 			
-			Label lblLvlPurchase = ((mContent as Panel).FindChild("LblLvlPurchase") as Label);
+			Label lblLvlPurchase = (mContent.FindChild("LblLvlPurchase") as Label);
 			if(lblLvlPurchase != null
 			   && AppModel.Instance.IsTrial && (mode != "Easy"))
 			{
@@ -568,10 +568,10 @@ namespace ca.talvetec.GoldenArrow.scene.menu
 			}
 			for(int i = 0; i < scores.Length; ++i)
 			{
-				XnaImage levelImage = ((mContent as Panel).FindChild(string.Format("ImgLvl{0}", i + 1)) as XnaImage);
-				Panel areaLockedPanel = ((mContent as Panel).FindChild(string.Format("Lvl{0}LockedPanel", i + 1)) as Panel);
-				Frame levelFrame = ((mContent as Panel).FindChild(string.Format("BtnLevel{0}", i + 1)) as Frame);
-				XnaImage medalImage = ((mContent as Panel).FindChild(string.Format("ImgLvlMedal{0}", i + 1)) as XnaImage);
+				XnaImage levelImage = (mContent.FindChild(string.Format("ImgLvl{0}", i + 1)) as XnaImage);
+				Panel areaLockedPanel = (mContent.FindChild(string.Format("Lvl{0}LockedPanel", i + 1)) as Panel);
+				Frame levelFrame = (mContent.FindChild(string.Format("BtnLevel{0}", i + 1)) as Frame);
+				XnaImage medalImage = (mContent.FindChild(string.Format("ImgLvlMedal{0}", i + 1)) as XnaImage);
 				if(levelImage != null)
 				{
 					XnaSprite sprite = (mResource.GetValue(string.Format("SpriteLvl{0}{1}", mode, i + 1)) as XnaSprite);
@@ -695,151 +695,151 @@ namespace ca.talvetec.GoldenArrow.scene.menu
 				
 				if(mContent != null)
 				{
-					Button button = ((mContent as Panel).FindChild("BtnPlay") as Button);
+					Button button = (mContent.FindChild("BtnPlay") as Button);
 					if(button != null)
 					{
 						button.OnClick -= new Button.OnClickDelegate(OnBtnPlayClicked);
 					}
 
-					button = ((mContent as Panel).FindChild("BtnOptions") as Button);
+					button = (mContent.FindChild("BtnOptions") as Button);
 					if(button != null)
 					{
 						button.OnClick -= new Button.OnClickDelegate(OnBtnOptionsClicked);
 					}
 					
-					button = ((mContent as Panel).FindChild("BtnStats") as Button);
+					button = (mContent.FindChild("BtnStats") as Button);
 					if(button != null)
 					{
 						button.OnClick -= new Button.OnClickDelegate(OnBtnStatsClicked);
 					}
 					
-					button = ((mContent as Panel).FindChild("BtnExit") as Button);
+					button = (mContent.FindChild("BtnExit") as Button);
 					if(button != null)
 					{
 						button.OnClick -= new Button.OnClickDelegate(OnBtnExitClicked);
 					}
 					
-					button = ((mContent as Panel).FindChild("BtnHelp") as Button);
+					button = (mContent.FindChild("BtnHelp") as Button);
 					if(button != null)
 					{
 						button.OnClick -= new Button.OnClickDelegate(OnBtnHelpClicked);
 					}
 
-					button = ((mContent as Panel).FindChild("BtnMoreApps") as Button);
+					button = (mContent.FindChild("BtnMoreApps") as Button);
 					if(button != null)
 					{
 						button.OnClick -= new Button.OnClickDelegate(OnBtnMoreAppsClicked);
 					}
 
-					button = ((mContent as Panel).FindChild("BtnBuyNow") as Button);
+					button = (mContent.FindChild("BtnBuyNow") as Button);
 					if(button != null)
 					{
 						button.OnClick -= new Button.OnClickDelegate(OnBtnBuyNowClicked);
 					}
 
-					button = ((mContent as Panel).FindChild("BtnBack") as Button);
+					button = (mContent.FindChild("BtnBack") as Button);
 					if(button != null)
 					{
 						button.OnClick -= new Button.OnClickDelegate(OnBtnBackClicked);
 					}
 					
-					button = ((mContent as Panel).FindChild("BtnOptionsBack") as Button);
+					button = (mContent.FindChild("BtnOptionsBack") as Button);
 					if(button != null)
 					{
 						button.OnClick -= new Button.OnClickDelegate(OnBtnBackClicked);
 					}
 					
-					button = ((mContent as Panel).FindChild("BtnOptionsSound") as Button);
+					button = (mContent.FindChild("BtnOptionsSound") as Button);
 					if(button != null)
 					{
 						button.OnClick -= new Button.OnClickDelegate(OnBtnOptionsSoundClicked);
 					}
 					
-					button = ((mContent as Panel).FindChild("BtnOptionsMusic") as Button);
+					button = (mContent.FindChild("BtnOptionsMusic") as Button);
 					if(button != null)
 					{
 						button.OnClick -= new Button.OnClickDelegate(OnBtnOptionsMusicClicked);
 					}
 					
-					button = ((mContent as Panel).FindChild("BtnStatsBack") as Button);
+					button = (mContent.FindChild("BtnStatsBack") as Button);
 					if(button != null)
 					{
 						button.OnClick -= new Button.OnClickDelegate(OnBtnBackClicked);
 					}
 					
-					button = ((mContent as Panel).FindChild("BtnStatsClear") as Button);
+					button = (mContent.FindChild("BtnStatsClear") as Button);
 					if(button != null)
 					{
 						button.OnClick -= new Button.OnClickDelegate(OnBtnStatsClearClicked);
 					}
 					
-					button = ((mContent as Panel).FindChild("BtnStatsClearOk") as Button);
+					button = (mContent.FindChild("BtnStatsClearOk") as Button);
 					if(button != null)
 					{
 						button.OnClick -= new Button.OnClickDelegate(OnBtnStatsClearOkClicked);
 					}
 
-					button = ((mContent as Panel).FindChild("BtnStatsClearCancel") as Button);
+					button = (mContent.FindChild("BtnStatsClearCancel") as Button);
 					if(button != null)
 					{
 						button.OnClick -= new Button.OnClickDelegate(OnBtnStatsClearCancelClicked);
 					}
 
-					Frame frame = ((mContent as Panel).FindChild("BtnPlayEasy") as Frame);
+					Frame frame = (mContent.FindChild("BtnPlayEasy") as Frame);
 					if(frame != null)
 					{
 						frame.OnMouseLeftButtonUp -= new UIElement.OnMouseLeftButtonUpDelegate(OnBtnPlayEasyClicked);
 					}
 
-					frame = ((mContent as Panel).FindChild("BtnEasy1") as Frame);
+					frame = (mContent.FindChild("BtnEasy1") as Frame);
 					if(frame != null)
 					{
 						frame.OnMouseLeftButtonUp -= new UIElement.OnMouseLeftButtonUpDelegate(OnBtnLevelClicked);
 					}
 
-					frame = ((mContent as Panel).FindChild("BtnEasy2") as Frame);
+					frame = (mContent.FindChild("BtnEasy2") as Frame);
 					if(frame != null)
 					{
 						frame.OnMouseLeftButtonUp -= new UIElement.OnMouseLeftButtonUpDelegate(OnBtnLevelClicked);
 					}
 					
-					frame = ((mContent as Panel).FindChild("BtnEasy3") as Frame);
+					frame = (mContent.FindChild("BtnEasy3") as Frame);
 					if(frame != null)
 					{
 						frame.OnMouseLeftButtonUp -= new UIElement.OnMouseLeftButtonUpDelegate(OnBtnLevelClicked);
 					}
 					
-					frame = ((mContent as Panel).FindChild("BtnEasy4") as Frame);
+					frame = (mContent.FindChild("BtnEasy4") as Frame);
 					if(frame != null)
 					{
 						frame.OnMouseLeftButtonUp -= new UIElement.OnMouseLeftButtonUpDelegate(OnBtnLevelClicked);
 					}
 					
-					frame = ((mContent as Panel).FindChild("BtnEasy5") as Frame);
+					frame = (mContent.FindChild("BtnEasy5") as Frame);
 					if(frame != null)
 					{
 						frame.OnMouseLeftButtonUp -= new UIElement.OnMouseLeftButtonUpDelegate(OnBtnLevelClicked);
 					}
 
-					button = ((mContent as Panel).FindChild("BtnEasyBack") as Button);
+					button = (mContent.FindChild("BtnEasyBack") as Button);
 					if(button != null)
 					{
 						button.OnClick -= new Button.OnClickDelegate(OnBtnLevelListBackClicked);
 					}
 
-					frame = ((mContent as Panel).FindChild("BtnPlayMedium") as Frame);
+					frame = (mContent.FindChild("BtnPlayMedium") as Frame);
 					if(frame != null)
 					{
 						frame.OnMouseLeftButtonUp -= new UIElement.OnMouseLeftButtonUpDelegate(OnBtnPlayMediumClicked);
 					}
 
-					frame = ((mContent as Panel).FindChild("BtnPlayHard") as Frame);
+					frame = (mContent.FindChild("BtnPlayHard") as Frame);
 					if(frame != null)
 					{
 						frame.OnMouseLeftButtonUp -= new UIElement.OnMouseLeftButtonUpDelegate(OnBtnPlayHardClicked);
 					}
 
-					frame = ((mContent as Panel).FindChild("BtnPlayRobinHood") as Frame);
+					frame = (mContent.FindChild("BtnPlayRobinHood") as Frame);
 					if(frame != null)
 					{
 						frame.OnMouseLeftButtonUp -= new UIElement.OnMouseLeftButtonUpDelegate(OnBtnPlayRobinHoodClicked);
