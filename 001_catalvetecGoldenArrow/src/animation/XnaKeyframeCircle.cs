@@ -21,7 +21,7 @@ namespace ca.talvetec.GoldenArrow.animation
                     Point p = base.XnaKeyframe.Model.ModelMatrix.GetTranslation();
                     OriginatingPoint.SetPoint(p.x, p.y, p.z);
 
-                    double factor = 57.29577951308232;
+                    double factor = 180.0 / Math.PI;
                     base.Point.SetPoint(OriginatingPoint.x + Math.Sin(Angle / factor) * Radius, OriginatingPoint.y + Math.Cos(Angle / factor) * Radius, OriginatingPoint.z);
                 }
             }
@@ -32,14 +32,14 @@ namespace ca.talvetec.GoldenArrow.animation
 
             XnaKeyframeCircle kf = (XnaKeyframeCircle)keyframe;
 
-            double a1 = Angle + (kf.Angle - Angle) * delta;
-            double r2 = Radius + (kf.Radius - Radius) * delta;
+            double angle = Angle + (kf.Angle - Angle) * delta;
+            double radius = Radius + (kf.Radius - Radius) * delta;
 
-            double factor = 57.29577951308232;
+            double factor = 180.0 / Math.PI;
 
             XnaKeyframePoint newKeyframe = new XnaKeyframePoint();
 
-            newKeyframe.Point = new Point(OriginatingPoint.x + Math.Sin(a1 / factor) * r2, OriginatingPoint.y + Math.Cos(a1 / factor) * r2, OriginatingPoint.z);
+            newKeyframe.Point = new Point(OriginatingPoint.x + Math.Sin(angle / factor) * radius, OriginatingPoint.y + Math.Cos(angle / factor) * radius, OriginatingPoint.z);
             newKeyframe.XnaKeyframe = XnaKeyframe;
             newKeyframe.OriginatingPoint = OriginatingPoint;
 
